@@ -1,0 +1,7 @@
+namespace C1.Blazor.Core
+{
+    internal static class C1Parameters
+    {
+        public static double BrowserApiExecutionMaxTimeOut { get; set; } = 1500;
+    }
+}

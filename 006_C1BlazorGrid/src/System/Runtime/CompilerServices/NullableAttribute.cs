@@ -1,0 +1,44 @@
+namespace System.Runtime.CompilerServices
+{
+    [AttributeUsage(
+    AttributeTargets.Class | AttributeTargets.Property | AttributeTargets.Field | AttributeTargets.Event |
+    AttributeTargets.Parameter | AttributeTargets.ReturnValue | AttributeTargets.GenericParameter,
+    AllowMultiple = false,
+    Inherited = false)]
+    internal sealed class NullableAttribute : Attribute
+    {
+        public readonly byte[] NullableFlags;
+
+        // Contains a bitmask encoding:
+        // - 0 if the type is oblivious
+        // - 1 if the type is annotated and non-null
+        // - 2 if the type is annotated and nullable
+        public NullableAttribute(byte b)
+        {
+            NullableFlags = new byte[] { b };
+        }
+
+        public NullableAttribute(byte[] b)
+        {
+            NullableFlags = b;
+        }
+    }
+
+    [AttributeUsage(
+        AttributeTargets.Class | AttributeTargets.Struct | AttributeTargets.Method | AttributeTargets.Interface | AttributeTargets.Delegate,
+        AllowMultiple = false,
+        Inherited = false)]
+    internal sealed class NullableContextAttribute : Attribute
+    {
+        public readonly byte Flag;
+
+        // Contains a bitmask encoding:
+        // - 0 if the type is oblivious
+        // - 1 if the type is annotated and non-null
+        // - 2 if the type is annotated and nullable
+        public NullableContextAttribute(byte b)
+        {
+            Flag = b;
+        }
+    }
+}

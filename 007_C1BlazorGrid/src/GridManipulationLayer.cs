@@ -1,0 +1,260 @@
+using System;
+using C1.Blazor.Core;
+using C1.Blazor.Grid;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Web;
+using Microsoft.JSInterop;
+using static C1.Blazor.Core.DependencyPropertyEx;
+using C1.DataCollection;
+using C1.Blazor.Input;
+
+namespace C1.Blazor.Grid
+{
+	public class GridManipulationLayer : C1View, IDisposable
+	{
+		private const double DRAGGING_SHADOW_BLUR_RADIUS = 9.0;
+		private const double DRAGGING_SHADOW_OPACITY = 0.7f;
+		private const double DRAGGING_OPACITY = 0.6;
+		private const double DISPLACED_DECELERATION = 6.0;
+		private const int DISPLACED_ZINDEX = 2;
+		private const int DISPLACED_FROZEN_ZINDEX = DISPLACED_ZINDEX + 1;
+		private const int FREEZING_SEPARATOR_ZINDEX = DISPLACED_FROZEN_ZINDEX + 1;
+		private const int RESIZE_LINE_ZINDEX = FREEZING_SEPARATOR_ZINDEX + 1;
+		private const int DRAGGING_ZINDEX = RESIZE_LINE_ZINDEX + 1;
+
+		private int _minDisplacedRowColumn = -1;
+		private int _maxDisplacedRowColumn = -1;
+		#region UI Initialization
+		internal void InitializeUI(C1GridControl grid)
+		{
+			this.Grid = grid;
+		}
+
+		#endregion
+
+		#region Lifecycles - Disposing
+		public bool IsDisposed { get; private set; }
+
+		public void Dispose()
+		{
+			Dispose(true);
+		}
+
+		protected void Dispose(bool disposing)
+		{
+			IsDisposed = true;
+			if (disposing)
+			{
+				ResizingLine?.Dispose();
+				DragCoverView?.Dispose();
+				DraggingRowColumnView?.Dispose();
+
+				this.Grid = null;
+				ResizingLine = null;
+				DragCoverView = null;
+				DraggingRowColumnView = null;
+
+				// dispose freezing
+				TopFreezingSeparator?.Dispose();
+				BottomFreezingSeparator?.Dispose();
+				LeftFreezingSeparator?.Dispose();
+				TopFreezingSeparator = null;
+				BottomFreezingSeparator = null;
+				LeftFreezingSeparator = null;
+			}
+		}
+		#endregion
+
+		#region Values
+
+		public C1GridControl Grid { get; private set; }
+		private double ZoomScale => Grid.ZoomScale;
+		private double GridLinesWidth => Grid.GridLinesWidth;
+		private GridControlAdapter Adapter => Grid.Adapter;
+
+		internal int? ResizingColumn
+		{
+			get => _resizingColumn;
+			set
+			{
+				int? oldResizingColumn = _resizingColumn;
+				if (oldResizingColumn != value)
+				{
+					_resizingColumn = value;
+				}
+			}
+		}
+
+		internal int? ResizingRow
+		{
+			get => _resizingRow;
+			set
+			{
+				int? oldResizingRow = _resizingRow;
+				if (oldResizingRow != value)
+				{
+					_resizingRow = value;
+				}
+			}
+		}
+
+		private int? _resizingColumn;
+		private int? _resizingRow;
+		private bool _isAnimatingColumns;
+
+		internal GridFreezingSeparator LeftFreezingSeparator { get; set; }
+
+		internal GridFreezingSeparator TopFreezingSeparator { get; set; }
+
+		internal GridFreezingSeparator BottomFreezingSeparator { get; set; }
+
+		internal C1Border ResizingLine { get; private set; }
+
+		internal C1Border DragCoverView { get; private set; }
+
+		internal GridRowColumnView DraggingRowColumnView
+		{
+			get;
+			set;
+		}
+
+		#endregion
+
+		#region UI
+		public void UpdateFreezingLinesPosition()
+		{
+			Invalidate();
+		}
+
+		public void UpdateFreezingLinesVisibility()
+		{
+			Invalidate();
+		}
+
+		internal void InvalidateLayer()
+		{
+			Invalidate();
+		}
+
+		internal void UpdateZoom()
+		{
+		}
+
+		internal void UpdateResizingLineColor()
+		{
+		}
+
+		private bool IsDragging => _draggingRowColumn.HasValue;
+
+		#endregion
+
+		#region Internal interfaces
+
+		internal void Refresh(GridControlRange range = null, bool recycleCells = true)
+		{
+			Invalidate();
+		}
+
+		private int _dropTargetRowColumn;
+
+		internal void InvalidateViewport()
+		{
+
+		}
+
+		internal void UpdateFreezingLinesBrushes()
+		{
+			LeftFreezingSeparator.Background = Grid.FrozenLinesBrush ?? Grid.GridLinesBrush;
+			TopFreezingSeparator.Background = Grid.FrozenLinesBrush ?? Grid.GridLinesBrush;
+			BottomFreezingSeparator.Background = Grid.FrozenLinesBrush ?? Grid.GridLinesBrush;
+		}
+		#endregion Internal interfaces
+
+		#region Dragging
+		private int? _draggingRowColumn;
+
+		#endregion
+	}
+
+	internal class GridFreezingSeparator : C1Border
+	{
+		private double? _offset;
+
+		public GridFreezingSeparator()
+		{
+		}
+	}
+
+	internal class GridRowColumnView : C1View, IDisposable
+	{
+		private double? _crossOffset;
+
+		private double _layoutOffset;
+
+		private static double MAX_LAYOUT_SIZE = 1e6;
+
+		public void InitializeUI(C1GridControl grid)
+		{
+			this.Grid = grid;
+		}
+		public void SetData(bool isColumn, int index, int count)
+		{
+			Index = index;
+			Count = count;
+			IsColumn = isColumn;
+		}
+
+		public void Dispose()
+		{
+			Dispose(true);
+		}
+
+		protected void Dispose(bool disposing)
+		{
+			if (disposing)
+			{
+				HeadersPanel?.Dispose();
+				FootersPanel?.Dispose();
+				CellsPanel?.Dispose();
+			}
+			HeadersPanel = null;
+			FootersPanel = null;
+			CellsPanel = null;
+			this.Grid = null;
+		}
+
+		public C1GridControl Grid { get; private set; }
+
+		public GridControlPanel HeadersPanel { get; private set; }
+
+		public GridControlPanel FootersPanel { get; private set; }
+
+		public GridControlPanel CellsPanel { get; private set; }
+
+		public bool IsColumn { get; private set; }
+
+		public double? CrossOffset
+		{
+			get => _crossOffset;
+			set => _crossOffset = value;
+		}
+
+		public int Index { get; private set; }
+
+		public int Count { get; private set; }
+
+		public bool IsRecycled { get; internal set; }
+	}
+
+
+	internal class GridDisplacedRowColumnView : GridRowColumnView
+	{
+		public int DisplacementCount { get; internal set; }
+
+		public double DisplacementOffset { get; internal set; }
+
+		public double? CurrentAbsoluteOffset { get; internal set; }
+
+		public double TargetAbsoluteOffset { get; internal set; }
+	}
+}

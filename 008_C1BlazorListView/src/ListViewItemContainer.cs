@@ -1,0 +1,6 @@
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
+
+namespace C1.Blazor.ListView
+{
+}
