@@ -35,7 +35,7 @@ namespace C1.Blazor.Accordion
             get { return (bool)GetValue(IsExpandedProperty); }
             set { SetValue(IsExpandedProperty, value); }
         }
-        private void OnIsExpandedChanged(bool oldValue, bool newValue)
+        private protected virtual void OnIsExpandedChanged(bool oldValue, bool newValue)
         {
             if (_elementExpandButton != null)
             {
@@ -463,7 +463,7 @@ namespace C1.Blazor.Accordion
         public static readonly DependencyProperty IsExpandableProperty =
             DependencyPropertyEx.Register<C1Expander, bool>(nameof(IsExpandable), true,
             null,
-            delegate(C1Expander c, bool o, bool n) { },
+            delegate(C1Expander c, bool o, bool n) { c.toggleButton?.SetEnable(n); },
             null, false);
 
         /// <summary>

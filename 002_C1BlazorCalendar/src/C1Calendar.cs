@@ -511,7 +511,7 @@ namespace C1.Blazor.Calendar
         /// Identifies the DayOfWeekFormat dependency property.
         /// </summary>
         public static readonly DependencyProperty DayOfWeekFormatProperty = DependencyPropertyEx.Register<C1Calendar, string>(
-            nameof(DayOfWeekFormat), null, null, (c, o, n) => { });
+            nameof(DayOfWeekFormat), null, null, (c, o, n) => c.Refresh());
 
         /// <summary>
         /// Identifies the ViewMode dependency property.
@@ -556,7 +556,7 @@ namespace C1.Blazor.Calendar
         public static readonly DependencyProperty FirstDayOfWeekProperty = DependencyPropertyEx.Register<C1Calendar, DayOfWeek?>(
             nameof(FirstDayOfWeek), default(DayOfWeek?),
             null,
-            (c, o, n) => { });
+            FirstDayOfWeekPropertyChanged);
 
         private static void FirstDayOfWeekPropertyChanged(C1Calendar calendar, DayOfWeek? oldValue, DayOfWeek? newValue)
         {
@@ -571,7 +571,7 @@ namespace C1.Blazor.Calendar
         /// Identifies the HeaderMonthFormat dependency property.
         /// </summary>
         public static readonly DependencyProperty HeaderMonthFormatProperty = DependencyPropertyEx.Register<C1Calendar, string>(
-            nameof(HeaderMonthFormat), null, null, (c, o, n) => { });
+            nameof(HeaderMonthFormat), null, null, (c, o, n) => c.Refresh());
 
         /// <summary>
         /// Identifies the MinDate dependency property.
@@ -613,13 +613,13 @@ namespace C1.Blazor.Calendar
             nameof(Orientation),
             CalendarOrientation.Horizontal,
             null,
-            (c, o, n) => { });
+            (c, o, n) => c.OnOrientationChanged(o, n));
 
         /// <summary>
         /// Identifies the ShowAdjacentDay dependency property.
         /// </summary>
         public static readonly DependencyProperty ShowAdjacentDayProperty = DependencyPropertyEx.Register<C1Calendar, bool>(
-            nameof(ShowAdjacentDay), true, null, (c, o, n) => { });
+            nameof(ShowAdjacentDay), true, null, (c, o, n) => c.Refresh());
 
         private void OnOrientationChanged(CalendarOrientation oldValue, CalendarOrientation newValue)
         {
@@ -671,85 +671,85 @@ namespace C1.Blazor.Calendar
         /// Identifies the ShowNavigationButtons dependency property.
         /// </summary>
         public static readonly DependencyProperty ShowNavigationButtonsProperty = DependencyPropertyEx.Register<C1Calendar, bool>(
-            nameof(ShowNavigationButtons), true, null, (c, o, n) => { });
+            nameof(ShowNavigationButtons), true, null, (c, o, n) => c.Refresh());
 
         /// <summary>
         /// Identifies the ShowHeader dependency property.
         /// </summary>
         public static readonly DependencyProperty ShowHeaderProperty = DependencyPropertyEx.Register<C1Calendar, bool>(
-            nameof(ShowHeader), true, null, (c, o, n) => { });
+            nameof(ShowHeader), true, null, (c, o, n) => c.UpdateHeaderVisibility());
 
         /// <summary>
         /// Identifies the PrevIconTemplate dependency property.
         /// </summary>
         public static readonly DependencyProperty PrevIconTemplateProperty = DependencyPropertyEx.Register<C1Calendar, RenderFragment<C1Style>>(
-            nameof(PrevIconTemplate), C1IconTemplate.ChevronLeft, null, (c, o, n) => { });
+            nameof(PrevIconTemplate), C1IconTemplate.ChevronLeft, null, (c, o, n) => c.Refresh());
 
         /// <summary>
         /// Identifies the NextIconTemplate dependency property.
         /// </summary>
         public static readonly DependencyProperty NextIconTemplateProperty = DependencyPropertyEx.Register<C1Calendar, RenderFragment<C1Style>>(
-            nameof(NextIconTemplate), C1IconTemplate.ChevronRight, null, (c, o, n) => { });
+            nameof(NextIconTemplate), C1IconTemplate.ChevronRight, null, (c, o, n) => c.Refresh());
 
         /// <summary>
         /// Identifies the AdjacentDayStyle dependency property.
         /// </summary>
         public static readonly DependencyProperty AdjacentDayStyleProperty = DependencyPropertyEx.Register<C1Calendar, C1Style>(
-            nameof(AdjacentDayStyle), null, null, (c, o, n) => { });
+            nameof(AdjacentDayStyle), null, null, (c, o, n) => c.OnAppearanceChanged());
 
         /// <summary>
         /// Identifies the DayStyle dependency property.
         /// </summary>
         public static readonly DependencyProperty DayStyleProperty = DependencyPropertyEx.Register<C1Calendar, C1Style>(
-            nameof(DayStyle), null, null, (c, o, n) => { });
+            nameof(DayStyle), null, null, (c, o, n) => c.OnAppearanceChanged());
 
         /// <summary>
         /// Identifies the BoldDayStyle dependency property.
         /// </summary>
         public static readonly DependencyProperty BoldDayStyleProperty = DependencyPropertyEx.Register<C1Calendar, C1Style>(
-            nameof(BoldDayStyle), null, null, (c, o, n) => { });
+            nameof(BoldDayStyle), null, null, (c, o, n) => c.OnAppearanceChanged());
 
         /// <summary>
         /// Identifies the MonthStyle dependency property.
         /// </summary>
         public static readonly DependencyProperty MonthStyleProperty = DependencyPropertyEx.Register<C1Calendar, C1Style>(
-            nameof(MonthStyle), null, null, (c, o, n) => c.Refresh());
+            nameof(MonthStyle), null, null, (c, o, n) => c.OnAppearanceChanged());
 
         /// <summary>
         /// Identifies the YearStyle dependency property.
         /// </summary>
         public static readonly DependencyProperty YearStyleProperty = DependencyPropertyEx.Register<C1Calendar, C1Style>(
-            nameof(YearStyle), null, null, (c, o, n) => c.Refresh());
+            nameof(YearStyle), null, null, (c, o, n) => c.OnAppearanceChanged());
 
         /// <summary>
         /// Identifies the DayOfWeekStyle dependency property.
         /// </summary>
         public static readonly DependencyProperty DayOfWeekStyleProperty = DependencyPropertyEx.Register<C1Calendar, C1Style>(
-            nameof(DayOfWeekStyle), null, null, (c, o, n) => { });
+            nameof(DayOfWeekStyle), null, null, (c, o, n) => c.OnAppearanceChanged());
 
         /// <summary>
         /// Identifies the HeaderStyle dependency property.
         /// </summary>
         public static readonly DependencyProperty HeaderStyleProperty = DependencyPropertyEx.Register<C1Calendar, C1Style>(
-            nameof(HeaderStyle), null, null, (c, o, n) => { });
+            nameof(HeaderStyle), null, null, (c, o, n) => c.OnAppearanceChanged());
 
         /// <summary>
         /// Identifies the SelectionStyle dependency property.
         /// </summary>
         public static readonly DependencyProperty SelectionStyleProperty = DependencyPropertyEx.Register<C1Calendar, C1Style>(
-            nameof(SelectionStyle), null, null, (c, o, n) => { });
+            nameof(SelectionStyle), null, null, (c, o, n) => c.OnAppearanceChanged());
 
         /// <summary>
         /// Identifies the TodayStyle dependency property.
         /// </summary>
         public static readonly DependencyProperty TodayStyleProperty = DependencyPropertyEx.Register<C1Calendar, C1Style>(
-            nameof(TodayStyle), null, null, (c, o, n) => { });
+            nameof(TodayStyle), null, null, (c, o, n) => c.OnAppearanceChanged());
 
         /// <summary>
         /// Identifies the DisabledStyle dependency property.
         /// </summary>
         public static readonly DependencyProperty DisabledStyleProperty = DependencyPropertyEx.Register<C1Calendar, C1Style>(
-            nameof(DisabledStyle), null, null, (c, o, n) => { });
+            nameof(DisabledStyle), null, null, (c, o, n) => c.OnAppearanceChanged());
 
         /// <summary>
         /// Identifies the DayOfWeekSlotTemplate dependency property.
@@ -823,109 +823,109 @@ namespace C1.Blazor.Calendar
         /// Identifies the DayBackground dependency property.
         /// </summary>
         public static readonly DependencyProperty DayBackgroundProperty = DependencyPropertyEx.Register<C1Calendar, C1Color>(
-            nameof(DayBackground), null, null, (c, o, n) => { });
+            nameof(DayBackground), null, null, (c, o, n) => c.OnAppearanceChanged());
 
         /// <summary>
         /// Identifies the DayForeground dependency property.
         /// </summary>
         public static readonly DependencyProperty DayForegroundProperty = DependencyPropertyEx.Register<C1Calendar, C1Color>(
-            nameof(DayForeground), null, null, (c, o, n) => { });
+            nameof(DayForeground), null, null, (c, o, n) => c.OnAppearanceChanged());
 
         /// <summary>
         /// Identifies the DayBorderBrush dependency property.
         /// </summary>
         public static readonly DependencyProperty DayBorderBrushProperty = DependencyPropertyEx.Register<C1Calendar, C1Color>(
-            nameof(DayBorderBrush), null, null, (c, o, n) => { });
+            nameof(DayBorderBrush), null, null, (c, o, n) => c.OnAppearanceChanged());
 
         /// <summary>
         /// Identifies the DayBorderThickness dependency property.
         /// </summary>
         public static readonly DependencyProperty DayBorderThicknessProperty = DependencyPropertyEx.Register<C1Calendar, C1Thickness>(
-            nameof(DayBorderThickness), default(C1Thickness), null, (c, o, n) => { });
+            nameof(DayBorderThickness), default(C1Thickness), null, (c, o, n) => c.OnAppearanceChanged());
 
         /// <summary>
         /// Identifies the DayPadding dependency property.
         /// </summary>
         public static readonly DependencyProperty DayPaddingProperty = DependencyPropertyEx.Register<C1Calendar, C1Thickness>(
-            nameof(DayPadding), default(C1Thickness), null, (c, o, n) => { });
+            nameof(DayPadding), default(C1Thickness), null, (c, o, n) => c.OnAppearanceChanged());
 
         /// <summary>
         /// Identifies the DayOfWeekPadding dependency property.
         /// </summary>
         public static readonly DependencyProperty DayOfWeekPaddingProperty = DependencyPropertyEx.Register<C1Calendar, C1Thickness>(
-            nameof(DayOfWeekPadding), default(C1Thickness), null, (c, o, n) => { });
+            nameof(DayOfWeekPadding), default(C1Thickness), null, (c, o, n) => c.OnAppearanceChanged());
 
         /// <summary>
         /// Identifies the DayOfWeekBackground dependency property.
         /// </summary>
         public static readonly DependencyProperty DayOfWeekBackgroundProperty = DependencyPropertyEx.Register<C1Calendar, C1Color>(
-            nameof(DayOfWeekBackground), null, null, (c, o, n) => { });
+            nameof(DayOfWeekBackground), null, null, (c, o, n) => c.OnAppearanceChanged());
 
         /// <summary>
         /// Identifies the DayOfWeekForeground dependency property.
         /// </summary>
         public static readonly DependencyProperty DayOfWeekForegroundProperty = DependencyPropertyEx.Register<C1Calendar, C1Color>(
-            nameof(DayOfWeekForeground), null, null, (c, o, n) => { });
+            nameof(DayOfWeekForeground), null, null, (c, o, n) => c.OnAppearanceChanged());
 
         /// <summary>
         /// Identifies the HeaderBackground dependency property.
         /// </summary>
         public static readonly DependencyProperty HeaderBackgroundProperty = DependencyPropertyEx.Register<C1Calendar, C1Color>(
-            nameof(HeaderBackground), null, null, (c, o, n) => { });
+            nameof(HeaderBackground), null, null, (c, o, n) => c.OnAppearanceChanged());
 
         /// <summary>
         /// Identifies the HeaderForeground dependency property.
         /// </summary>
         public static readonly DependencyProperty HeaderForegroundProperty = DependencyPropertyEx.Register<C1Calendar, C1Color>(
-            nameof(HeaderForeground), null, null, (c, o, n) => { });
+            nameof(HeaderForeground), null, null, (c, o, n) => c.OnAppearanceChanged());
 
         /// <summary>
         /// Identifies the SelectionBackground dependency property.
         /// </summary>
         public static readonly DependencyProperty SelectionBackgroundProperty = DependencyPropertyEx.Register<C1Calendar, C1Color>(
-            nameof(SelectionBackground), null, null, (c, o, n) => { });
+            nameof(SelectionBackground), null, null, (c, o, n) => c.OnAppearanceChanged());
 
         /// <summary>
         /// Identifies the SelectionForeground dependency property.
         /// </summary>
         public static readonly DependencyProperty SelectionForegroundProperty = DependencyPropertyEx.Register<C1Calendar, C1Color>(
-            nameof(SelectionForeground), null, null, (c, o, n) => { });
+            nameof(SelectionForeground), null, null, (c, o, n) => c.OnAppearanceChanged());
 
         /// <summary>
         /// Identifies the TodayBackground dependency property.
         /// </summary>
         public static readonly DependencyProperty TodayBackgroundProperty = DependencyPropertyEx.Register<C1Calendar, C1Color>(
-            nameof(TodayBackground), null, null, (c, o, n) => { });
+            nameof(TodayBackground), null, null, (c, o, n) => c.OnAppearanceChanged());
 
         /// <summary>
         /// Identifies the TodayForeground dependency property.
         /// </summary>
         public static readonly DependencyProperty TodayForegroundProperty = DependencyPropertyEx.Register<C1Calendar, C1Color>(
-            nameof(TodayForeground), null, null, (c, o, n) => { });
+            nameof(TodayForeground), null, null, (c, o, n) => c.OnAppearanceChanged());
 
         /// <summary>
         /// Identifies the TodayBorderBrush dependency property.
         /// </summary>
         public static readonly DependencyProperty TodayBorderBrushProperty = DependencyPropertyEx.Register<C1Calendar, C1Color>(
-            nameof(TodayBorderBrush), null, null, (c, o, n) => { });
+            nameof(TodayBorderBrush), null, null, (c, o, n) => c.OnAppearanceChanged());
 
         /// <summary>
         /// Identifies the TodayBorderThickness dependency property.
         /// </summary>
         public static readonly DependencyProperty TodayBorderThicknessProperty = DependencyPropertyEx.Register<C1Calendar, C1Thickness>(
-            nameof(TodayBorderThickness), default(C1Thickness), null, (c, o, n) => { });
+            nameof(TodayBorderThickness), default(C1Thickness), null, (c, o, n) => c.OnAppearanceChanged());
 
         /// <summary>
         /// Identifies the DisabledForeground dependency property.
         /// </summary>
         public static readonly DependencyProperty DisabledForegroundProperty = DependencyPropertyEx.Register<C1Calendar, C1Color>(
-            nameof(DisabledForeground), null, null, (c, o, n) => { });
+            nameof(DisabledForeground), null, null, (c, o, n) => c.OnAppearanceChanged());
 
         /// <summary>
         /// Identifies the AdjacentDayForeground dependency property.
         /// </summary>
         public static readonly DependencyProperty AdjacentDayForegroundProperty = DependencyPropertyEx.Register<C1Calendar, C1Color>(
-            nameof(AdjacentDayForeground), null, null, (c, o, n) => { });
+            nameof(AdjacentDayForeground), null, null, (c, o, n) => c.OnAppearanceChanged());
 
         /// <summary>
         /// Identifies the MonthCount dependency property.
@@ -1614,12 +1614,12 @@ namespace C1.Blazor.Calendar
             }
         }
 
-        internal void Select(DateTime date, MouseEventArgs arg = null)
+        internal void Select(DateTime date, MouseEventArgs arg)
         {
             Select(date, arg.IsMouseCtrlPressed(), arg.IsMouseShiftPressed(), true);
         }
 
-        internal void Select(DateTime date, KeyboardEventArgs arg = null)
+        internal void Select(DateTime date, KeyboardEventArgs arg)
         {
             Select(date, arg.IsCtrlPressed(), arg.IsShiftPressed(), false);
         }
@@ -1833,7 +1833,19 @@ namespace C1.Blazor.Calendar
 
         private void FinalizeUI()
         {
-            _componentRef.Dispose();
+            _componentRef?.Dispose();
+        }
+
+        // A style, colour or border parameter changed: the computed styles are built again on the next render.
+        private void OnAppearanceChanged()
+        {
+            foreach (var style in new[] { _actualSlotStyle, _actualHeaderStyle, _actualDayOfWeekStyle, _actualDayStyle, _actualBoldDayStyle,
+                _actualAdjacentStyle, _actualDisabledStyle, _actualTodayStyle, _actualMonthStyle, _actualDisabledMonthStyle, _actualYearStyle,
+                _actualAdjacentYearStyle, _actualDisabledYearStyle, _actualSelectionStyle })
+            {
+                style?.Invalidate();
+            }
+            Refresh();
         }
 
         private void SetValue(DependencyProperty dp, object value) => dp.SetValue(this, value, preserveExistingValue: true);
@@ -2282,7 +2294,7 @@ namespace C1.Blazor.Calendar
 
         protected internal virtual IEnumerable<CalendarDaySlotInfo> GetDaysSlots()
         {
-            var pointer = ActualDisplayDate;
+            var pointer = (InternalDate)ActualDisplayDate;
             for (var i = 0; i < ActualMonthCount; i++)
             {
                 var mainCol = 0;
@@ -2685,7 +2697,7 @@ namespace C1.Blazor.Calendar
         private DateTime GetValidDate(DateTime dateTime)
         {
             var minDate = MathEx.Max(DateTimeFormat.Calendar.MinSupportedDateTime, ActualMinDate);
-            var maxDate = MathEx.Max(DateTimeFormat.Calendar.MaxSupportedDateTime, ActualMaxDate);
+            var maxDate = ActualMaxDate < DateTimeFormat.Calendar.MaxSupportedDateTime ? ActualMaxDate : DateTimeFormat.Calendar.MaxSupportedDateTime;
             return MathEx.Between(minDate, maxDate, dateTime, true);
         }
 
@@ -2761,6 +2773,8 @@ namespace C1.Blazor.Calendar
                         return GregorianDateTimeFormat.Value;
                     case CalendarType.Japanese:
                         return JapaneseDateTimeFormat.Value;
+                    case CalendarType.Buddhist:
+                        return BuddhistDateTimeFormat.Value;
                     default:
                         return currentCulture.DateTimeFormat;
                 }

@@ -8,7 +8,7 @@ namespace C1.Blazor.Calendar
     /// <summary>
     /// Represents the panel that renders headers.
     /// </summary>
-    public partial class CalendarHeadersPanel : View
+    internal partial class CalendarHeadersPanel
     {
         #region Constructor
         /// <summary>
@@ -25,11 +25,6 @@ namespace C1.Blazor.Calendar
         #endregion
 
         #region Methods
-        /// <summary>
-        /// Gets the <see cref="C1Calendar"/> to which the panel belongs.
-        /// </summary>
-        public C1Calendar Calendar { get; internal set; }
-
         /// <summary>
         /// Initializes and sets default values for the control and its values.
         /// </summary>

@@ -1,6 +1,6 @@
 using C1.Blazor.Core;
 
-namespace C1.Blazor.Calendar
+namespace C1.Blazor.Core
 {
     internal partial class ThemeEx
     {

@@ -23,7 +23,7 @@ namespace C1.Blazor.Calendar
 			{
 				Display = C1StyleDisplay.Grid,
 				GridTemplateColumns = $"repeat({COLUMNS_COUNT}, {DAY_OF_WEEK_SLOT_WIDTH})",
-				Width = CalculatePanelWidth(),
+				["width"] = CalculatePanelWidth(),
 				BackgroundColor = Calendar?.ActualDayOfWeekStyle?.BackgroundColor,
 			});
 

@@ -181,7 +181,7 @@ namespace C1.Blazor.Calendar
 				Display = C1StyleDisplay.Grid,
 				GridTemplateColumns = $"repeat({maxCol}, {new C1StyleLength(100.0 / maxCol, C1StyleLengthUnit.Percent)})",
 				GridTemplateRows = $"repeat({maxRow}, {new C1StyleLength(100.0 / maxRow, C1StyleLengthUnit.Percent)})",
-				Width = CalculatePanelWidth()
+				["width"] = CalculatePanelWidth()
 			};
 
 			style.Merge(Style);

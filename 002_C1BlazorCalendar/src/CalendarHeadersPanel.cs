@@ -8,7 +8,7 @@ namespace C1.Blazor.Calendar
 	/// <summary>
 	/// Class that represents a panel containing the header of a calendar.
 	/// </summary>
-	internal class CalendarHeadersPanel : CalendarPanel
+	internal partial class CalendarHeadersPanel : CalendarPanel
 	{
 		/// <inheritdoc/>
 		protected override void BuildRenderTree(RenderTreeBuilder builder)
@@ -159,7 +159,7 @@ namespace C1.Blazor.Calendar
 		{
 			C1Style boundStyle = new C1Style
 			{
-				Width = CalculatePanelWidth()
+				["width"] = CalculatePanelWidth()
 			};
 
 			boundStyle.Merge(Calendar.ActualHeaderStyle);

@@ -53,7 +53,7 @@ namespace C1.Blazor.Calendar
 				Display = C1StyleDisplay.Grid,
 				GridTemplateColumns = $"repeat({COLUMNS_COUNT}, {MONTH_SLOT_WIDTH})",
 				GridTemplateRows = $"repeat({ROWS_COUNT}, {MONTH_SLOT_HEIGHT})",
-				Width = CalculatePanelWidth()
+				["width"] = CalculatePanelWidth()
 			};
 
 			style.Merge(Style);

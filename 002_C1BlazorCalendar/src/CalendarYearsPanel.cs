@@ -55,7 +55,7 @@ namespace C1.Blazor.Calendar
                 Display = C1StyleDisplay.Grid,
                 GridTemplateColumns = $"repeat({CalendarYearsPanel.MaxColumn + 1}, {new C1StyleLength(100d / 4, C1StyleLengthUnit.Percent)})",
                 GridTemplateRows = $"repeat({CalendarYearsPanel.MaxRow + 1}, {new C1StyleLength(100d/3, C1StyleLengthUnit.Percent)})",
-                Width = CalculatePanelWidth()
+                ["width"] = CalculatePanelWidth()
             };
 
             style.Merge(Style);

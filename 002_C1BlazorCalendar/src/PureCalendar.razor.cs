@@ -9,7 +9,7 @@ using C1.Blazor.Core;
 
 namespace C1.Blazor.Calendar
 {
-    internal class PureCalendar : CalendarPanel
+    internal partial class PureCalendar : CalendarPanel
     {
         private readonly IDictionary<int, CalendarDaysPanel> _calendarDaysPanelCacheMap = new ConcurrentDictionary<int, CalendarDaysPanel>();
         private double CalendarInternalVerticalGap = 10;
@@ -24,7 +24,7 @@ namespace C1.Blazor.Calendar
 
         protected override void OnInitialized()
         {
-            this.SlotMovable = new DaySlotMovable(this);
+            this.SlotMovable = CreateSlotMovable();
             base.OnInitialized();
         }
 

@@ -542,8 +542,8 @@ namespace C1.Blazor.Grid
 
                     if (SetCursor(args.CellRange.Row, prevCol))
                     {
-                        GridCellRange rng = new GridCellRange(CursorRange.Row, -1, CursorRange.Row2, -1);
-                        ScrollIntoView(rng);
+                        GridCellRange rowRange = new GridCellRange(CursorRange.Row, -1, CursorRange.Row2, -1);
+                        ScrollIntoView(rowRange);
                         List<GridCellRange> newSelection = new List<GridCellRange>();
                         if (SelectedRanges != null)
                         {

@@ -2,7 +2,6 @@ using C1.Blazor.Core;
 using C1.Blazor.Input;
 using C1.Blazor.Menu;
 using C1.CodeGeneration;
-using C1.JSInterop;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;

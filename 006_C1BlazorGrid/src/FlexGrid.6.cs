@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
-using C1.Blazor.Core.DesignTimeEx;
 using System.Threading.Tasks;
 using C1.DataCollection;
 using System.ComponentModel.DataAnnotations;
@@ -25,7 +24,7 @@ namespace C1.Blazor.Grid
         #region Removing Rows
         private async Task RemoveSelectedRowsAsync(IReadOnlyList<GridCellRange> ranges)
         {
-            if (!IsReadOnly && await FinishRowEditing(cancel: true, endEditing: true))
+            if (!IsReadOnly && await FinishRowEditing(cancelEdits: true, cancellable: true))
             {
                 GridRow[] rows = ranges
                     .SelectMany(r => Enumerable.Range(r.Row, r.RowsCount))

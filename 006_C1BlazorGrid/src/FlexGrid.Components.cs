@@ -67,7 +67,7 @@ namespace C1.Blazor.Grid
 
         private void OnSelectionModeChanged()
         {
-            Select(null, false, false);
+            Select((IEnumerable<GridCellRange>)null, false, false);
             Refresh();
         }
 

@@ -1,5 +1,4 @@
 using C1.Blazor.Core;
-using C1.Blazor.GridControl;
 using C1.CodeGeneration;
 using C1.DataCollection;
 using System;
@@ -1055,15 +1054,18 @@ namespace C1.Blazor.Grid
 
         internal async Task DeleteRows(IReadOnlyList<GridCellRange> ranges)
         {
-            foreach (var (_, source, rows) in
-                     SplitRanges(ranges.SelectMany(range => Rows.GetItemsInRange(range.Row, range.Row2)).ToList()))
+            // copy each block before SplitRanges clears it, and remove the last blocks first so the data indexes stay valid
+            var blocks = SplitRanges(ranges.SelectMany(range => Rows.GetItemsInRange(range.Row, range.Row2)).Distinct().OrderBy(row => row.Index).ToList())
+                .Select(block => (block.source, indices: block.rows.Select(row => row.Index).ToList(), dataIndices: block.rows.Select(row => row.DataIndex).ToList()))
+                .Where(block => block.source != null)
+                .Reverse().ToList();
+            foreach (var (source, indices, dataIndices) in blocks)
             {
-                var indices = rows.Select(row => row.Index).ToList();
                 RemovingRows(indices);
                 Exception? error = null!;
                 try
                 {
-                    await source!.RemoveRangeAsync(rows.Select(row => row.DataIndex).ToList());
+                    await source!.RemoveRangeAsync(dataIndices);
                 }
                 catch (Exception e)
                 {
@@ -1071,7 +1073,6 @@ namespace C1.Blazor.Grid
                 }
 
                 RemovedRows(indices, ex: error);
-                return;
             }
         }
 

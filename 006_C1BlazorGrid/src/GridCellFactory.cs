@@ -1,5 +1,4 @@
 using C1.Blazor.Core;
-using C1.Blazor.GridControl;
 using Microsoft.AspNetCore.Components;
 using System;
 using System.Collections.Generic;

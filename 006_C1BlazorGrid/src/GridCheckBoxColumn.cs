@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using C1.Blazor.Core;
-using C1.Blazor.GridControl.Core;
 using C1.DataCollection;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;

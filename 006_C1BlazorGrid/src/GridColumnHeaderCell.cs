@@ -393,7 +393,7 @@ namespace C1.Blazor.Grid
             }
             builder.OpenElement(20, "div");
             builder.AddAttribute(21, "class", "column-header-options-container");
-            if (OptionsMenuVisibility != GridColumnOptionsMenuVisibility.Off)
+            if (OptionsMenuVisibility != GridColumnOptionsMenuVisibility.Collapsed)
             {
                 RenderFragment<C1Style> iconTempalte = v => b =>
                 {

@@ -1,6 +1,5 @@
 using C1.Blazor.Core;
 using C1.Blazor.DataFilter;
-using C1.Blazor.GridControl;
 using C1.Blazor.Input;
 using C1.CodeGeneration;
 using Microsoft.AspNetCore.Components;

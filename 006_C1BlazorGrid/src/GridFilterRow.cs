@@ -140,7 +140,7 @@ namespace C1.Blazor.Grid
         protected internal override void PrepareCellStyle(GridCellType cellType, GridColumn column, C1Style style, C1Thickness internalBorders)
         {
             base.PrepareCellStyle(cellType, column, style, internalBorders);
-            if (cellType.GetColumnType() == GridColumnType.TopFixed)
+            if (cellType.GetColumnType() == GridRowColType.Header)
             {
                 style.JustifyContent = C1StyleJustifyContent.FlexEnd;
             }
@@ -158,7 +158,7 @@ namespace C1.Blazor.Grid
         /// <returns><see cref="RenderFragment"/>.</returns>
         protected internal override RenderFragment GetCellContentRenderFragment(GridCellType cellType, GridColumn column)
         {
-            if (cellType.GetColumnType() == GridColumnType.TopFixed)
+            if (cellType.GetColumnType() == GridRowColType.Header)
             {
                 if (IsFiltering)
                 {

@@ -4,7 +4,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using C1.Blazor.Core;
-using C1.Blazor.GridControl;
 using C1.CodeGeneration;
 using Microsoft.JSInterop;
 

@@ -239,7 +239,7 @@ namespace C1.Blazor.Grid
             builder.OpenElement(20, "div");
             builder.AddAttribute(21, "class", "column-header-options-container");
 
-            if (OptionsMenuVisibility != GridColumnOptionsMenuVisibility.Never)
+            if (OptionsMenuVisibility != GridColumnOptionsMenuVisibility.Collapsed)
             {
                 RenderFragment<C1Style> renderIconTempl = (v) => (b) =>
                     b.AddContent(0, OptionsIconTemplate(new C1Style

@@ -401,7 +401,7 @@ namespace C1.Blazor.Grid
             return new C1Rect(left, top, width, height);
         }
 
-        internal int GetRowAtPosition(GridControlRange displayRange, double position, bool floor)
+        internal int GetRowAtPosition(GridControlRange displayRange, double position, bool floor = true)
         {
             int displayRangeTo = displayRange.Row + displayRange.RowsCount;
             int estimatedIndex = MathEx.Between(displayRange.Row, displayRangeTo, (int)Math.Floor(position / DefaultRow.Height.Value));

@@ -27,12 +27,20 @@ namespace C1.Blazor.Grid
         Reset,
         Visibility,
         Dimension,
+        /// <summary>
+        /// Same as <see cref="Visibility"/>: the visibility of items changed.
+        /// </summary>
+        Visible = Visibility,
     }
 
     public enum GridEnterAction : int
     {
         None,
-        MoveDown
+        MoveDown,
+        /// <summary>
+        /// Enter moves the cursor to the next cell of the row, like Tab.
+        /// </summary>
+        MoveAcross
     }
 
     [Flags]
@@ -42,6 +50,10 @@ namespace C1.Blazor.Grid
         Horizontal = 1,
         Vertical = 2,
         All = Horizontal | Vertical,
+        /// <summary>
+        /// Same as <see cref="All"/>.
+        /// </summary>
+        Both = All,
     }
 
     public enum GridScaleMode : int
@@ -55,7 +67,11 @@ namespace C1.Blazor.Grid
     public enum GridSelectedState : int
     {
         None,
-        Selected
+        Selected,
+        /// <summary>
+        /// The cell is the cursor cell.
+        /// </summary>
+        Cursor
     }
 
     public enum GridTabAction : int

@@ -193,6 +193,13 @@ namespace C1.Blazor.Grid
                         finished = true;
                     }
                 }
+                else if (Grid.EditorRange == null &&
+                    Grid.KeyActionEnter == GridEnterAction.MoveAcross &&
+                    Grid.CursorRange != null)
+                {
+                    Navigate(GetVisibleNavigableRange(), 1, 0, false, false, true);
+                    finished = true;
+                }
 
                 return finished;
             }

@@ -9,7 +9,7 @@ using System.Text;
 
 namespace C1.Blazor.Grid
 {
-    public class GridControlPanel : C1View, IScollViewerLargeScrolling, IDisposable
+    public class GridControlPanel : C1View, IScollViewerLargeScrolling
     {
         private C1.Blazor.Core.C1Rect _viewport = C1.Blazor.Core.C1Rect.Empty;
         private C1.Blazor.Core.C1Point _offset;
@@ -472,14 +472,10 @@ namespace C1.Blazor.Grid
             Invalidate();
         }
 
-        public void Dispose()
-        {
-            Dispose(true);
-        }
-
-        protected void Dispose(bool disposing)
+        protected override void Dispose(bool disposing)
         {
             Grid = null; // fix memory leak
+            base.Dispose(disposing);
         }
     }
 }

@@ -10,7 +10,7 @@ using C1.Blazor.Input;
 
 namespace C1.Blazor.Grid
 {
-	public class GridManipulationLayer : C1View, IDisposable
+	public class GridManipulationLayer : C1View
 	{
 		private const double DRAGGING_SHADOW_BLUR_RADIUS = 9.0;
 		private const double DRAGGING_SHADOW_OPACITY = 0.7f;
@@ -33,16 +33,8 @@ namespace C1.Blazor.Grid
 		#endregion
 
 		#region Lifecycles - Disposing
-		public bool IsDisposed { get; private set; }
-
-		public void Dispose()
+		protected override void Dispose(bool disposing)
 		{
-			Dispose(true);
-		}
-
-		protected void Dispose(bool disposing)
-		{
-			IsDisposed = true;
 			if (disposing)
 			{
 				ResizingLine?.Dispose();
@@ -62,6 +54,7 @@ namespace C1.Blazor.Grid
 				BottomFreezingSeparator = null;
 				LeftFreezingSeparator = null;
 			}
+			base.Dispose(disposing);
 		}
 		#endregion
 
@@ -185,7 +178,7 @@ namespace C1.Blazor.Grid
 		}
 	}
 
-	internal class GridRowColumnView : C1View, IDisposable
+	internal class GridRowColumnView : C1View
 	{
 		private double? _crossOffset;
 
@@ -204,12 +197,7 @@ namespace C1.Blazor.Grid
 			IsColumn = isColumn;
 		}
 
-		public void Dispose()
-		{
-			Dispose(true);
-		}
-
-		protected void Dispose(bool disposing)
+		protected override void Dispose(bool disposing)
 		{
 			if (disposing)
 			{
@@ -221,6 +209,7 @@ namespace C1.Blazor.Grid
 			FootersPanel = null;
 			CellsPanel = null;
 			this.Grid = null;
+			base.Dispose(disposing);
 		}
 
 		public C1GridControl Grid { get; private set; }

@@ -2,13 +2,14 @@ using System;
 using C1.Blazor.Core;
 using C1.Blazor.Grid;
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using static C1.Blazor.Core.DependencyPropertyEx;
 
 namespace C1.Blazor.Grid
 {
-	public class GridSelectionLayer : C1View, IDisposable
+	public class GridSelectionLayer : C1View
 	{
 		#region Public properties
 
@@ -60,11 +61,36 @@ namespace C1.Blazor.Grid
 		}
 		#endregion
 
+		#region Rendering
+
+		/// <summary>
+		/// Draws the marquee: an outline around the active selection, placed in the coordinates of the grid's cells.
+		/// </summary>
+		protected override void BuildRenderTree(RenderTreeBuilder builder)
+		{
+			var selection = Grid == null ? null : Selection;
+			if (selection == null || !ActualShowMarquee)
+			{
+				return;
+			}
+			double left = Adapter.GetColumnOffset(0, selection.Column) * ZoomScale;
+			double top = Adapter.GetRowOffset(0, selection.Row) * ZoomScale;
+			double width = Adapter.GetColumnOffset(selection.Column, selection.Column + selection.ColumnsCount) * ZoomScale;
+			double height = Adapter.GetRowOffset(selection.Row, selection.Row + selection.RowsCount) * ZoomScale;
+			builder.OpenElement(0, "div");
+			builder.AddAttribute(1, "class", "c1-grid-marquee");
+			builder.AddAttribute(2, "style", FormattableString.Invariant($"position:absolute;left:{left}px;top:{top}px;width:{width}px;height:{height}px;"));
+			builder.CloseElement();
+		}
+
+		#endregion
+
 		#region Lifecycles
 
 		protected override void Dispose(bool disposing)
 		{
 			this.Grid = null;
+			base.Dispose(disposing);
 		}
 
 		#endregion

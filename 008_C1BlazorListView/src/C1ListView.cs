@@ -640,7 +640,7 @@ namespace C1.Blazor.ListView
             {
                 CursorItem = MathEx.Between(0, (Items.Count - 1), CursorItem + direction, true);
                 scrollItem = CursorItem;
-                _selectionManager.HandleSelectionChange(CursorItem, !IsItemSelected(CursorItem), ctrl, shift);
+                _selectionManager.HandleSelectionChange(CursorItem, !IsItemSelected(CursorItem), false, shift);
             }
 
 

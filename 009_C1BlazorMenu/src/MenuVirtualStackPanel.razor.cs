@@ -23,7 +23,7 @@ namespace C1.Blazor.Menu
                 var style = new C1Style(MenuList.Style);
                 if (MenuList.Orientation == Orientation.Horizontal)
                 {
-                    style.Display = C1StyleDisplay.CssGrid;
+                    style.Display = C1StyleDisplay.Flex;
                     style["flex-wrap"] = "wrap";
                 }
                 builder.AddAttribute(3, "style", style);

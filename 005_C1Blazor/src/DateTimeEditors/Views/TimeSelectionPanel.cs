@@ -184,7 +184,7 @@ namespace C1.Blazor.DateTimeEditors.Views
             builder.AddAttribute(8, "ItemTapped", (EventHandler<ListViewInputEventArgs>)((object sender, ListViewInputEventArgs e) =>
             {
                 cellMediator.ListView.Select();
-                var cell = cellMediator.GetCell(e.Range.UpperBound);
+                var cell = cellMediator.GetCell(e.Items.UpperBound);
 
                 if(cell.IsSelected())
                 {

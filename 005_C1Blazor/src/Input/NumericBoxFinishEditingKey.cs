@@ -1,0 +1,23 @@
+namespace C1.Blazor.Input
+{
+    /// <summary>
+    /// Specifies the user actions that commit the value typed in a <see cref="C1NumericBox{T}"/>.
+    /// </summary>
+    public enum NumericBoxFinishEditingKey
+    {
+        /// <summary>
+        /// The Enter key commits the value.
+        /// </summary>
+        Enter,
+
+        /// <summary>
+        /// The Tab key commits the value.
+        /// </summary>
+        Tab,
+
+        /// <summary>
+        /// Leaving the box (losing the focus) commits the value.
+        /// </summary>
+        LostFocus
+    }
+}

@@ -1,0 +1,135 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using C1.Blazor.Core;
+using C1.DataCollection;
+using Microsoft.AspNetCore.Components;
+
+namespace C1.Blazor.Grid
+{
+    /// <summary>
+    /// A row that shows the aggregates (<see cref="GridColumn.Aggregate"/>) of a set of rows.
+    /// </summary>
+    public class GridSummaryRow : GridRow
+    {
+        /// <summary>
+        /// Initializes a new instance of the <see cref="GridSummaryRow"/> class, summarizing the bound rows of the grid.
+        /// </summary>
+        public GridSummaryRow()
+        {
+            ShowIcon = true;
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="GridSummaryRow"/> class showing a data item.
+        /// </summary>
+        public GridSummaryRow(object dataItem)
+            : base(dataItem)
+        {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="GridSummaryRow"/> class bound to an item of a data collection.
+        /// </summary>
+        public GridSummaryRow(IDataCollection<object> collection, int dataIndex)
+            : base(collection, dataIndex)
+        {
+        }
+
+        /// <summary>
+        /// Gets or sets whether the row header shows the summary icon.
+        /// </summary>
+        protected bool ShowIcon { get; set; }
+
+        /// <summary>
+        /// Gets the rows that are summarized.
+        /// </summary>
+        protected internal virtual IEnumerable<GridRow> BoundRows
+            => Grid?.Rows.Where(row => row is GridBoundRow) ?? Enumerable.Empty<GridRow>();
+
+        /// <summary>
+        /// Gets whether the row shows an aggregate for the column.
+        /// </summary>
+        protected virtual bool HasSummary(GridColumn col)
+        {
+            return col.Aggregate != GridAggregate.None;
+        }
+
+        internal override bool IsDataRow()
+        {
+            return false;
+        }
+
+        /// <inheritdoc/>
+        protected internal override bool AllowEditing(GridColumn column)
+        {
+            return false;
+        }
+
+        /// <inheritdoc/>
+        protected internal override object GetCellValue(GridCellType cellType, GridColumn column)
+        {
+            if ((cellType == GridCellType.Cell || cellType == GridCellType.ColumnFooter) && HasSummary(column))
+            {
+                return Aggregate(column.Aggregate, BoundRows.Select(row => column.GetCellValue(row.DataItem)));
+            }
+            return base.GetCellValue(cellType, column);
+        }
+
+        /// <inheritdoc/>
+        protected internal override RenderFragment GetCellContentRenderFragment(GridCellType cellType, GridColumn column)
+        {
+            if (cellType == GridCellType.RowHeader && ShowIcon && Grid?.SummaryIconTemplate != null)
+            {
+                return Grid.SummaryIconTemplate(new C1Style
+                {
+                    Width = C1GridControl.DefaultIconSize,
+                    Height = C1GridControl.DefaultIconSize,
+                    Color = ActualRowHeaderForeground,
+                });
+            }
+            return base.GetCellContentRenderFragment(cellType, column);
+        }
+
+        private static object Aggregate(GridAggregate aggregate, IEnumerable<object> values)
+        {
+            var list = values.Where(v => v != null).ToList();
+            if (aggregate == GridAggregate.Count)
+            {
+                return list.Count;
+            }
+            var numbers = list.Where(v => v is IConvertible && !(v is string) && !(v is bool) && !(v is DateTime))
+                .Select(v => Convert.ToDouble(v, CultureInfo.InvariantCulture)).ToList();
+            if (numbers.Count == 0)
+            {
+                return null;
+            }
+            double average = numbers.Average();
+            double squares = numbers.Sum(n => (n - average) * (n - average));
+            switch (aggregate)
+            {
+                case GridAggregate.Sum:
+                    return numbers.Sum();
+                case GridAggregate.Average:
+                    return average;
+                case GridAggregate.Maximum:
+                    return numbers.Max();
+                case GridAggregate.Minimum:
+                    return numbers.Min();
+                case GridAggregate.Range:
+                    return numbers.Max() - numbers.Min();
+                case GridAggregate.Var:
+                    return numbers.Count > 1 ? squares / (numbers.Count - 1) : 0d;
+                case GridAggregate.Std:
+                    return numbers.Count > 1 ? Math.Sqrt(squares / (numbers.Count - 1)) : 0d;
+                case GridAggregate.VarPop:
+                    return squares / numbers.Count;
+                case GridAggregate.StdPop:
+                    return Math.Sqrt(squares / numbers.Count);
+                default:
+                    return null;
+            }
+        }
+    }
+}
