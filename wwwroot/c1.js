@@ -311,6 +311,7 @@
         if (!isPosUpdated) {
             placePopup(host, targetId);
         }
+        host.setAttribute('data-c1-placed', '');
         var popup = host.firstElementChild;
         if (popup && popup.tabIndex >= 0 && popup.hasAttribute('tabindex')) {
             popup.focus({ preventScroll: true });
@@ -321,6 +322,7 @@
         var state = host && host._c1Popup;
         if (state) {
             state.open = false;
+            host.removeAttribute('data-c1-placed');
             if (state.timer) {
                 clearTimeout(state.timer);
                 state.timer = 0;
@@ -521,6 +523,20 @@
 
     // ---- Grid ----
     C1.Grid = C1.Grid || {};
+
+    // FlexGrid: Ctrl+X/C/V are handled by the grid through the clipboard API, so the hidden input that receives
+    // the typed text must not also receive the pasted text (it would start editing the cell with it).
+    C1.Grid.initFlexGrid = function (id) {
+        var root = document.querySelector('.' + id);
+        if (!root) {
+            return;
+        }
+        root.addEventListener('paste', function (e) {
+            if (e.target && e.target.classList && e.target.classList.contains('c1-grid-input')) {
+                e.preventDefault();
+            }
+        });
+    };
 
     // FlexGrid column header and summary cells: shows the options button of the cell according to the visibility
     // ('Visible' always, 'MouseOver'/'Auto' while the pointer is over the cell, 'Collapsed' never) or while its menu is open.

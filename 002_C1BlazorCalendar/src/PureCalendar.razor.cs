@@ -302,7 +302,7 @@ namespace C1.Blazor.Calendar
 
         private bool TryGetSlotInfo(DateTime date, out CalendarDaySlotInfo slotInfo)
         {
-            var value = _daySlotInfos.FirstOrDefault(i => i.Date == date);
+            var value = _daySlotInfos.FirstOrDefault(i => i.Date == date && !i.IsAdjacent) ?? _daySlotInfos.FirstOrDefault(i => i.Date == date);
             slotInfo = value;
             return value != null;
         }

@@ -66,6 +66,13 @@ namespace C1.Blazor.Grid
             builder.CloseRegion();
         }
 
+        /// <inheritdoc/>
+        protected override async Task InitializeAsync()
+        {
+            await base.InitializeAsync();
+            await Js.SafeInvokeVoidAsync("C1.Grid.initFlexGrid", _id);
+        }
+
         private static void AddCascade<T>(RenderTreeBuilder builder, int sequence, T value, RenderFragment content)
         {
             if (content == null)

@@ -133,6 +133,11 @@ namespace C1.Blazor.Grid
         /// <inheritdoc/>
         protected override void InsertItem(int index, GridRow item)
         {
+            if (item is GridIncrementalLoadingRow)
+            {
+                _content.AddBottomRow(item);
+                return;
+            }
             _content.InsertUserRow(Math.Min(index, _content.UserRows.Count), item);
         }
 
@@ -142,6 +147,10 @@ namespace C1.Blazor.Grid
             if (index < _content.UserRows.Count)
             {
                 _content.RemoveUserRow(index);
+            }
+            else if (index >= _content.BottomStart)
+            {
+                _content.RemoveBottomRow(index);
             }
         }
 
@@ -191,11 +200,16 @@ namespace C1.Blazor.Grid
 
             public IDataCollection<GridRow> Bound { get; private set; }
 
+            // declared rows shown after the data (incremental loading)
+            public List<GridRow> BottomRows { get; } = new List<GridRow>();
+
+            public int BottomStart => TopCount + (Bound?.Count ?? 0) + (_newRowPosition == GridNewRowPosition.Bottom ? 1 : 0);
+
             private int TopCount => UserRows.Count + (_newRowPosition == GridNewRowPosition.Top ? 1 : 0);
 
             public int BoundOffset => TopCount;
 
-            public override int Count => TopCount + (Bound?.Count ?? 0) + (_newRowPosition == GridNewRowPosition.Bottom ? 1 : 0);
+            public override int Count => BottomStart + BottomRows.Count;
 
             public override GridRow this[int index]
             {
@@ -218,6 +232,10 @@ namespace C1.Blazor.Grid
                     {
                         return _newRow;
                     }
+                    if (index >= BottomStart && index < Count)
+                    {
+                        return BottomRows[index - BottomStart];
+                    }
                     throw new ArgumentOutOfRangeException(nameof(index));
                 }
             }
@@ -235,9 +253,23 @@ namespace C1.Blazor.Grid
                 OnCollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, row, index));
             }
 
+            public void AddBottomRow(GridRow row)
+            {
+                BottomRows.Add(row);
+                OnCollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, row, Count - 1));
+            }
+
+            public void RemoveBottomRow(int index)
+            {
+                var row = BottomRows[index - BottomStart];
+                BottomRows.Remove(row);
+                OnCollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, row, index));
+            }
+
             public void ClearUserRows()
             {
                 UserRows.Clear();
+                BottomRows.Clear();
                 OnCollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
             }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using Microsoft.AspNetCore.Components;
 using C1.DataCollection;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -39,6 +40,7 @@ namespace C1.Blazor.Grid
 
         private void OnIsLoadingChanged()
         {
+            Refresh(GridRowColType.Cell);
         }
 
         /// <inheritdoc/>
@@ -77,6 +79,12 @@ namespace C1.Blazor.Grid
 
         private async void OnLoadMoreItems()
         {
+            // leave the render pass that asked for the cell before changing the rows
+            await Task.Yield();
+            if (IsLoading || Grid == null)
+            {
+                return;
+            }
             if (Grid.DataCollection.CanLoadMoreItems())
             {
                 try

@@ -830,10 +830,11 @@ namespace C1.Blazor.Grid
 
         /// <summary>
         /// Called when a cell is tapped: moves the cursor to it and selects it (Shift extends the selection from the cursor).
+        /// Cells outside the navigable range (headers) are left alone.
         /// </summary>
         protected internal virtual void OnCellTapped(GridControlTapEventArgs e)
         {
-            if (e.Cancel || e.Event.Handled || !FinishEditing())
+            if (e.Cancel || e.Event.Handled || !e.CellRange.Intersects(Adapter.NavigableRange) || !FinishEditing())
             {
                 return;
             }

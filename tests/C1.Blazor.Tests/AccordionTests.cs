@@ -58,9 +58,7 @@ public class AccordionTests : C1TestContext
         Assert.Equal("true", cut.Find(".c1-toggle-button").GetAttribute("aria-disabled"));
 
         cut.Render(p => p.Add(e => e.IsExpandable, true));
-        System.Console.WriteLine("DBG " + cut.Instance.IsExpandable + " " + cut.Markup);
         cut.Find(".c1-toggle-button").Click();
-        System.Console.WriteLine("DBG2 " + cut.Instance.IsExpanded + " " + cut.Markup);
         Assert.True(cut.Instance.IsExpanded);
     }
 

@@ -54,6 +54,7 @@ public class GridControlTests : C1TestContext
     {
         var cut = Render<TestGrid>(p => p
             .Add(g => g.IsVirtualizationEnabled, false)
+            .Add(g => g.ShowMarquee, true)
             .Add(g => g.SelectionStyle, (C1.Blazor.Core.C1Style)"background-color:yellow;"));
         cut.WaitForAssertion(() => Assert.Equal(24, cut.FindAll("[row-index]").Count));
         var init = JSInterop.Invocations["C1.Grid.initGridControl"].Single();
@@ -93,6 +94,8 @@ public class GridControlTests : C1TestContext
         Assert.Equal(3, changed);
         cut.WaitForAssertion(() => Assert.Contains("yellow", cut.Find("[row-index='2'][col-index='1']").GetAttribute("style")));
         Assert.DoesNotContain("yellow", cut.Find("[row-index='3'][col-index='1']").GetAttribute("style") ?? "");
+        // the marquee outlines the selection: rows of 41px, columns of 150px
+        cut.WaitForAssertion(() => Assert.Contains("left:0px;top:82px;width:300px;height:41px", cut.Find(".c1-grid-marquee").GetAttribute("style")));
     }
 
     [Fact]
