@@ -638,7 +638,7 @@
 
         function send(kind, e) {
             var cell = cellOf(e.target);
-            if (!cell || (cell.hasAttribute('edit') && e.target !== cell)) {
+            if (!cell || e.c1NoGridTap || (cell.hasAttribute('edit') && e.target !== cell)) {
                 return;
             }
             dotNetRef.invokeMethodAsync('OnCellPointer', kind, parseInt(cell.getAttribute('row-index'), 10), parseInt(cell.getAttribute('col-index'), 10),
@@ -730,6 +730,18 @@
                     root.removeEventListener(name, handlers[name]);
                 });
             }
+        });
+    };
+    // FlexGrid: marks the taps on an element (a header's options button and menu) so that the grid does not handle them
+    // (the events still bubble, Blazor's own handlers need them).
+    C1.Grid.stopGridTaps = function (element) {
+        if (!element || !element.addEventListener) {
+            return;
+        }
+        ['click', 'dblclick', 'contextmenu'].forEach(function (name) {
+            element.addEventListener(name, function (e) {
+                e.c1NoGridTap = true;
+            });
         });
     };
 })();

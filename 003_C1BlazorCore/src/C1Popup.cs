@@ -133,6 +133,15 @@ namespace C1.Blazor.Core
         }
 
         /// <summary>
+        /// Returns whether the popup is open.
+        /// </summary>
+        /// <returns>The value of <see cref="IsPopupOpen"/>.</returns>
+        public bool IsOpened()
+        {
+            return IsPopupOpen;
+        }
+
+        /// <summary>
         /// Opens or closes the popup for the user, raising <see cref="IsPopupOpenChanged"/>.
         /// </summary>
         internal Task SetIsPopupOpenAsync(bool isOpen)

@@ -70,6 +70,7 @@ namespace C1.Blazor.DataFilter
 			_model.FilterAutoGenerating += ModelOnFilterAutoGenerating;
 			_model.FilterChanged += ModelOnFilterChanged;
 			_model.FilterChanging += ModelOnFilterChanging;
+			_model.Filters.CollectionChanged += FiltersOnCollectionChanged;
 
 			_model.ChecklistEmptyFilterBehavior = ChecklistEmptyFilterBehavior;
 			_model.AutoGenerateFilters = AutoGenerateFilters;
@@ -264,6 +265,11 @@ namespace C1.Blazor.DataFilter
 			OnFilterChanging(e);
 		}
 
+		private void FiltersOnCollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
+		{
+			Invalidate();
+		}
+
 		private void ModelOnFilterChanged(object sender, EventArgs e)
 		{
 			_model.SetExpressionsFromFilterExpression();
@@ -320,6 +326,7 @@ namespace C1.Blazor.DataFilter
 			_model.FilterAutoGenerating -= ModelOnFilterAutoGenerating;
 			_model.FilterChanged -= ModelOnFilterChanged;
 			_model.FilterChanging -= ModelOnFilterChanging;
+			_model.Filters.CollectionChanged -= FiltersOnCollectionChanged;
 
 			_model.Dispose();
 			_model = null;

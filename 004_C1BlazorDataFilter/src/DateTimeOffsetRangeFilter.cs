@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using C1.DataCollection.Descriptor;
 using Microsoft.AspNetCore.Components;
 
 namespace C1.Blazor.DataFilter {

@@ -1,6 +1,5 @@
 using C1.Blazor.Core;
 using C1.Blazor.Input;
-using C1.Blazor.Internal;
 using C1.CodeGeneration;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -74,6 +73,36 @@ namespace C1.Blazor.DataFilter
         {
             object? value = Filter.FindOrCreateOperationExpression(Expression).Value;
             return ValueConverter.ToTimeSpan(value);
+        }
+
+        /// <inheritdoc />
+        protected override RenderFragment? GetValueFragment()
+        {
+            return builder =>
+            {
+                builder.OpenComponent<C1TextBox>(0);
+                    builder.AddAttribute(1, "TextChanged", EventCallback.Factory.Create<string>(this, async text =>
+                    {
+                        if (string.IsNullOrWhiteSpace(text))
+                        {
+                            await SetValue<TimeSpan>(null);
+                        }
+                        else if (TimeSpan.TryParse(text, out TimeSpan value))
+                        {
+                            await SetValue<TimeSpan>(value);
+                        }
+                    }));
+                    builder.AddAttribute(2, "Style", new C1Style() { Width = 135 });
+                    builder.AddAttribute(3, "Text", GetInitialValue()?.ToString());
+                    builder.AddAttribute(4, "TabIndex", 0);
+                builder.CloseComponent();
+            };
+        }
+
+        /// <inheritdoc />
+        protected override HierarchicalConditionMenuOption[] GetConditionMenuOptions()
+        {
+            return ConditionalFiltersMenuOptions.GetTemporalFilterMenuOptions(Filter.InitialFilterOperation);
         }
 
         private void SetValue(DependencyProperty dp, object? value)

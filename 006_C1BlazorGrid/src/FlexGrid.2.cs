@@ -486,7 +486,7 @@ namespace C1.Blazor.Grid
                 if (col.ActualAllowSorting && await FinishRowEditing(false) == true)
                 {
                     string sortPath = col.ActualSortMemberPath;
-                    if (DataCollection.CanSort(sortPath))
+                    if (DataCollection != null && DataCollection.CanSort(sortPath))
                     {
                         var sortings = DataCollection.GetSortDescriptions().ToList();
                         var colSorting = sortings.FirstOrDefault(sd => sortPath == sd.SortPath);

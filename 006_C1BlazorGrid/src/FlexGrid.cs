@@ -420,6 +420,11 @@ namespace C1.Blazor.Grid
             {
                 result.SetBackground(SelectionBackground);
             }
+            else if (result.GetBackground() == null)
+            {
+                // no theme supplies it: a light selection color, the cursor cell gets it a little lighter
+                result.SetBackground(ColorEx.FromArgb(255, 204, 228, 247));
+            }
 
             if (SelectionForeground != null)
             {

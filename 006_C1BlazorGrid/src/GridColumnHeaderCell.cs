@@ -178,6 +178,17 @@ namespace C1.Blazor.Grid
         protected override async Task InitializeAsync()
         {
             _jsComplementId = await Js.InvokeAsync<string>("C1.Grid.initInstanceGridColumnHeaderCell", _optionsElemRef, OptionsMenuVisibility.ToString(), IsOptionsDropDownOpen);
+            // taps on the options button and menu must not reach the grid (which would sort the column)
+            await Js.InvokeVoidAsync("C1.Grid.stopGridTaps", _optionsElemRef);
+        }
+
+        /// <summary>
+        /// Closes the options drop-down.
+        /// </summary>
+        internal void CloseOptionsDropDown()
+        {
+            IsOptionsDropDownOpen = false;
+            Invalidate();
         }
 
         /// <summary>
@@ -419,7 +430,15 @@ namespace C1.Blazor.Grid
                 builder.AddAttribute(37, "ButtonStyle", new C1Style("min-height: 24px; min-width: 24px; justify-content: center; cursor: pointer;")
                 );
                 builder.AddAttribute(38, "IsDropDownOpen", IsOptionsDropDownOpen);
-                builder.AddAttribute(39, "ChildContent", OptionsDropDownContent);
+                builder.AddAttribute(39, "ChildContent", (RenderFragment)(b =>
+                {
+                    // the default menu content closes the drop-down through this cell
+                    b.OpenComponent<CascadingValue<GridColumnHeaderCell>>(0);
+                    b.AddAttribute(1, "Value", this);
+                    b.AddAttribute(2, "IsFixed", true);
+                    b.AddAttribute(3, "ChildContent", OptionsDropDownContent);
+                    b.CloseComponent();
+                }));
                 builder.AddAttribute(40, "IsDropDownOpenChanged", EventCallback.Factory.Create<bool>(this, (bool opened) =>
                 {
                     IsOptionsDropDownOpen = opened;

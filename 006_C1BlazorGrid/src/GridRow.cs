@@ -238,7 +238,7 @@ namespace C1.Blazor.Grid
         protected override void OnInitialized()
         {
             base.OnInitialized();
-            if (DeclaringRows != null && DeclaringRows.IndexOf(this) < 0)
+            if (DeclaringRows != null && _declaringRows == null && Owner != DeclaringRows)
             {
                 _declaringRows = DeclaringRows;
                 _declaringRows.Add(this);

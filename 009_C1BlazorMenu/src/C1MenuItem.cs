@@ -24,6 +24,7 @@ namespace C1.Blazor.Menu
         private MenuItemsCollection _menuItems;
         private bool _isChecked;
         private bool _isHighlighted;
+        private bool _isSubmenuOpen;
         private string _groupName;
 
         /// <summary>
@@ -266,7 +267,24 @@ namespace C1.Blazor.Menu
         /// <summary>
         /// Gets or sets whether the sub-menu is open.
         /// </summary>
-        public bool IsSubmenuOpen { get; set; }
+        public bool IsSubmenuOpen
+        {
+            get
+            {
+                return _isSubmenuOpen;
+            }
+            set
+            {
+                bool closedByPopup = _isSubmenuOpen && !value && _elementSubItemsPopup != null && !_elementSubItemsPopup.IsPopupOpen;
+                _isSubmenuOpen = value;
+                if (closedByPopup)
+                {
+                    // the popup closed itself (click outside, mouse left): the item is no longer active
+                    IsHighlighted = false;
+                    MenuList?.Refresh();
+                }
+            }
+        }
 
         /// <summary>
         /// Occurs when a leaf item is chosen (clicked or Enter).
@@ -447,7 +465,23 @@ namespace C1.Blazor.Menu
         /// <summary>
         /// Gets the items of the collection that holds this item (this item included).
         /// </summary>
-        internal C1MenuItem[] Siblings => ParentCollection?.ToArray() ?? new[] { this };
+        internal C1MenuItem[] Siblings
+        {
+            get
+            {
+                var collection = ParentCollection;
+                if (collection == null)
+                {
+                    return new[] { this };
+                }
+                var siblings = new C1MenuItem[collection.Count];
+                for (int i = 0; i < siblings.Length; i++)
+                {
+                    siblings[i] = collection[i];
+                }
+                return siblings;
+            }
+        }
 
         #endregion
 

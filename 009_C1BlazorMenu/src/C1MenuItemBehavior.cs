@@ -58,7 +58,7 @@ namespace C1.Blazor.Menu
                 }
             }
             item.IsHighlighted = true;
-            if (item.HasContent && (siblingOpen || !OpensOnClick))
+            if (item.HasContent && (siblingOpen || OpensOnHover))
             {
                 item.OnSubmenuOpening(new CancelMenuItemEventArgs { MenuItem = item, Cancel = false });
             }
@@ -86,6 +86,11 @@ namespace C1.Blazor.Menu
         /// Gets whether sub-menus open on click only (the menu's OpenOnClick).
         /// </summary>
         protected bool OpensOnClick => MenuItem.MenuList?.OpenOnClick ?? true;
+
+        /// <summary>
+        /// Gets whether hovering the item opens its sub-menu (when the menu does not open on click).
+        /// </summary>
+        protected virtual bool OpensOnHover => !OpensOnClick;
 
         /// <summary>
         /// Returns the enabled sibling at <paramref name="offset"/> positions from the item (wrapping around), or the first/last one.
@@ -191,6 +196,26 @@ namespace C1.Blazor.Menu
             public C1MenuItemNonFirstLevel(C1MenuItem menuItem)
                 : base(menuItem)
             {
+            }
+
+            /// <summary>
+            /// Gets whether hovering the item opens its sub-menu: always inside an open sub-menu, else when the menu does not open on click.
+            /// </summary>
+            protected override bool OpensOnHover => MenuItem.ParentItem != null || base.OpensOnHover;
+
+            /// <summary>
+            /// Handles a click: a sub-menu that opens on hover is only opened (not toggled closed), other clicks as the base.
+            /// </summary>
+            internal override void OnMouseClick(MouseEventArgs e)
+            {
+                if (MenuItem.HasContent && OpensOnHover)
+                {
+                    MenuItem.OnSubmenuOpening(new CancelMenuItemEventArgs { MenuItem = MenuItem, Cancel = false });
+                }
+                else
+                {
+                    base.OnMouseClick(e);
+                }
             }
 
             internal override C1MenuItem HandleKey(KeyboardEventArgs e)

@@ -173,6 +173,20 @@ public class CalendarTests : C1TestContext
         Assert.Equal(new DateTime(2024, 5, 22), cut.Instance.SelectedDate);
     }
 
+    [Fact]
+    public void ChangingParametersAfterTheFirstRender_RepaintsTheDays()
+    {
+        var cut = RenderCalendar();
+        Assert.Contains(cut.FindAll(".c1-calendar-day-panel > div"), d => d.ClassList.Contains("adjacent-slot"));
+
+        cut.Render(p => p
+            .Add(c => c.ShowAdjacentDay, false)
+            .Add(c => c.DayForeground, C1Color.Parse("#ff0000")));
+
+        cut.WaitForAssertion(() => Assert.DoesNotContain(cut.FindAll(".c1-calendar-day-panel > div"), d => d.ClassList.Contains("adjacent-slot")));
+        Assert.Contains("color:#ff0000", Day(cut, 15).GetAttribute("style"));
+    }
+
     [Theory]
     [InlineData(1, 1)]
     [InlineData(9999, 12)]

@@ -120,8 +120,8 @@ public class InputTests : C1TestContext
             }));
 
         cut.Find("input").Input("app");
-        cut.WaitForAssertion(() => Assert.Equal("Apple", cut.Find("input").GetAttribute("value")));
-        Assert.Equal(new[] { "App" }, changes);
+        cut.WaitForAssertion(() => Assert.Equal(new[] { "App" }, changes));
+        Assert.Equal("Apple", cut.Find("input").GetAttribute("value"));
         Assert.Equal("App", cut.Instance.Text);
         var select = JSInterop.Invocations["C1.Input.select"].Last();
         Assert.Equal(new object[] { 3, 5 }, select.Arguments.Skip(1));

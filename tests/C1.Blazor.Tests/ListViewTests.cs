@@ -25,9 +25,9 @@ public class ListViewTests : C1TestContext
         return list;
     }
 
-    private static void Click(IRenderedComponent<C1ListView<string>> list, int index, bool ctrl = false, bool shift = false)
+    private static Task Click(IRenderedComponent<C1ListView<string>> list, int index, bool ctrl = false, bool shift = false)
     {
-        list.Find($".c1-list-view-item[item-index=\"{index}\"]").Click(new MouseEventArgs { CtrlKey = ctrl, ShiftKey = shift });
+        return list.Find($".c1-list-view-item[item-index=\"{index}\"]").ClickAsync(new MouseEventArgs { CtrlKey = ctrl, ShiftKey = shift });
     }
 
     [Fact]
@@ -41,20 +41,20 @@ public class ListViewTests : C1TestContext
     }
 
     [Fact]
-    public void ClickCtrlAndShiftSelectInMultiRangeMode()
+    public async Task ClickCtrlAndShiftSelectInMultiRangeMode()
     {
         List<int> selection = null;
         var list = RenderList(Names, p => p
             .Add(l => l.SelectionMode, C1SelectionMode.MultiRange)
             .Add(l => l.SelectionChanged, s => selection = s.ToList()));
 
-        Click(list, 1);
+        await Click(list, 1);
         Assert.Equal(new[] { 1 }, selection);
-        Click(list, 4, shift: true);
+        await Click(list, 4, shift: true);
         Assert.Equal(new[] { 1, 2, 3, 4 }, selection);
-        Click(list, 2, ctrl: true);
+        await Click(list, 2, ctrl: true);
         Assert.Equal(new[] { 1, 3, 4 }, selection);
-        Click(list, 6);
+        await Click(list, 6);
         Assert.Equal(new[] { 6 }, selection);
     }
 
@@ -66,7 +66,7 @@ public class ListViewTests : C1TestContext
         var scroller = (DotNetObjectReference<C1ScrollViewer.C1ScrollViewerReference>)JSInterop.Invocations["C1.Core.initScrollViewer"][0].Arguments[1];
         Task Key(string key) => scroller.Value.OnKey("keydown", key, key, 0, false, false, false, false, false, 2, "");
 
-        Click(list, 3);
+        await Click(list, 3);
         await Key("ArrowDown");
         Assert.Equal(new[] { 4 }, selection);
         await Key("End");

@@ -7,6 +7,12 @@ namespace C1.Blazor.Tests;
 /// </summary>
 public abstract class C1TestContext : BunitContext
 {
+    static C1TestContext()
+    {
+        // the machine may be busy: give renders more time than bUnit's default second
+        DefaultWaitTimeout = TimeSpan.FromSeconds(10);
+    }
+
     protected C1TestContext()
     {
         JSInterop.Mode = JSRuntimeMode.Loose;

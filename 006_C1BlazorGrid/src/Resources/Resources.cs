@@ -56,5 +56,11 @@ namespace C1.Blazor.Grid.Resources
 
         /// <summary>Gets the text of the clear button of the column filter.</summary>
         public static string Clear => "Clear";
+
+        /// <summary>Gets the text of the sort-ascending item of the column options menu.</summary>
+        public static string SortAscending => "Sort Ascending";
+
+        /// <summary>Gets the text of the sort-descending item of the column options menu.</summary>
+        public static string SortDescending => "Sort Descending";
     }
 }

@@ -1,0 +1,43 @@
+using System;
+using C1.DataCollection;
+using Microsoft.AspNetCore.Components;
+
+namespace C1.Blazor.DataFilter
+{
+    /// <summary>
+    /// A conditional filter for DateTime properties.
+    /// </summary>
+    public class DateTimeFilter : ConditionalFilter
+    {
+        /// <summary>
+        /// Initializes a new instance of the <see cref="DateTimeFilter"/> class.
+        /// </summary>
+        public DateTimeFilter() : base("", false)
+        {
+        }
+
+        /// <summary>
+        /// Gets or sets the pattern of the shown value.
+        /// </summary>
+        [Parameter]
+        public string Format { get; set; }
+
+        /// <summary>
+        /// Gets or sets the text shown in the empty editor.
+        /// </summary>
+        [Parameter]
+        public string Placeholder { get; set; }
+
+        /// <summary>
+        /// Gets or sets the largest value the editor accepts.
+        /// </summary>
+        [Parameter]
+        public DateTime? Maximum { get; set; }
+
+        /// <summary>
+        /// Gets or sets the smallest value the editor accepts.
+        /// </summary>
+        [Parameter]
+        public DateTime? Minimum { get; set; }
+    }
+}
