@@ -1,7 +1,6 @@
 using C1.Blazor.Core;
 using C1.CodeGeneration;
 using Microsoft.AspNetCore.Components;
-using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.JSInterop;
 using System;
 using System.Collections;
