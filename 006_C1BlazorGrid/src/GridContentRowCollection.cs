@@ -105,6 +105,10 @@ namespace C1.Blazor.Grid
         internal void SetTreeExpandMode(GridTreeExpandMode mode)
         {
             _treeExpandMode = mode;
+            if (_childItemsPaths != null)
+            {
+                Rebuild();
+            }
         }
 
         internal void UpdateGroupRowPosition()
@@ -174,6 +178,7 @@ namespace C1.Blazor.Grid
                 levels = (_source as ISupportGrouping)?.GroupDescriptions?.Count ?? 0;
                 bound = levels > 0
                     ? new GroupedRowsInnerDataCollection(this, levels, null, Grid.GroupRowPosition, Grid.GroupSummariesPosition, _source, null)
+                    : _childItemsPaths != null ? new TreeRowsDataCollection(_source, _childItemsPaths, _treeExpandMode)
                     : new BoundRowsDataCollection(_source, null);
             }
             _content.SetBound(bound);

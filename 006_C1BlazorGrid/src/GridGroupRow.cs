@@ -143,9 +143,12 @@ namespace C1.Blazor.Grid
         {
             get
             {
-                return Children.Any();
+                return PendingChildren != null || Children.Any();
             }
         }
+
+        // the child items of a tree node whose rows are created when it first expands (GridTreeExpandMode.OnDemand)
+        internal IDataCollection<object> PendingChildren { get; set; }
 
         /// <inheritdoc/>
         public bool IsCollapsed
