@@ -133,7 +133,7 @@
             if (!state.frame) {
                 state.frame = requestAnimationFrame(function () {
                     state.frame = 0;
-                    dotNetRef.invokeMethodAsync('OnViewChanged', scrollState(el));
+                    dotNetRef.invokeMethodAsync('OnViewChanged', scrollState(el)).catch(function () { });
                 });
             }
         };
@@ -144,10 +144,10 @@
                 e.preventDefault();
             }
             dotNetRef.invokeMethodAsync('OnKey', e.type, e.key, e.code, e.location, e.repeat,
-                e.ctrlKey, e.shiftKey, e.altKey, e.metaKey, e.eventPhase, action);
+                e.ctrlKey, e.shiftKey, e.altKey, e.metaKey, e.eventPhase, action).catch(function () { });
         };
         state.observer = new ResizeObserver(function () {
-            dotNetRef.invokeMethodAsync('OnSizeChanged', scrollState(el));
+            dotNetRef.invokeMethodAsync('OnSizeChanged', scrollState(el)).catch(function () { });
         });
         el.addEventListener('scroll', state.onScroll, { passive: true });
         el.addEventListener('keydown', state.onKey);
@@ -212,8 +212,31 @@
         delete el._c1ScrollViewer;
     };
 
+    // Whether the nearest sibling of the target's own kind (the next one, else the previous one) is stacked above or
+    // below it: the target is an item of a vertical list.
+    function inColumn(target, r) {
+        function sameKind(s) {
+            return s.tagName === target.tagName && !!target.classList[0] && s.classList[0] === target.classList[0];
+        }
+        var s = target.nextElementSibling;
+        while (s && !sameKind(s)) {
+            s = s.nextElementSibling;
+        }
+        if (!s) {
+            s = target.previousElementSibling;
+            while (s && !sameKind(s)) {
+                s = s.previousElementSibling;
+            }
+        }
+        if (!s) {
+            return false;
+        }
+        var sr = s.getBoundingClientRect();
+        return Math.abs(sr.left - r.left) < 1 && sr.top !== r.top;
+    }
+
     // Popup: the host is position:fixed; it is placed below its target (to the right of it when the target is inside another
-    // popup), on the other side when there is no room, and kept inside the window.
+    // popup or is an item of a vertical list), on the other side when there is no room, and kept inside the window.
     function placePopup(host, targetId) {
         var target = targetId ? document.getElementById(targetId) : null;
         if (!target) {
@@ -223,7 +246,7 @@
         var w = host.offsetWidth, h = host.offsetHeight;
         var vw = document.documentElement.clientWidth, vh = document.documentElement.clientHeight;
         var left, top;
-        if (target.parentElement && target.parentElement.closest('.c1-popup-host')) {
+        if (target.parentElement && target.parentElement.closest('.c1-popup-host') || inColumn(target, r)) {
             left = r.right + w > vw && r.left - w >= 0 ? r.left - w : r.right;
             top = Math.max(0, Math.min(r.top, vh - h));
         } else {
@@ -242,7 +265,7 @@
     C1.Core.initPopup = function (host, dotNetRef, targetId, openTrigger, closeTrigger) {
         var state = { open: false, targetId: targetId, timer: 0, restoreFocus: null };
         function trigger(isOpen) {
-            dotNetRef.invokeMethodAsync('OnTrigger', isOpen);
+            dotNetRef.invokeMethodAsync('OnTrigger', isOpen).catch(function () { });
         }
         state.onDocumentClick = function (e) {
             var inTarget = insideTarget(e.target, state.targetId);
@@ -508,6 +531,14 @@
         element.style.left = left + 'px';
         element.style.top = top + 'px';
         element.style.visibility = 'visible';
+        var panel = element.querySelector('.c1-menu');
+        if (panel) {
+            // the keys reach the menu's key handlers while it has the focus
+            if (!panel.hasAttribute('tabindex')) {
+                panel.tabIndex = -1;
+            }
+            panel.focus({ preventScroll: true });
+        }
         var onDown = function (e) {
             if (!element.contains(e.target)) {
                 dotNetRef.invokeMethodAsync('OnOutsideClick').catch(function () { });
@@ -649,6 +680,15 @@
             clearTimeout(state.longPressTimer);
         }
 
+        // reports the cell under the mouse when it changes ('hover' with -1, -1 when the mouse left the cells)
+        function hover(cell, e) {
+            var row = cell ? parseInt(cell.getAttribute('row-index'), 10) : -1, column = cell ? parseInt(cell.getAttribute('col-index'), 10) : -1;
+            if (row + ',' + column !== state.hover) {
+                state.hover = row + ',' + column;
+                dotNetRef.invokeMethodAsync('OnCellPointer', 'hover', row, column, e.pointerType || 'mouse', 0, e.buttons || 0, e.ctrlKey, e.shiftKey, e.altKey, e.metaKey).catch(function () { });
+            }
+        }
+
         var handlers = {
             keydown: onKeyDown,
             click: function (e) {
@@ -688,7 +728,9 @@
                 if (e.pointerType === 'touch') {
                     cancelLongPress();
                 }
-            }
+                hover(e.pointerType === 'touch' ? null : cellOf(e.target), e);
+            },
+            pointerleave: function (e) { hover(null, e); }
         };
         Object.keys(handlers).forEach(function (name) {
             root.addEventListener(name, handlers[name]);
@@ -742,6 +784,145 @@
             element.addEventListener(name, function (e) {
                 e.c1NoGridTap = true;
             });
+        });
+    };
+    // FlexGrid: drags the right border of a column header to resize the column, or the header itself to move the column.
+    // Calls dotNetRef.ResizeColumn(row, column, width) and DropColumn(row, from, to) (global indexes) when the drag ends.
+    C1.Grid.initGridManipulation = function (marker, gridId, dotNetRef) {
+        var root = document.querySelector('.' + gridId);
+        if (!root) {
+            return '';
+        }
+        var EDGE = 6, state = null, suppressClick = false;
+
+        function headerOf(el) {
+            for (; el && el !== root; el = el.parentElement) {
+                if (el.classList && el.classList.contains('flexgrid-column-header') && el.hasAttribute('col-index')) {
+                    return root.contains(el) ? el : null;
+                }
+            }
+            return null;
+        }
+
+        function index(cell, name) {
+            return parseInt(cell.getAttribute(name), 10);
+        }
+
+        function nearRightEdge(cell, x) {
+            var right = cell.getBoundingClientRect().right;
+            return x <= right + 1 && right - x <= EDGE && !/span\s+[2-9]/.test(cell.style.gridColumn || '');
+        }
+
+        function overlay(rect, css) {
+            var el = document.createElement('div');
+            el.className = css;
+            el.style.position = 'fixed';
+            el.style.left = rect.left + 'px';
+            el.style.top = rect.top + 'px';
+            el.style.width = rect.width + 'px';
+            el.style.height = rect.height + 'px';
+            document.body.appendChild(el);
+            return el;
+        }
+
+        function onPointerDown(e) {
+            var cell = e.button === 0 ? headerOf(e.target) : null;
+            if (!cell || (!nearRightEdge(cell, e.clientX) && e.target.closest && e.target.closest('.column-header-options-container'))) {
+                return;
+            }
+            var rect = cell.getBoundingClientRect(), rootRect = root.getBoundingClientRect();
+            state = { cell: cell, rect: rect, x: e.clientX, y: e.clientY, row: index(cell, 'row-index'), col: index(cell, 'col-index') };
+            if (nearRightEdge(cell, e.clientX)) {
+                state.kind = 'resize';
+                state.line = overlay({ left: rect.right - 1, top: rect.top, width: 2, height: rootRect.bottom - rect.top }, 'flexgrid-resize-line');
+                e.preventDefault();
+            } else if (cell.classList.contains('column-draggable')) {
+                state.kind = 'pending';
+            } else {
+                state = null;
+                return;
+            }
+            document.addEventListener('pointermove', onDocumentMove);
+            document.addEventListener('pointerup', onDocumentUp);
+        }
+
+        function dropTarget(e) {
+            var target = headerOf(document.elementFromPoint(e.clientX, e.clientY));
+            return target && index(target, 'row-index') === state.row ? target : null;
+        }
+
+        function onDocumentMove(e) {
+            var dx = e.clientX - state.x;
+            if (state.kind === 'resize') {
+                state.line.style.left = (state.rect.left + Math.max(10, state.rect.width + dx) - 1) + 'px';
+            } else if (state.kind === 'pending' && (Math.abs(dx) > 5 || Math.abs(e.clientY - state.y) > 5)) {
+                state.kind = 'drag';
+                state.ghost = overlay(state.rect, 'flexgrid-drag-ghost');
+                state.ghost.textContent = state.cell.textContent;
+                state.marker = overlay({ left: 0, top: state.rect.top, width: 2, height: state.rect.height }, 'flexgrid-drop-marker');
+            }
+            if (state.kind === 'drag') {
+                state.ghost.style.left = (state.rect.left + dx) + 'px';
+                var target = dropTarget(e);
+                state.target = target ? index(target, 'col-index') : null;
+                if (target) {
+                    var r = target.getBoundingClientRect();
+                    state.marker.style.display = '';
+                    state.marker.style.left = ((state.target > state.col ? r.right : r.left) - 1) + 'px';
+                } else {
+                    state.marker.style.display = 'none';
+                }
+            }
+        }
+
+        function onDocumentUp(e) {
+            document.removeEventListener('pointermove', onDocumentMove);
+            document.removeEventListener('pointerup', onDocumentUp);
+            var s = state;
+            state = null;
+            [s.line, s.ghost, s.marker].forEach(function (el) {
+                if (el) {
+                    el.remove();
+                }
+            });
+            if (s.kind === 'resize') {
+                dotNetRef.invokeMethodAsync('ResizeColumn', s.row, s.col, Math.max(10, s.rect.width + e.clientX - s.x)).catch(function () { });
+            } else if (s.kind === 'drag' && s.target !== null && s.target !== undefined && s.target !== s.col) {
+                dotNetRef.invokeMethodAsync('DropColumn', s.row, s.col, s.target).catch(function () { });
+            }
+            if (s.kind !== 'pending') {
+                // the click that ends a drag is not a tap on the header (which would sort)
+                suppressClick = true;
+                setTimeout(function () { suppressClick = false; }, 0);
+            }
+        }
+
+        function onPointerMove(e) {
+            if (!state) {
+                var cell = headerOf(e.target);
+                root.style.cursor = cell && nearRightEdge(cell, e.clientX) ? 'col-resize' : '';
+            }
+        }
+
+        function onClick(e) {
+            if (suppressClick) {
+                e.c1NoGridTap = true;
+            }
+        }
+
+        root.addEventListener('pointerdown', onPointerDown);
+        root.addEventListener('pointermove', onPointerMove);
+        root.addEventListener('click', onClick, true);
+
+        return C1.Core.addComplement({
+            dispose: function () {
+                root.removeEventListener('pointerdown', onPointerDown);
+                root.removeEventListener('pointermove', onPointerMove);
+                root.removeEventListener('click', onClick, true);
+                if (state) {
+                    onDocumentUp({ clientX: state.x, clientY: state.y });
+                }
+            }
         });
     };
 })();

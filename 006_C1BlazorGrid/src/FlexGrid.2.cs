@@ -49,15 +49,16 @@ namespace C1.Blazor.Grid
             {
                 throw new ArgumentException("The specified dataItem can not be replaced in the collection of selected items.", nameof(dataItem));
             }
+            int old = SelectedRows[index].Index;
             List<GridCellRange> ranges = new List<GridCellRange>();
             if (SelectedRanges != null)
             {
                 foreach (var range in SelectedRanges)
                 {
-                    ranges.AddRange(range.RemoveRows(i, 1));
-                    ranges.Add(new GridCellRange(i));
+                    ranges.AddRange(range.RemoveRows(old, 1));
                 }
             }
+            ranges.Add(new GridCellRange(i));
             Select(ranges, false);
         }
 

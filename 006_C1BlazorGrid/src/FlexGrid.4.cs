@@ -292,6 +292,12 @@ namespace C1.Blazor.Grid
             set { SetValue(SelectedItemProperty, value); }
         }
 
+        /// <summary>
+        /// Triggered when value of property SelectedItem is changed.
+        /// </summary>
+        [Parameter]
+        public EventCallback<object> SelectedItemChanged { get; set; }
+
         private void OnSelectedItemChanged()
         {
             if (_changingSelection) return;
@@ -308,6 +314,12 @@ namespace C1.Blazor.Grid
             get { return (int)GetValue(SelectedIndexProperty); }
             set { SetValue(SelectedIndexProperty, value); }
         }
+
+        /// <summary>
+        /// Triggered when value of property SelectedIndex is changed.
+        /// </summary>
+        [Parameter]
+        public EventCallback<int> SelectedIndexChanged { get; set; }
 
         private void OnSelectedIndexChanged()
         {

@@ -1262,6 +1262,7 @@ namespace C1.Blazor.Grid
             null, null, (s, o, n) =>
             {
                 s.OnSelectedItemChanged();
+                s.SelectedItemChanged.InvokeAsync(n);
             }, null, true);
 
         /// <summary>
@@ -1272,6 +1273,7 @@ namespace C1.Blazor.Grid
             -1, null, (s, o, n) =>
             {
                 s.OnSelectedIndexChanged();
+                s.SelectedIndexChanged.InvokeAsync(n);
             }, null, true);
         #endregion
     }

@@ -40,6 +40,8 @@ namespace C1.Blazor.Grid
 
         private bool IsModelReady => _rows != null && CellFactory?.Grid == this;
 
+        internal string GridId => _id;
+
         #region rendering
 
         /// <summary>
@@ -63,6 +65,13 @@ namespace C1.Blazor.Grid
 
             builder.OpenRegion(2);
             _contextMenu?.Invoke(builder);
+            builder.CloseRegion();
+
+            // column resizing and dragging
+            builder.OpenRegion(3);
+            builder.OpenComponent<GridManipulationView>(0);
+            builder.AddAttribute(1, nameof(GridManipulationView.Grid), this);
+            builder.CloseComponent();
             builder.CloseRegion();
         }
 

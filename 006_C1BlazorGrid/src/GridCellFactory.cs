@@ -1359,6 +1359,41 @@ namespace C1.Blazor.Grid
             get { return GridSelectionModeEx.IsColumnSelection(SelectionMode); }
         }
 
+        /// <summary>
+        /// Gets a value indicating whether the cells under the mouse are highlighted (see <see cref="FlexGrid.MouseOverMode"/>).
+        /// </summary>
+        public override bool IsMouseOverEnabled
+        {
+            get { return Grid!.MouseOverMode != GridMouseOverMode.None && (Grid!.MouseOverMode != GridMouseOverMode.Selection || IsSelectionEnabled); }
+        }
+
+        /// <summary>
+        /// Gets the data cells highlighted under the mouse: the (merged) cell, its row or its column as <see cref="FlexGrid.MouseOverMode"/>
+        /// says (Selection: as <see cref="FlexGrid.SelectionMode"/> selects); null over header and footer cells.
+        /// </summary>
+        /// <param name="hoverRow">The row of the hovered cell.</param>
+        /// <param name="hoverColumn">The column of the hovered cell.</param>
+        /// <returns>The range of the highlighted cells.</returns>
+        public override GridControlRange GetHoverRange(int hoverRow, int hoverColumn)
+        {
+            var range = new GridControlRange(hoverRow, hoverColumn);
+            var mode = Grid!.MouseOverMode != GridMouseOverMode.Selection ? Grid!.MouseOverMode
+                : IsRowSelection ? GridMouseOverMode.Row : IsColumnSelection ? GridMouseOverMode.Column : GridMouseOverMode.Cell;
+            if (ConvertToPanelRange(range).Item1 != GridCellType.Cell)
+            {
+                return null;
+            }
+            switch (mode)
+            {
+                case GridMouseOverMode.Row:
+                    return new GridControlRange(hoverRow, RowHeaderColumnsCount, 1, CellsColumnsCount);
+                case GridMouseOverMode.Column:
+                    return new GridControlRange(ColumnHeaderRowsCount, hoverColumn, CellsRowsCount, 1);
+                default:
+                    return GetMergedRange(range);
+            }
+        }
+
         #endregion
 
         #region ** ICellEditable

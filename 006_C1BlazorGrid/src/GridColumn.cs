@@ -154,7 +154,7 @@ namespace C1.Blazor.Grid
             get => _width;
             set
             {
-                if (!_width.IsSame(value))
+                if (!_width.IsSame(value) && !_keepWidth)
                 {
                     _width = value;
                     if (Grid != null && Index >= 0)
@@ -263,6 +263,30 @@ namespace C1.Blazor.Grid
             }
             return property;
         }
+
+        /// <inheritdoc/>
+        public override Task SetParametersAsync(ParameterView parameters)
+        {
+            // a width given in markup applies when it changes: the grid re-renders its declarations, and a width the
+            // user set by dragging the column border must stay
+            if (parameters.TryGetValue<GridLength>(nameof(Width), out var width))
+            {
+                _keepWidth = _markupWidth is GridLength last && last.IsSame(width);
+                _markupWidth = width;
+            }
+            try
+            {
+                // the properties are set before the first await
+                return base.SetParametersAsync(parameters);
+            }
+            finally
+            {
+                _keepWidth = false;
+            }
+        }
+
+        private GridLength? _markupWidth;
+        private bool _keepWidth;
 
         /// <inheritdoc/>
         protected override void OnInitialized()
@@ -579,7 +603,7 @@ namespace C1.Blazor.Grid
             {
                 builder.OpenComponent<C1TextBox>(0);
                 builder.AddAttribute(1, nameof(C1TextBox.Text), text);
-                builder.AddAttribute(2, nameof(C1TextBox.Style), new C1Style { Width = C1StyleLength.FitParent, Height = C1StyleLength.FitParent });
+                builder.AddAttribute(2, nameof(C1TextBox.Style), new C1Style { Width = C1StyleLength.FitParent, Height = C1StyleLength.FitParent, BackgroundColor = Grid?.EditorBackground, Color = Grid?.EditorForeground });
                 builder.AddComponentReferenceCapture(3, editor => editorCreated?.Invoke((ComponentBase)editor));
                 builder.CloseComponent();
             };

@@ -174,6 +174,11 @@ namespace C1.Blazor.Grid
                     return C1IconTemplate.Funnel(new C1Style() { Width = C1GridControl.DefaultIconSize, Height = C1GridControl.DefaultIconSize, Color = ActualRowHeaderForeground });
                 }
             }
+            if (column.Binding == null || !AllowFilteringColumn(column))
+            {
+                // no filter box for a column that cannot be filtered
+                return builder => { };
+            }
             return builder =>
             {
                 Filters.TryGetValue(column.Binding, out string filter);

@@ -23,6 +23,8 @@ namespace C1.Blazor.Grid
         /// <summary>
         /// Creates instance of <see cref="GridGroupRow"/>.
         /// </summary>
+        // the constructor Blazor uses for a row declared in markup (the others would be taken for services)
+        [Microsoft.Extensions.DependencyInjection.ActivatorUtilitiesConstructor]
         public GridGroupRow() : this(null, false) { }
 
         private bool _expandOverNulls = true;

@@ -178,6 +178,8 @@ namespace C1.Blazor.Grid
                     OptionsMenuVisibility.ToString(),
                     IsOptionsDropDownOpen
                 );
+            // taps on the options button and menu are not taps on the grid's cell
+            await Js.InvokeVoidAsync("C1.Grid.stopGridTaps", _optionsElemRef);
         }
 
         /// <summary>
@@ -257,7 +259,7 @@ namespace C1.Blazor.Grid
                     BorderRadius = 0,
                     Height = C1StyleLength.FitParent,
                 });
-                builder.AddAttribute(32, nameof(C1DropDown.DropDownBehavior), DropDownBehavior.ExpandWithinComponent);
+                builder.AddAttribute(32, nameof(C1DropDown.DropDownBehavior), DropDownBehavior.DropDownButton);
                 builder.AddAttribute(34, nameof(C1DropDown.ShowButton), true);
                 builder.AddAttribute(35, nameof(C1DropDown.ExpandedButtonIcon), renderIconTempl);
                 builder.AddAttribute(36, nameof(C1DropDown.CollapsedButtonIcon), renderIconTempl);

@@ -16,6 +16,8 @@ namespace C1.Blazor.Grid
         /// <summary>
         /// Initializes a new instance of the <see cref="GridSummaryRow"/> class, summarizing the bound rows of the grid.
         /// </summary>
+        // the constructor Blazor uses for a row declared in markup (the others would be taken for services)
+        [Microsoft.Extensions.DependencyInjection.ActivatorUtilitiesConstructor]
         public GridSummaryRow()
         {
             ShowIcon = true;
@@ -53,8 +55,19 @@ namespace C1.Blazor.Grid
         /// </summary>
         protected virtual bool HasSummary(GridColumn col)
         {
-            return col.Aggregate != GridAggregate.None;
+            return GetAggregate(col) != GridAggregate.None;
         }
+
+        /// <summary>
+        /// Gets the aggregate the row shows for a column: <see cref="GridColumn.Aggregate"/>, or the one picked in the
+        /// options menu of the row's cell in the column footers.
+        /// </summary>
+        public GridAggregate GetAggregate(GridColumn column)
+        {
+            return _aggregates.TryGetValue(column, out var aggregate) ? aggregate : column.Aggregate;
+        }
+
+        private readonly Dictionary<GridColumn, GridAggregate> _aggregates = new Dictionary<GridColumn, GridAggregate>();
 
         internal override bool IsDataRow()
         {
@@ -72,7 +85,7 @@ namespace C1.Blazor.Grid
         {
             if ((cellType == GridCellType.Cell || cellType == GridCellType.ColumnFooter) && HasSummary(column))
             {
-                return Aggregate(column.Aggregate, BoundRows.Select(row => column.GetCellValue(row.DataItem)));
+                return Aggregate(GetAggregate(column), BoundRows.Select(row => column.GetCellValue(row.DataItem)));
             }
             return base.GetCellValue(cellType, column);
         }
@@ -89,7 +102,55 @@ namespace C1.Blazor.Grid
                     Color = ActualRowHeaderForeground,
                 });
             }
+            if (cellType == GridCellType.ColumnFooter && Grid != null)
+            {
+                return GetSummaryCellFragment(column);
+            }
             return base.GetCellContentRenderFragment(cellType, column);
+        }
+
+        // a footer summary cell: the value, and an options menu that picks the aggregate of the column
+        private RenderFragment GetSummaryCellFragment(GridColumn column)
+        {
+            var text = GetCellText(GridCellType.ColumnFooter, column);
+            GridSummaryCell cell = null;
+            RenderFragment menu = builder =>
+            {
+                builder.OpenElement(0, "div");
+                builder.AddAttribute(1, "class", "grid-column-options");
+                foreach (GridAggregate aggregate in Enum.GetValues(typeof(GridAggregate)))
+                {
+                    if (aggregate == GridAggregate.Custom)
+                    {
+                        continue;
+                    }
+                    builder.OpenElement(2, "div");
+                    builder.AddAttribute(3, "class", aggregate == GetAggregate(column) ? "grid-column-options-item selected" : "grid-column-options-item");
+                    builder.AddAttribute(4, "onclick", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(Grid, () =>
+                    {
+                        _aggregates[column] = aggregate;
+                        if (cell != null)
+                        {
+                            cell.IsOptionsDropDownOpen = false;
+                        }
+                        Refresh(GridRowColType.Cell, column.Index);
+                    }));
+                    builder.AddContent(5, aggregate.ToString());
+                    builder.CloseElement();
+                }
+                builder.CloseElement();
+            };
+            return builder =>
+            {
+                builder.OpenComponent<GridSummaryCell>(0);
+                builder.AddAttribute(1, nameof(GridSummaryCell.Title), text);
+                builder.AddAttribute(2, nameof(GridSummaryCell.TitleAlignment), column.HorizontalAlignment);
+                builder.AddAttribute(3, nameof(GridSummaryCell.OptionsMenuVisibility), Grid.ColumnOptionsMenuVisibility);
+                builder.AddAttribute(4, nameof(GridSummaryCell.OptionsIconTemplate), Grid.ColumnOptionsIconTemplate);
+                builder.AddAttribute(5, nameof(GridSummaryCell.OptionsDropDownContent), menu);
+                builder.AddComponentReferenceCapture(6, c => cell = (GridSummaryCell)c);
+                builder.CloseComponent();
+            };
         }
 
         private static object Aggregate(GridAggregate aggregate, IEnumerable<object> values)

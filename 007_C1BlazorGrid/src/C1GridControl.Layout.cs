@@ -47,6 +47,8 @@ namespace C1.Blazor.Grid
         /// </summary>
         public double ViewportWidth => _viewportWidth;
 
+        internal double ViewportHeight => _viewportHeight;
+
         /// <summary>
         /// Gets the cells visible in the scrollable area.
         /// </summary>
@@ -190,6 +192,7 @@ namespace C1.Blazor.Grid
             if (resized)
             {
                 Adapter.ComputeStarColumns();
+                _manipulationLayer?.UpdateFreezingLinesPosition();
             }
             if (scrolled)
             {
@@ -544,10 +547,28 @@ namespace C1.Blazor.Grid
         }
 
         /// <summary>
-        /// Routes a pointer action on a cell ("tap", "doubletap", "longpress") to the adapter.
+        /// Gets the cells under the mouse (<see cref="GridControlAdapter.GetHoverRange"/>), or null.
+        /// </summary>
+        public GridControlRange HoverRange { get; private set; }
+
+        /// <summary>
+        /// Routes a pointer action on a cell ("tap", "doubletap", "longpress", "hover") to the adapter.
         /// </summary>
         internal void OnCellPointer(string kind, int row, int column, PointerEventArgs e)
         {
+            if (kind == "hover" && !IsDisposed)
+            {
+                var old = HoverRange;
+                bool over = Adapter.IsMouseOverEnabled && row >= 0 && column >= 0 && row < Adapter.RowsCount && column < Adapter.ColumnsCount;
+                HoverRange = over ? Adapter.GetHoverRange(row, column) : null;
+                if (HoverRange != old)
+                {
+                    // repaints the cells left and entered (never the whole grid for a null range)
+                    Refresh(old ?? HoverRange);
+                    Refresh(HoverRange ?? old);
+                }
+                return;
+            }
             if (IsDisposed || row < 0 || column < 0 || row >= Adapter.RowsCount || column >= Adapter.ColumnsCount)
             {
                 return;

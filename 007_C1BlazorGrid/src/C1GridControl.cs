@@ -288,7 +288,7 @@ namespace C1.Blazor.Grid
         /// Identifies the <see cref="FrozenLinesBrush"/> dependency property.
         /// </summary>
         public static readonly DependencyProperty FrozenLinesBrushProperty = DependencyPropertyEx.Register<C1GridControl, C1Color>(nameof(FrozenLinesBrush),
-            null, null, delegate (C1GridControl c, C1Color o, C1Color n) { c.Refresh(); }, null, false);
+            null, null, delegate (C1GridControl c, C1Color o, C1Color n) { c._manipulationLayer?.UpdateFreezingLinesBrushes(); c.Refresh(); }, null, false);
 
         /// <summary>
         /// Gets or sets the color of the lines that separate the frozen cells; when null, <see cref="GridLinesBrush"/> is used.

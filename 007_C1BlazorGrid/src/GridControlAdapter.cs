@@ -764,6 +764,11 @@ namespace C1.Blazor.Grid
             {
                 ApplySelectionState(range, style);
             }
+            if (applySelection && IsMouseOverRange(range))
+            {
+                // the hovered cells are tinted whatever their background
+                style["box-shadow"] = "inset 0 0 0 100vmax rgba(0, 0, 0, 0.06)";
+            }
         }
 
         /// <summary>
@@ -1278,7 +1283,7 @@ namespace C1.Blazor.Grid
         /// <returns>True if the mouse is over the specified range, false - otherwise.</returns>
         protected internal virtual bool IsMouseOverRange(GridControlRange range)
         {
-            return false;
+            return range.Intersects(Grid.HoverRange);
         }
 
         /// <summary>

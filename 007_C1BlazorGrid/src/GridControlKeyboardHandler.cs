@@ -55,8 +55,8 @@ namespace C1.Blazor.Grid
                 //is not maybe during data receiving
                 if (Grid.CursorRange != null)
                 {
-                    if (shift && Grid.CursorRange.Row == 0 &&
-                        Grid.CursorRange.Column == 0 ||
+                    if (shift && Grid.CursorRange.Row == area.Row &&
+                        Grid.CursorRange.Column == area.Column ||
                         !shift && Grid.CursorRange.Row2 == area.Row2 &&
                         Grid.CursorRange.Column2 == area.Column2)
                     {
@@ -279,15 +279,15 @@ namespace C1.Blazor.Grid
                     if (deltaY != 0)
                     {
                         sel = new GridControlRange(deltaY > 0 ? cursor.Row : navigableRange.Row, sel.Column,
-                            deltaY > 0 ? Grid.Adapter.RowsCount - cursor.Row : cursor.Row + cursor.RowsCount - navigableRange.Row,
+                            deltaY > 0 ? navigableRange.Row2 + 1 - cursor.Row : cursor.Row + cursor.RowsCount - navigableRange.Row,
                             sel.ColumnsCount);
-                        moving = new GridControlRange(deltaY > 0 ? Grid.Adapter.RowsCount - 1 : navigableRange.Row, moving.Column);
+                        moving = new GridControlRange(deltaY > 0 ? navigableRange.Row2 : navigableRange.Row, moving.Column);
                     }
                     if (deltaX != 0)
                     {
                         sel = new GridControlRange(sel.Row, deltaX > 0 ? cursor.Column : navigableRange.Column, sel.RowsCount,
-                            deltaX > 0 ? Grid.Adapter.ColumnsCount - cursor.Column : cursor.Column + cursor.ColumnsCount - navigableRange.Column);
-                        moving = new GridControlRange(moving.Row, deltaX > 0 ? Grid.Adapter.ColumnsCount - 1 : navigableRange.Column);
+                            deltaX > 0 ? navigableRange.Column2 + 1 - cursor.Column : cursor.Column + cursor.ColumnsCount - navigableRange.Column);
+                        moving = new GridControlRange(moving.Row, deltaX > 0 ? navigableRange.Column2 : navigableRange.Column);
                     }
                     sel = Grid.ExpandToMergedRanges(sel);
                 }
@@ -565,12 +565,12 @@ namespace C1.Blazor.Grid
                     if (x > navigableRange.Column2)
                     {
                         x = navigableRange.Column;
-                        y = y + 1 > navigableRange.Row2 ? 0 : y + 1;
+                        y = y + 1 > navigableRange.Row2 ? navigableRange.Row : y + 1;
                     }
                     else if (x < navigableRange.Column)
                     {
                         x = navigableRange.Column2;
-                        y = y - 1 < 0 ? navigableRange.Row2 : y - 1;
+                        y = y - 1 < navigableRange.Row ? navigableRange.Row2 : y - 1;
                     }
                     var cell = Grid.Adapter.GetMergedRange(new GridControlRange(y, x));
                     if (cell.Row < y)

@@ -2,6 +2,7 @@ using System;
 using C1.Blazor.Core;
 using C1.Blazor.Grid;
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using static C1.Blazor.Core.DependencyPropertyEx;
@@ -114,6 +115,46 @@ namespace C1.Blazor.Grid
 		#endregion
 
 		#region UI
+		/// <summary>
+		/// Draws the freezing separators: lines along the edges of the frozen cells, over the cells of the grid.
+		/// </summary>
+		protected override void BuildRenderTree(RenderTreeBuilder builder)
+		{
+			if (Grid == null || Adapter == null)
+			{
+				return;
+			}
+			int rows = Adapter.RowsCount, columns = Adapter.ColumnsCount;
+			double width = Math.Min(Grid.ViewportWidth, Adapter.GetColumnOffset(0, columns));
+			double height = Math.Min(Grid.ViewportHeight, Adapter.GetRowOffset(0, rows));
+			double line = Math.Max(GridLinesWidth, 1);
+			double top = Adapter.GetRowOffset(0, Adapter.GetFrozenRows());
+			double bottom = height - Adapter.GetRowOffset(rows - Math.Min(rows, Adapter.GetFrozenBottomRows()), rows);
+			double left = Adapter.GetColumnOffset(0, Adapter.GetFrozenColumns());
+			AddSeparator(builder, 0, Adapter.IsTopFreezingSeparatorVisible(), 0, top - line / 2, width, line, s => TopFreezingSeparator = s);
+			AddSeparator(builder, 10, Adapter.IsBottomFreezingSeparatorVisible(), 0, bottom - line / 2, width, line, s => BottomFreezingSeparator = s);
+			AddSeparator(builder, 20, Adapter.IsLeftFreezingSeparatorVisible(), left - line / 2, 0, line, height, s => LeftFreezingSeparator = s);
+		}
+
+		private void AddSeparator(RenderTreeBuilder builder, int sequence, bool visible, double left, double top, double width, double height, Action<GridFreezingSeparator> setSeparator)
+		{
+			if (!visible)
+			{
+				setSeparator(null);
+				return;
+			}
+			builder.OpenComponent<GridFreezingSeparator>(sequence);
+			builder.AddAttribute(sequence + 1, nameof(GridFreezingSeparator.Class), "c1-grid-freezing-separator");
+			builder.AddAttribute(sequence + 2, nameof(GridFreezingSeparator.Style), (C1Style)FormattableString.Invariant(
+				$"position:absolute;left:{left}px;top:{top}px;width:{width}px;height:{height}px;z-index:{FREEZING_SEPARATOR_ZINDEX};pointer-events:none;"));
+			builder.AddComponentReferenceCapture(sequence + 3, r =>
+			{
+				setSeparator((GridFreezingSeparator)r);
+				UpdateFreezingLinesBrushes();
+			});
+			builder.CloseComponent();
+		}
+
 		public void UpdateFreezingLinesPosition()
 		{
 			Invalidate();
@@ -157,9 +198,9 @@ namespace C1.Blazor.Grid
 
 		internal void UpdateFreezingLinesBrushes()
 		{
-			LeftFreezingSeparator.Background = Grid.FrozenLinesBrush ?? Grid.GridLinesBrush;
-			TopFreezingSeparator.Background = Grid.FrozenLinesBrush ?? Grid.GridLinesBrush;
-			BottomFreezingSeparator.Background = Grid.FrozenLinesBrush ?? Grid.GridLinesBrush;
+			LeftFreezingSeparator?.Background = Grid.FrozenLinesBrush ?? Grid.GridLinesBrush;
+			TopFreezingSeparator?.Background = Grid.FrozenLinesBrush ?? Grid.GridLinesBrush;
+			BottomFreezingSeparator?.Background = Grid.FrozenLinesBrush ?? Grid.GridLinesBrush;
 		}
 		#endregion Internal interfaces
 

@@ -416,10 +416,19 @@ namespace C1.Blazor.ListView
 
         private void OnItemsSourceChanged(IEnumerable oldSource, IEnumerable newSource)
         {
+            if (DataCollection is ISupportGrouping oldGrouping)
+                oldGrouping.GroupChanged -= OnGroupChanged;
+            DataCollection = newSource as IDataCollection<object> ?? new C1DataCollection<object>(newSource);
+            if (DataCollection is ISupportGrouping grouping)
+                grouping.GroupChanged += OnGroupChanged;
+            OnGroupChanged(DataCollection, EventArgs.Empty);
+        }
+
+        private void OnGroupChanged(object sender, EventArgs e)
+        {
             if (Items != null)
                 (Items as INotifyCollectionChanged).CollectionChanged -= OnCollectionChanged;
 
-            DataCollection = newSource as IDataCollection<object> ?? new C1DataCollection<object>(newSource);
             if (DataCollection.GetGroupDescriptions().Count <= 0)
                 Items = DataCollection;
             else
@@ -443,11 +452,11 @@ namespace C1.Blazor.ListView
             switch (e.Action)
             {
                 case NotifyCollectionChangedAction.Add:
-                    _selectionManager.Shift(e.NewStartingIndex, 1);
+                    _selectionManager.Shift(e.NewStartingIndex, e.NewItems.Count);
                     break;
 
                 case NotifyCollectionChangedAction.Remove:
-                    _selectionManager.Shrink(e.OldStartingIndex, 1);
+                    _selectionManager.Shrink(e.OldStartingIndex, e.OldItems.Count);
                     break;
 
                 case NotifyCollectionChangedAction.Reset:

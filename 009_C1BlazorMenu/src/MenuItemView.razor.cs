@@ -236,7 +236,7 @@ namespace C1.Blazor.Menu
                 iconStyle["margin-top"] = "3px";
                 iconStyle["float"] = "right";
 
-                var iconTemplate = (Data.OpenIconTemplate ?? MenuList.OpenIconTemplate ?? (Data.IsMaster ? C1IconTemplate.ChevronDown : C1IconTemplate.ChevronRight))
+                var iconTemplate = (Data.OpenIconTemplate ?? MenuList.OpenIconTemplate ?? (Data.IsMaster && MenuList.Orientation == Orientation.Horizontal && !(MenuList is C1ContextMenu) ? C1IconTemplate.ChevronDown : C1IconTemplate.ChevronRight))
                         ?.Invoke(Data.OpenIconStyle ?? MenuList.OpenIconStyle ?? iconStyle);
 
                 if (iconTemplate != null)

@@ -44,7 +44,7 @@ public class CalendarTests : C1TestContext
     public void ClickingADay_SelectsAndHighlightsIt_AndRaisesSelectedDateChanged()
     {
         DateTime? changed = null;
-        var cut = RenderCalendar(p => p.Add(c => c.SelectedDateChanged, (DateTime d) => changed = d));
+        var cut = RenderCalendar(p => p.Add(c => c.SelectedDateChanged, (DateTime? d) => changed = d));
 
         Day(cut, 15).Click();
 
@@ -59,12 +59,14 @@ public class CalendarTests : C1TestContext
     [Fact]
     public void NavigationArrows_StepMonthByMonth()
     {
-        var cut = RenderCalendar();
+        DateTime displayed = default;
+        var cut = RenderCalendar(p => p.Add(c => c.DisplayDateChanged, (DateTime d) => displayed = d));
         Assert.Equal(MonthTitle(May2024), Header(cut));
 
         cut.FindAll(".c1-calendar-header-right .c1-calendar-header-panel-navigation")[2].Click();
         cut.FindAll(".c1-calendar-header-right .c1-calendar-header-panel-navigation")[2].Click();
         Assert.Equal(MonthTitle(new DateTime(2024, 7, 1)), Header(cut));
+        Assert.Equal(7, displayed.Month);
 
         cut.FindAll(".c1-calendar-header-right .c1-calendar-header-panel-navigation")[0].Click();
         Assert.Equal(MonthTitle(new DateTime(2024, 6, 1)), Header(cut));

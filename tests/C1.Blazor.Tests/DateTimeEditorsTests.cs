@@ -100,6 +100,26 @@ public class DateTimeEditorsTests : C1TestContext
     }
 
     [Fact]
+    public void DateTimePicker_ClickingADayKeepsTheTime_ThenTimeCellsSetTheTime_OneChangeEach()
+    {
+        var values = new List<DateTime?>();
+        var cut = Render<C1DateTimePicker>(p => p
+            .Add(d => d.Value, new DateTime(2025, 3, 14, 14, 30, 0))
+            .Add(d => d.ValueChanged, (DateTime? v) => values.Add(v)));
+        cut.Find("button.c1-dropdown-button").Click();
+
+        ClickDay(cut, 20);
+        Assert.Equal(new DateTime?[] { new DateTime(2025, 3, 20, 14, 30, 0) }, values);
+        Cell(0, "09").Click();
+        Cell(2, "AM").Click();
+        Assert.Equal(new DateTime(2025, 3, 20, 9, 30, 0), values.Last());
+        Assert.Equal(3, values.Count);
+
+        AngleSharp.Dom.IElement Cell(int column, string text) => cut.FindAll(".c1-time-container")[column]
+            .QuerySelectorAll(".c1-list-view-item").First(i => i.TextContent.Trim() == text);
+    }
+
+    [Fact]
     public void TimeEditor_TypedTimeKeepsDate_OutOfRangeRollsBack()
     {
         var day = new DateTime(2025, 3, 14);

@@ -178,6 +178,54 @@ public class FlexGridTests : C1TestContext
     }
 
     [Fact]
+    public void Editor_UsesEditorBackgroundAndForeground()
+    {
+        var (cut, interop) = RenderGrid(p => p.Add(g => g.EditorBackground, C1.Blazor.Core.C1Color.Parse("#00ff00"))
+            .Add(g => g.EditorForeground, C1.Blazor.Core.C1Color.Parse("#0000ff")));
+
+        Tap(interop, "doubletap", 1, 1);
+        cut.WaitForAssertion(() => Assert.Contains("background-color:#00ff00", cut.Find("[edit] input").GetAttribute("style").Replace(" ", "")));
+        Assert.Contains(";color:#0000ff", cut.Find("[edit] input").GetAttribute("style").Replace(" ", ""));
+    }
+
+    [Fact]
+    public void ShiftTab_LeavesFromTheFirstDataCell_CtrlShiftDown_StopsBeforeTheFooter()
+    {
+        var (cut, interop) = RenderGrid(p => p.Add(g => g.SelectionMode, GridSelectionMode.CellRange)
+            .Add(g => g.FlexGridColumnFooterRows, (RenderFragment)(b => { b.OpenComponent<GridSummaryRow>(0); b.CloseComponent(); })));
+        var grid = cut.Instance;
+        cut.WaitForAssertion(() => Assert.Equal(10, grid.Adapter.RowsCount));
+        Tap(interop, "tap", 1, 0);
+
+        Assert.False(interop.OnKeyDown("Tab", "Tab", false, true, false, false, false, 2).Result);
+        Assert.True(interop.OnKeyDown("ArrowDown", "ArrowDown", true, true, false, false, false, 2).Result);
+        Assert.Equal(new GridCellRange(0, 0, 7, 0), grid.Selection);
+    }
+
+    [Fact]
+    public void SelectedItemAndIndex_RaiseTheirChangedCallbacks()
+    {
+        object item = null;
+        int index = -1;
+        var (cut, interop) = RenderGrid(p => p.Add(g => g.SelectedItemChanged, o => item = o).Add(g => g.SelectedIndexChanged, i => index = i));
+
+        Tap(interop, "tap", 3, 1);
+        cut.WaitForAssertion(() => Assert.Same(_items[2], item));
+        Assert.Equal(2, index);
+    }
+
+    [Fact]
+    public void ReplacingASelectedItem_SelectsTheNewItemOnly()
+    {
+        var (cut, _) = RenderGrid(p => p.Add(g => g.SelectionMode, GridSelectionMode.ListBox));
+        var grid = cut.Instance;
+        cut.InvokeAsync(() => grid.Select(new[] { new GridCellRange(1, 0, 1, 3), new GridCellRange(3, 0, 3, 3) }, false)).Wait();
+
+        cut.InvokeAsync(() => grid.SelectedItems[0] = _items[5]).Wait();
+        Assert.Equal(new[] { 4, 6 }, grid.SelectedItems.Cast<Customer>().Select(c => c.Id).OrderBy(i => i));
+    }
+
+    [Fact]
     public void GridCellRange_HasValueEquality_AndRemovesRows()
     {
         var range = new GridCellRange(2, 1, 6, 3);

@@ -17,6 +17,8 @@ public class GridControlTests : C1TestContext
         public override int RowsCount => 6;
         public override int ColumnsCount => 4;
         public override int GetFrozenRows() => 1;
+        public override bool IsTopFreezingSeparatorVisible() => true;
+        public override bool IsMouseOverEnabled => true;
         public override bool IsSelectionEnabled => true;
         public override bool IsMultipleSelection => true;
         public override bool AllowEditing(GridControlRange range) => range.Row > 0;
@@ -74,6 +76,29 @@ public class GridControlTests : C1TestContext
         Assert.Equal("r2c3", cut.Find("[row-index='2'][col-index='3']").TextContent);
         Assert.Contains("sticky", cut.Find("[row-index='0'][col-index='1']").ParentElement.ParentElement.GetAttribute("style"));
         Assert.DoesNotContain("sticky", cut.Find("[row-index='1'][col-index='1']").ParentElement.ParentElement.GetAttribute("style"));
+    }
+
+    [Fact]
+    public void FrozenLinesBrush_ColorsTheSeparatorBelowTheFrozenRow()
+    {
+        var (cut, _) = RenderGrid();
+        cut.InvokeAsync(() => cut.Instance.FrozenLinesBrush = "#ff0000").Wait();
+
+        cut.WaitForAssertion(() => Assert.Contains("background-color:#ff0000", cut.Find(".c1-grid-freezing-separator").GetAttribute("style").Replace(" ", "")));
+        Assert.Contains("top:40.5px", cut.Find(".c1-grid-freezing-separator").GetAttribute("style"));
+    }
+
+    [Fact]
+    public void Hover_TintsTheCellUnderTheMouse_UntilItLeaves()
+    {
+        var (cut, interop) = RenderGrid();
+        interop.OnCellPointer("hover", 2, 1, "mouse", 0, 0, false, false, false, false).Wait();
+
+        Assert.Equal(new GridControlRange(2, 1), cut.Instance.HoverRange);
+        cut.WaitForAssertion(() => Assert.Contains("box-shadow", cut.Find("[row-index='2'][col-index='1']").GetAttribute("style")));
+        Assert.DoesNotContain("box-shadow", cut.Find("[row-index='2'][col-index='2']").GetAttribute("style") ?? "");
+        interop.OnCellPointer("hover", -1, -1, "mouse", 0, 0, false, false, false, false).Wait();
+        cut.WaitForAssertion(() => Assert.DoesNotContain("box-shadow", cut.Find("[row-index='2'][col-index='1']").GetAttribute("style") ?? ""));
     }
 
     [Fact]

@@ -126,9 +126,14 @@ public class InputTests : C1TestContext
         var select = JSInterop.Invocations["C1.Input.select"].Last();
         Assert.Equal(new object[] { 3, 5 }, select.Arguments.Skip(1));
 
+        // typing the next letter of the suggestion keeps suggesting
+        cut.Find("input").Input("Appl");
+        cut.WaitForAssertion(() => Assert.Equal(new[] { "App", "Appl" }, changes));
+        Assert.Equal("Apple", cut.Find("input").GetAttribute("value"));
+
         cut.Find("input").Input("Ap");
-        cut.WaitForAssertion(() => Assert.Equal(new[] { "App", "Ap" }, changes));
-        Assert.Equal(new[] { "app", "Ap" }, raised);
+        cut.WaitForAssertion(() => Assert.Equal(new[] { "App", "Appl", "Ap" }, changes));
+        Assert.Equal(new[] { "app", "Appl", "Ap" }, raised);
         Assert.Equal("Ap", cut.Find("input").GetAttribute("value"));
     }
 }

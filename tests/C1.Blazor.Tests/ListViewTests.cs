@@ -87,6 +87,29 @@ public class ListViewTests : C1TestContext
     }
 
     [Fact]
+    public async Task GroupingAfterBindingShowsHeadersAndUngroupingRemovesThem()
+    {
+        var source = new C1DataCollection<object>(Names.Take(6).ToList());
+        var list = RenderList(source);
+        await list.InvokeAsync(() => source.GroupAsync("Length"));
+        list.WaitForAssertion(() => Assert.Equal(7, list.FindAll(".c1-list-view-item").Count));
+        Assert.Equal("6", list.FindAll(".c1-list-view-item")[0].TextContent);
+        await list.InvokeAsync(() => source.GroupAsync(new GroupDescription[0]));
+        list.WaitForAssertion(() => Assert.Equal("Item 0", list.FindAll(".c1-list-view-item")[0].TextContent));
+    }
+
+    [Fact]
+    public async Task RemovingSeveralItemsAtOnceMovesTheSelectionByTheirCount()
+    {
+        List<int> selection = null;
+        var source = new C1DataCollection<object>(Names.Take(10).ToList());
+        var list = RenderList(source, p => p.Add(l => l.SelectionChanged, s => selection = s.ToList()));
+        await Click(list, 5);
+        await list.InvokeAsync(() => source.RemoveRangeAsync(0, 3));
+        Assert.Equal(new[] { 2 }, selection);
+    }
+
+    [Fact]
     public void SelectionManagerAppliesCtrlShiftAndSingleRules()
     {
         var manager = new C1RangeSelectionManager { SelectionMode = C1SelectionMode.MultiRange };

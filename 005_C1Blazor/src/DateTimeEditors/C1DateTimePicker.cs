@@ -281,11 +281,8 @@ namespace C1.Blazor.DateTimeEditors
                     return false;
                 }
 
+                Value = dateValue;
                 C1Calendar?.Select(dateValue.Value);
-                if (ValueChanged.HasDelegate)
-                {
-                    ValueChanged.InvokeAsync(dateValue.Value);
-                }
             }
             else
             {
@@ -355,7 +352,7 @@ namespace C1.Blazor.DateTimeEditors
         private void RenderCalendarFragment(RenderTreeBuilder treeBuilder)
         {
             treeBuilder.OpenComponent<C1Calendar>(1);
-            treeBuilder.AddAttribute(2, "SelectedDateChanged", EventCallback.Factory.Create<DateTime>(this, HandlePartialValue));
+            treeBuilder.AddAttribute(2, "SelectedDateChanged", EventCallback.Factory.Create<DateTime?>(this, (DateTime? date) => HandlePartialValue(date.Value)));
             treeBuilder.AddAttribute(4, nameof(C1Calendar.SelectedDate), Value);
             treeBuilder.AddAttribute(5, nameof(C1Calendar.NextIconTemplate), NextIconTemplate);
             treeBuilder.AddAttribute(6, nameof(C1Calendar.PrevIconTemplate), PrevIconTemplate);
@@ -396,7 +393,7 @@ namespace C1.Blazor.DateTimeEditors
         {
             if (C1Calendar != null)
             {
-                value = ClampTimeIfNeeded(value, MinDate, MaxDate);
+                value = ClampTimeIfNeeded(value.Date + (Value?.TimeOfDay ?? TimeSpan.Zero), MinDate, MaxDate);
 
                 SubmitChange(value);
             }

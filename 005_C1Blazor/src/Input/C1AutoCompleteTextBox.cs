@@ -36,7 +36,8 @@ namespace C1.Blazor.Input
         {
             _pending?.Cancel();
             var pending = _pending = new CancellationTokenSource();
-            bool isDeletion = text.Length < _lastShownText.Length && _lastShownText.StartsWith(text, StringComparison.Ordinal);
+            // a deletion removes the suggested tail or typed letters; typing the next letter of the suggestion is no deletion
+            bool isDeletion = text.Length <= (Text ?? "").Length && _lastShownText.StartsWith(text, StringComparison.Ordinal);
             _lastShownText = text;
             DisplayText = text;
 

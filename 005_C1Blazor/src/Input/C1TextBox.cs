@@ -249,6 +249,7 @@ namespace C1.Blazor.Input
             }
             builder.AddAttribute(9, "autocomplete", "off");
             builder.AddAttribute(10, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, e => OnTextInputAsync(e.Value as string ?? "")));
+            builder.SetUpdatesAttributeName("value"); // the typed text is the rendered value: no stale echo overwrites fast typing
             builder.AddAttribute(11, "onkeydown", EventCallback.Factory.Create<KeyboardEventArgs>(this, OnKeyDownAsync));
             builder.AddAttribute(12, "onkeyup", EventCallback.Factory.Create<KeyboardEventArgs>(this, e => KeyUp.InvokeAsync(e)));
             builder.AddAttribute(13, "onfocus", EventCallback.Factory.Create<FocusEventArgs>(this, e => GotFocus.InvokeAsync(e)));
