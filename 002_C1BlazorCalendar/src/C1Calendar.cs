@@ -934,7 +934,7 @@ namespace C1.Blazor.Calendar
         /// </summary>
         [Obsolete]
         public static readonly DependencyProperty SelectedDateStyleProperty = DependencyPropertyEx.Register<C1Calendar, C1Style>(
-            nameof(SelectedDateStyle), null, null, (c, o, n) => c.Refresh());
+            nameof(SelectedDateStyle), null, null, (c, o, n) => c.OnAppearanceChanged());
 
         /// <summary>
         /// Identifies the ItemValidator dependency property.
@@ -2193,6 +2193,7 @@ namespace C1.Blazor.Calendar
         {
             var result = new C1Style(typeof(C1View));
             result.Merge(SelectionStyle);
+            result.Merge(SelectedDateStyle);
             if (SelectionBackground != null)
             {
                 result.SetBackground(SelectionBackground);

@@ -109,7 +109,7 @@ namespace C1.Blazor.Calendar
 				GridRow = slotInfo.Row + 1
 			};
 
-			if (!slotInfo.IsEnabled)
+			if (!slotInfo.IsEnabled || Calendar.ItemValidator?.Invoke(slotInfo.Date) == false)
 			{
 				classNameList.Add("disabled-slot");
 				style.Merge(Calendar.ActualDisabledStyle);

@@ -186,7 +186,9 @@ namespace C1.Blazor.DataFilter
         }
 
         /// <summary>
-        /// Applies the conditions of all the filters (joined by And) to <see cref="DataCollection"/>.
+        /// Applies the conditions of all the filters (joined by And) to <see cref="DataCollection"/>: each filter replaces the
+        /// scope of its property in the collection's filter, so conditions set elsewhere on other properties (a grid's filter row
+        /// or other column filters) stay.
         /// </summary>
         public async Task ApplyFilterAsync()
         {
@@ -196,8 +198,12 @@ namespace C1.Blazor.DataFilter
             {
                 return;
             }
-            var expressions = Filters.Select(f => f.Expression?.ToFilterExpression()).Where(f => f != null).ToList();
-            await DataCollection.FilterAsync(expressions.Count == 0 ? null : new FilterNaryExpression(FilterCombination.And, expressions));
+            var expression = DataCollection.GetFilterExpression();
+            foreach (var filter in Filters)
+            {
+                expression = expression.ReplaceExpressionInScope(filter.PropertyName, filter.Expression?.ToFilterExpression());
+            }
+            await DataCollection.FilterAsync(expression);
             FilterChanged?.Invoke(this, EventArgs.Empty);
         }
 

@@ -145,6 +145,12 @@ namespace C1.Blazor.Grid
             _content.InsertUserRow(Math.Min(index, _content.UserRows.Count), item);
         }
 
+        // declared rows go after the other declared rows (at the top), an incremental loading row at the end
+        internal override int GetInsertIndex(int index, GridRow item)
+        {
+            return item is GridIncrementalLoadingRow ? Count : Math.Min(index, _content.UserRows.Count);
+        }
+
         /// <inheritdoc/>
         protected override void RemoveItem(int index)
         {

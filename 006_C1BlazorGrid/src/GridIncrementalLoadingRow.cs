@@ -65,23 +65,29 @@ namespace C1.Blazor.Grid
         {
             if (cellType == GridCellType.Cell)
             {
+                int index = Index;
                 return builder =>
                 {
                     builder.OpenComponent<GridIncrementalLoadingCell>(0);
                     builder.AddAttribute(1, nameof(GridIncrementalLoadingCell.IsLoading), IsLoading);
                     builder.CloseComponent();
 
-                    OnLoadMoreItems();
+                    OnLoadMoreItems(index);
                 };
             }
             return base.GetCellContentRenderFragment(cellType, column);
         }
 
-        private async void OnLoadMoreItems()
+        private async void OnLoadMoreItems(int renderedIndex)
         {
             // leave the render pass that asked for the cell before changing the rows
             await Task.Yield();
             if (IsLoading || Grid == null)
+            {
+                return;
+            }
+            // a cell made for the row's former place (before the loaded rows pushed it down) does not load more
+            if (renderedIndex != Index)
             {
                 return;
             }

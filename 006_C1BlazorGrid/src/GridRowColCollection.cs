@@ -164,7 +164,7 @@ namespace C1.Blazor.Grid
         /// </summary>
         public void Insert(int index, T item)
         {
-            RaiseChanging(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, item, index));
+            RaiseChanging(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, item, GetInsertIndex(index, item)));
             InsertItem(index, item);
         }
 
@@ -244,6 +244,12 @@ namespace C1.Blazor.Grid
         protected virtual void ClearItems()
         {
             Items.RemoveRangeAsync(0, Count);
+        }
+
+        // the index where InsertItem really puts an item asked at index
+        internal virtual int GetInsertIndex(int index, T item)
+        {
+            return index;
         }
 
         internal virtual void OnItemLoaded(T item)

@@ -111,6 +111,20 @@ public class CalendarTests : C1TestContext
     }
 
     [Fact]
+    public void ItemValidatorDisablesDays_AndSelectedDateStyleStylesTheSelection()
+    {
+#pragma warning disable CS0612
+        var cut = RenderCalendar(p => p
+            .Add(c => c.ItemValidator, d => d.Day != 11)
+            .Add(c => c.SelectedDateStyle, new C1Style { BackgroundColor = C1Color.Parse("#123456") }));
+#pragma warning restore CS0612
+
+        Assert.Contains("disabled-slot", Day(cut, 11).ClassList);
+        Day(cut, 15).Click();
+        Assert.Contains(new C1Style { BackgroundColor = C1Color.Parse("#123456") }.ToString().TrimEnd(';'), Day(cut, 15).GetAttribute("style"));
+    }
+
+    [Fact]
     public void ExtendedRange_ShiftClickSelectsARange_CappedByMaxSelectionCount_OverTwoMonths()
     {
         var bolded = new[] { new DateTime(2024, 6, 7) };

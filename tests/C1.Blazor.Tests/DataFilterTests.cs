@@ -208,7 +208,7 @@ public class DataFilterTests : C1TestContext
 
         cut.Find(".c1-conditional-filter-presenter input").Input("t 1");
 
-        Assert.Equal(new[] { "Product 1", "Product 10", "Product 11" }, Shown(cut).Select(p => p.Name));
+        cut.WaitForAssertion(() => Assert.Equal(new[] { "Product 1", "Product 10", "Product 11" }, Shown(cut).Select(p => p.Name)));
     }
 
     [Fact]
@@ -263,7 +263,7 @@ public class DataFilterTests : C1TestContext
 
         cut.Find(".c1-conditional-filter-presenter input").Input("00:04:00");
 
-        Assert.Equal("B", Assert.Single(cut.Instance.DataCollection.Cast<Track>()).Title);
+        cut.WaitForAssertion(() => Assert.Equal("B", Assert.Single(cut.Instance.DataCollection.Cast<Track>()).Title));
         Assert.Contains("Greater than", cut.Find(".c1-conditional-filter-presenter").TextContent);
     }
 }

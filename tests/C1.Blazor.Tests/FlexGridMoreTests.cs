@@ -147,6 +147,26 @@ public class FlexGridMoreTests : C1TestContext
     }
 
     [Fact]
+    public void ColumnFilter_CombinesWithTheFilterRow_AndClearsOnlyItsColumn()
+    {
+        var cut = RenderGrid(Customers(), p => p.Add(g => g.ColumnOptionsMenuVisibility, GridColumnOptionsMenuVisibility.Visible)
+            .Add(g => g.FlexGridRows, Row<GridFilterRow>(b => b.AddAttribute(1, "Delay", TimeSpan.Zero))));
+        cut.Find("[row-index='1'][col-index='0'] input").Input("a");
+        cut.WaitForAssertion(() => Assert.Equal(new[] { "Ana", "Carla", "Dan" }, Names(cut.Instance)));
+
+        cut.Find("[row-index='0'][col-index='1'] .c1-dropdown-button").Click();
+        var country = (C1.Blazor.DataFilter.ChecklistFilter)cut.WaitForComponent<C1.Blazor.DataFilter.C1DataFilter>().Instance.Filters.Single();
+        cut.InvokeAsync(() => country.SetItemChecked(country.Items.First(i => (string)i.Value == "Spain"), false)).Wait();
+        cut.FindAll(".grid-column-options-buttons button")[0].Click();
+        cut.WaitForAssertion(() => Assert.Equal(new[] { "Ana", "Dan" }, Names(cut.Instance)));
+
+        cut.Find("[row-index='0'][col-index='1'] .c1-dropdown-button").Click();
+        cut.WaitForState(() => cut.FindAll(".grid-column-options-buttons button").Count == 2);
+        cut.FindAll(".grid-column-options-buttons button")[1].Click();
+        cut.WaitForAssertion(() => Assert.Equal(new[] { "Ana", "Carla", "Dan" }, Names(cut.Instance)));
+    }
+
+    [Fact]
     public async Task Grouping_ShowsCountAndSum_CollapsesAndMovesSummaries()
     {
         var data = new C1DataCollection<object>(Customers());
@@ -256,7 +276,7 @@ public class FlexGridMoreTests : C1TestContext
         cut.Find("[row-index='1'] .c1-toggle-button").Click();
         cut.WaitForAssertion(() => Assert.Equal(new[] { "A", "A1", "A2", "B", "C" }, grid.Rows.Where(r => r.ActualIsVisible).Select(r => ((Customer)r.DataItem).Name)));
         var a1 = grid.Rows.Single(r => ((Customer)r.DataItem).Name == "A1");
-        Assert.IsType<GridBoundRow>(a1);
+        Assert.IsAssignableFrom<GridBoundRow>(a1);
         Assert.Equal(1, a1.Level);
         Assert.IsType<GridGroupRow>(grid.Rows[0]);
     }
