@@ -1,3 +1,4 @@
+using System;
 using Microsoft.AspNetCore.Components;
 
 namespace C1.Blazor.Core
@@ -6,7 +7,7 @@ namespace C1.Blazor.Core
     /// This is a base class for component behavior.       
     /// </summary>
     /// <typeparam name="T"></typeparam>
-    public abstract class C1Behavior<T>: ComponentBase where T: ComponentBase
+    public abstract class C1Behavior<T>: ComponentBase, IDisposable where T: ComponentBase
     {
         /// <summary>
         /// Attaches the specified view.

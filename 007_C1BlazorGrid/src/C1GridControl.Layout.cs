@@ -388,7 +388,8 @@ namespace C1.Blazor.Grid
                 var style = $"grid-row:{rowBand + 1};grid-column:{columnBand + 1};";
                 if (rowBand != 1 || columnBand != 1)
                 {
-                    style += "position:sticky;z-index:" + (rowBand != 1 && columnBand != 1 ? 3 : 2) + ";background:inherit;";
+                    // the header bands lie above the others, so that the popups of their cells cover the footer
+                    style += "position:sticky;z-index:" + ((rowBand != 1 && columnBand != 1 ? 3 : 2) + (rowBand == 0 ? 2 : 0)) + ";background:inherit;";
                     style += rowBand == 0 ? "top:0;" : rowBand == 2 ? "bottom:0;" : "";
                     style += columnBand == 0 ? "left:0;" : "";
                 }
