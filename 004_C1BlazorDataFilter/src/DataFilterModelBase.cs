@@ -382,6 +382,9 @@ namespace C1.Blazor.DataFilter
         {
             switch (expression)
             {
+                case FilterNaryExpression nary when nary.Expressions.Count == 1:
+                    // a one-condition row reads back from the collection as its bare condition: the same filter, keep its rows
+                    return Describe(nary.Expressions[0]);
                 case FilterNaryExpression nary:
                     return "(" + nary.FilterCombination + " " + string.Join(" ", nary.Expressions.Select(Describe)) + ")";
                 case FilterTextExpression text:

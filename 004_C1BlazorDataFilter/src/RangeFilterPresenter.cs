@@ -91,7 +91,8 @@ namespace C1.Blazor.DataFilter
                 TimeOnlyRangeFilter f => f.Format,
                 _ => null
             };
-            return value is IFormattable formattable ? formattable.ToString(format, CultureInfo.CurrentCulture) : value.ToString();
+            // a dragged number slider gives any double: without a Format show it with two decimals at most
+            return value is IFormattable formattable ? formattable.ToString(format ?? (value is double ? "0.##" : null), CultureInfo.CurrentCulture) : value.ToString();
         }
 
         private static double ToDouble(T value)

@@ -205,10 +205,13 @@ public class DataFilterTests : C1TestContext
             b.CloseComponent();
         };
         var cut = RenderFilter(MakeProducts(), dataFilters: declared);
+        var row = ((TextFilter)cut.Instance.Filters[0]).CombinationExpressions[0];
 
         cut.Find(".c1-conditional-filter-presenter input").Input("t 1");
 
         cut.WaitForAssertion(() => Assert.Equal(new[] { "Product 1", "Product 10", "Product 11" }, Shown(cut).Select(p => p.Name)));
+        // reading the applied filter back keeps the row, so its text box (and the typing focus) stays
+        Assert.Same(row, ((TextFilter)cut.Instance.Filters[0]).CombinationExpressions[0]);
     }
 
     [Fact]
