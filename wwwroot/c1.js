@@ -901,6 +901,10 @@
             if (!state) {
                 var cell = headerOf(e.target);
                 root.style.cursor = cell && nearRightEdge(cell, e.clientX) ? 'col-resize' : '';
+                if (cell) {
+                    // the header's own cursor (pointer, c1.css) hides the root's
+                    cell.style.cursor = root.style.cursor;
+                }
             }
         }
 
