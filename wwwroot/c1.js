@@ -621,7 +621,8 @@
     // Returns the id of a complement with isRtl, setTabCycle, transferFocus, clearInput and dispose.
     C1.Grid.initGridControl = function (root, input, dotNetRef, tabCycle) {
         var navigationKeys = ['ArrowLeft', 'ArrowRight', 'ArrowUp', 'ArrowDown', 'PageUp', 'PageDown', 'Home', 'End', 'Enter', 'Escape', 'F2'];
-        var state = { tabCycle: !!tabCycle, longPressTimer: 0, longPressed: false };
+        // typed: the texts typed for editors still opening, each ended by Enter or Tab (the input holds the last one)
+        var state = { tabCycle: !!tabCycle, longPressTimer: 0, longPressed: false, typed: [] };
 
         function isEditable(el) {
             return !!el && el !== input && (el.isContentEditable || /^(INPUT|TEXTAREA|SELECT)$/.test(el.tagName));
@@ -652,11 +653,19 @@
 
         function onKeyDown(e) {
             var own = e.target === input || e.target === root;
+            if (own && (e.key === 'Enter' || e.key === 'Tab') && input.value) {
+                // the text typed so far goes into the editor the key commits, the text after it into the next one
+                state.typed.push(input.value);
+                input.value = '';
+            }
             if (e.key === 'Tab' ? state.tabCycle : own && (navigationKeys.indexOf(e.key) >= 0 || ((e.ctrlKey || e.metaKey) && (e.key === 'a' || e.key === 'A')))) {
                 e.preventDefault();
             }
             if (!own && e.key !== 'Tab' && e.key !== 'Enter' && e.key !== 'Escape') {
                 return; // keys of an editor stay in the editor
+            }
+            if (!own && e.target.closest && e.target.closest('[edit]')) {
+                input.focus({ preventScroll: true }); // the key ends the edit: what is typed next is for the grid
             }
             var key = e.key, shift = e.shiftKey;
             dotNetRef.invokeMethodAsync('OnKeyDown', e.key, e.code, e.ctrlKey, e.shiftKey, e.altKey, e.metaKey, e.repeat, own ? 2 : 3)
@@ -674,6 +683,16 @@
             }
             dotNetRef.invokeMethodAsync('OnCellPointer', kind, parseInt(cell.getAttribute('row-index'), 10), parseInt(cell.getAttribute('col-index'), 10),
                 e.pointerType || 'mouse', e.button || 0, e.buttons || 0, e.ctrlKey, e.shiftKey, e.altKey, e.metaKey).catch(function () { });
+        }
+
+        // the text typed for the editor that opens now: the oldest one ended by Enter or Tab, else the input's
+        function takeTyped() {
+            if (state.typed.length) {
+                return state.typed.shift();
+            }
+            var text = input.value;
+            input.value = '';
+            return text;
         }
 
         function cancelLongPress() {
@@ -745,13 +764,16 @@
             },
             // moves the typed text and the focus to the input of the cell editor
             transferFocus: function () {
-                var text = input.value;
-                input.value = '';
+                // when Enter or Tab followed the text, it commits the editor and the grid keeps the focus for the next text
+                var keep = state.typed.length > 0;
+                var text = takeTyped();
                 var editor = root.querySelector('[edit] input, [edit] textarea');
                 if (!editor) {
                     return;
                 }
-                editor.focus();
+                if (!keep) {
+                    editor.focus();
+                }
                 if (text) {
                     editor.value = text;
                     editor.dispatchEvent(new Event('input', { bubbles: true }));
@@ -764,7 +786,7 @@
                 }
             },
             clearInput: function () {
-                input.value = '';
+                takeTyped();
             },
             dispose: function () {
                 cancelLongPress();

@@ -452,7 +452,7 @@ namespace C1.Blazor.Grid
             {
                 if (CellFactory.AllowEditing(cell))
                 {
-                    Columns[cell.Column].SetCellValue(GridCellType.Cell, Rows[cell.Row], value);
+                    Columns[cell.Column].SetCellValue(Rows[cell.Row].DataItem, value);
                 }
             }
             Refresh(GridCellType.Cell, range);
@@ -478,7 +478,14 @@ namespace C1.Blazor.Grid
         /// <param name="value">The new value.</param>
         public void SetCellValue(GridCellType cellType, GridRow row, GridColumn column, object value)
         {
-            column.SetCellValue(cellType, row, value);
+            if (cellType == GridCellType.Cell)
+            {
+                column.SetCellValue(row.DataItem, value);
+            }
+            else
+            {
+                column.SetCellValue(cellType, row, value);
+            }
             if (row.Index >= 0 && column.Index >= 0)
             {
                 Refresh(cellType, new GridCellRange(row.Index, column.Index));

@@ -130,10 +130,13 @@ namespace C1.Blazor.Grid
                     Grid.Select(range, false);
                     if (await Grid.StartEditingAsync(range.Row, range.Column, false))
                     {
+                        // the editor is created when the cell renders; the new state is then stored
+                        await Grid.EditorCreated;
                         C1CheckBox checkbox = Grid.ActiveEditor as C1CheckBox;
                         if (checkbox != null)
                         {
                             checkbox.IsChecked = isChecked;
+                            Grid.FinishEditing(false);
                         }
                     }
                 }

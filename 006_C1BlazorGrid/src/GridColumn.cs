@@ -588,15 +588,23 @@ namespace C1.Blazor.Grid
             var type = DataType ?? value?.GetType();
             if (type == typeof(bool) || type == typeof(bool?))
             {
+                // an open editor keeps its state until the edit ends
+                if (Grid?.ActiveEditor is C1CheckBox checkBox)
+                {
+                    value = checkBox.IsChecked;
+                }
                 return builder =>
                 {
                     builder.OpenComponent<C1CheckBox>(0);
+                    // a check box of its own, not the one the cell showed
+                    builder.SetKey(this);
                     builder.AddAttribute(1, nameof(C1CheckBox.IsChecked), (bool?)value);
                     builder.AddComponentReferenceCapture(2, editor => editorCreated?.Invoke((ComponentBase)editor));
                     builder.CloseComponent();
                 };
             }
-            string text = value == null ? string.Empty
+            string text = Grid?.ActiveEditor is C1TextBox textBox ? textBox.Text
+                : value == null ? string.Empty
                 : DataMap != null ? GetCellDisplayValue(value)
                 : Convert.ToString(value, CultureInfo.CurrentCulture);
             return builder =>

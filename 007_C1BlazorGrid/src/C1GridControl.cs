@@ -764,6 +764,9 @@ namespace C1.Blazor.Grid
             _editHandler.OnCellEditorCreated(editor);
         }
 
+        // completes with the editor of the cell being edited once it is created, or with null when the edit ended first
+        internal Task<ComponentBase> EditorCreated => _editHandler.EditorCreated;
+
         #endregion
 
         #region Event hooks

@@ -2,6 +2,7 @@ using C1.Blazor.Core;
 using C1.Blazor.Input;
 using Microsoft.AspNetCore.Components.Web;
 using System.Linq;
+using System.Threading.Tasks;
 using Microsoft.AspNetCore.Components;
 
 namespace C1.Blazor.Grid
@@ -20,6 +21,10 @@ namespace C1.Blazor.Grid
 
         public ComponentBase ActiveEditor { get; private set; }
         public GridControlRange EditorRange { get; private set; }
+
+        // completes with the editor once the cell rendered it, or with null when the edit ended first
+        private TaskCompletionSource<ComponentBase> _editorCreated = new TaskCompletionSource<ComponentBase>();
+        public Task<ComponentBase> EditorCreated => _editorCreated.Task;
 
         public bool StartEditing(int row, int col, bool fullEdit, bool focus, bool disableAnimation)
         {
@@ -53,6 +58,7 @@ namespace C1.Blazor.Grid
             FullEdit = fullEdit;
             Focus = focus;
             EditorRange = range;
+            _editorCreated = new TaskCompletionSource<ComponentBase>();
             Grid.Refresh(EditorRange);
 
             return true;
@@ -69,6 +75,7 @@ namespace C1.Blazor.Grid
             {
                 FocusEditor();
             }
+            _editorCreated.TrySetResult(editor);
         }
 
         private async void FocusEditor()
@@ -111,6 +118,7 @@ namespace C1.Blazor.Grid
                 Grid.Adapter.OnEditEnded(editorRange, ActiveEditor, cancelEdits);
                 ActiveEditor = null;
                 EditorRange = null;
+                _editorCreated.TrySetResult(null);
                 Grid.Adapter.OnRowsChanged(GridControlAdapterNotifyChange.CreateDimensionChange(editorRange.Row));
                 Grid.Refresh(Grid.ExpandToMergedRanges(editorRange));
 

@@ -22,6 +22,12 @@ namespace C1.Blazor.Grid
                 return;
             }
 
+            if (_isEnteringText)
+            {
+                _pendingKeys.Enqueue(() => HandleInput(e));
+                return;
+            }
+
             if (Grid.EditorRange == null)
             {
                 StartEditingByKeystroke(e);
@@ -30,8 +36,17 @@ namespace C1.Blazor.Grid
 
         private bool _isEnteringText;
 
+        // the text and keys that reach the grid while typing opens an editor, handled in order once it has the text
+        private readonly Queue<Action> _pendingKeys = new Queue<Action>();
+
         protected internal virtual bool HandleKeyDown(KeyboardEventArgs e)
         {
+            if (_isEnteringText)
+            {
+                _pendingKeys.Enqueue(() => HandleKeyDown(e));
+                return true;
+            }
+
             if (e is KeyboardEventArgsEx args && !args.IsTargetPhase)
             {
                 if (!(Grid.EditorRange != null && new[] { "Tab", "Enter", "Escape" }.Contains(args.Key)))
@@ -228,6 +243,7 @@ namespace C1.Blazor.Grid
                 if (Grid.CursorRange != null && Grid.StartEditing(Grid.CursorRange, false, false, true))
                 {
                     await System.Threading.Tasks.Task.Delay(1);
+                    await Grid.EditorCreated;
                     if (Grid.ActiveEditor is C1View)
                     {
                         await (Grid.ActiveEditor as C1View).AwaitInitialized();
@@ -239,6 +255,16 @@ namespace C1.Blazor.Grid
                         await textbox.AwaitInitialized();
                         await Grid.TransferFocus(textbox);
                     }
+                    else
+                    {
+                        // Space toggles a check box and stores it; other text has no editor to go to
+                        if (Grid.ActiveEditor is C1CheckBox checkBox && e.Value as string == " ")
+                        {
+                            checkBox.IsChecked = checkBox.GetNextState();
+                            Grid.FinishEditing(false);
+                        }
+                        await Grid.ClearInput();
+                    }
                 }
                 else
                 {
@@ -248,6 +274,10 @@ namespace C1.Blazor.Grid
             finally
             {
                 _isEnteringText = false;
+                while (!_isEnteringText && _pendingKeys.Count > 0)
+                {
+                    _pendingKeys.Dequeue()();
+                }
             }
         }
 
