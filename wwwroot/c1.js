@@ -661,6 +661,9 @@
             if (e.key === 'Tab' ? state.tabCycle : own && (navigationKeys.indexOf(e.key) >= 0 || ((e.ctrlKey || e.metaKey) && (e.key === 'a' || e.key === 'A')))) {
                 e.preventDefault();
             }
+            if (!own && e.key === ' ' && e.target.getAttribute('role') === 'checkbox') {
+                e.preventDefault(); // Space toggles a check box editor without scrolling the grid
+            }
             if (!own && e.key !== 'Tab' && e.key !== 'Enter' && e.key !== 'Escape') {
                 return; // keys of an editor stay in the editor
             }

@@ -18,6 +18,7 @@ namespace C1.Blazor.Core
     {
         private const string CheckPath = "M3.5 8.5l3 3 6-7";
         private const string IndeterminatePath = "M4 8h8";
+        private ElementReference _element;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="C1CheckBox"/> class.
@@ -103,6 +104,7 @@ namespace C1.Blazor.Core
             builder.AddAttribute(6, "tabindex", (TabIndex ?? 0).ToString());
             builder.AddAttribute(7, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ToggleAsync));
             builder.AddAttribute(8, "onkeydown", EventCallback.Factory.Create<KeyboardEventArgs>(this, OnKeyDownAsync));
+            builder.AddElementReferenceCapture(9, e => _element = e);
             if (isOn)
             {
                 builder.OpenElement(10, "svg");
@@ -119,6 +121,13 @@ namespace C1.Blazor.Core
                 builder.CloseElement();
             }
             builder.CloseElement();
+        }
+
+        /// <inheritdoc />
+        public override async Task<bool> FocusAsync()
+        {
+            await AwaitInitialized();
+            return await FocusAsync(Js, _element, true);
         }
 
         /// <summary>

@@ -103,16 +103,22 @@ public class FlexGridTests : C1TestContext
     }
 
     [Fact]
-    public void DoubleTap_Edits_EnterCommitsToTheItem_EscapeCancels()
+    public void DoubleTap_Edits_EnterCommitsToTheItem_EscapeCancels_CheckBoxClickStores()
     {
         var edited = 0;
         var (cut, interop) = RenderGrid(p => p.Add(g => g.CellEditEnded, (s, e) => edited++));
 
         Tap(interop, "doubletap", 1, 1);
         cut.WaitForAssertion(() => cut.Find("[edit] input").Input("Zoe"));
+        Tap(interop, "hover", 3, 1);
+        Tap(interop, "hover", 4, 2);
         interop.OnKeyDown("Enter", "Enter", false, false, false, false, false, 3).Wait();
         cut.WaitForAssertion(() => Assert.Equal("Zoe", _items[0].Name));
         Assert.Equal(1, edited);
+
+        cut.Find("[row-index='1'][col-index='3'] .c1-checkbox").Click();
+        cut.WaitForAssertion(() => Assert.True(_items[0].Active));
+        Assert.Equal(2, edited);
 
         Tap(interop, "doubletap", 2, 2);
         cut.WaitForAssertion(() => cut.Find("[edit] input").Input("99"));
