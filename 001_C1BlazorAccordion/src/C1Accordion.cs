@@ -12,8 +12,7 @@ namespace C1.Blazor.Accordion
     /// A stack of <see cref="AccordionItem"/> expanders. <see cref="ExpandMode"/> decides how many of them stay expanded.
     /// </summary>
     /// <remarks>
-    /// The items are the <see cref="AccordionItem"/> components of <see cref="ChildContent"/>; without child content, one item
-    /// is shown for each object of <see cref="ItemsSource"/>, with the object as its header.
+    /// The items are the <see cref="AccordionItem"/> components of <see cref="ChildContent"/>.
     /// </remarks>
     [C1Control]
     public class C1Accordion : C1ItemsControl, IDependencyObject
@@ -29,13 +28,13 @@ namespace C1.Blazor.Accordion
         }
 
         /// <summary>
-        /// Gets or sets the items of the accordion (<see cref="AccordionItem"/> components); it wins over <see cref="ItemsSource"/>.
+        /// Gets or sets the items of the accordion (<see cref="AccordionItem"/> components).
         /// </summary>
         [Parameter]
         public RenderFragment ChildContent { get; set; }
 
         /// <summary>
-        /// Gets or sets the objects shown as item headers when there is no <see cref="ChildContent"/>.
+        /// Gets or sets the source of the data the control works on; <see cref="OnItemsSourceChangedProtected"/> is called when it changes.
         /// </summary>
         [Parameter]
         public IEnumerable ItemsSource
@@ -81,23 +80,9 @@ namespace C1.Blazor.Accordion
             builder.OpenComponent<CascadingValue<C1Accordion>>(3);
             builder.AddAttribute(4, "Value", this);
             builder.AddAttribute(5, "IsFixed", true);
-            builder.AddAttribute(6, "ChildContent", ChildContent ?? RenderItemsSource);
+            builder.AddAttribute(6, "ChildContent", ChildContent);
             builder.CloseComponent();
             builder.CloseElement();
-        }
-
-        private void RenderItemsSource(RenderTreeBuilder builder)
-        {
-            if (ItemsSource == null)
-            {
-                return;
-            }
-            foreach (object item in ItemsSource)
-            {
-                builder.OpenComponent<AccordionItem>(0);
-                builder.AddAttribute(1, nameof(AccordionItem.Header), item);
-                builder.CloseComponent();
-            }
         }
 
         internal void Register(AccordionItem item)

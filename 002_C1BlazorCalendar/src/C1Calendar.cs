@@ -197,7 +197,7 @@ namespace C1.Blazor.Calendar
         /// Occurs when SelectedDate is changed.
         /// </summary>
         [Parameter]
-        public EventCallback<DateTime?> SelectedDateChanged { get; set; }
+        public EventCallback<DateTime> SelectedDateChanged { get; set; }
 
         internal EventHandler<ViewModeChangedEventArgs> ViewModeChangedHandler { get; set; }
 
@@ -205,7 +205,7 @@ namespace C1.Blazor.Calendar
         /// Occurs when DisplayDate is changed.
         /// </summary>
         [Parameter]
-        public EventCallback<DateTime> DisplayDateChanged { get; set; }
+        public EventHandler<PropertyChangedEventArgs<DateTime>> DisplayDateChanged { get; set; }
 
         /// <summary>
         /// Force adapter to recalculate, update and repaint UI.
@@ -538,9 +538,13 @@ namespace C1.Blazor.Calendar
         private void OnDisplayDateChanged(DateTime oldValue, DateTime newValue)
         {
 
-            if (DisplayDateChanged.HasDelegate)
+            if (DisplayDateChanged != null)
             {
-                DisplayDateChanged.InvokeAsync(DisplayDate);
+                DisplayDateChanged(this, new PropertyChangedEventArgs<DateTime>
+                {
+                    OldValue = oldValue,
+                    NewValue = DisplayDate
+                });
             }
             PreviousDisplayDate = DisplayDate;
             Refresh();
@@ -1726,7 +1730,7 @@ namespace C1.Blazor.Calendar
                     }
                     if (SelectedDateChanged.HasDelegate)
                     {
-                        SelectedDateChanged.InvokeAsync(SelectedDate);
+                        SelectedDateChanged.InvokeAsync(date);
                     }
 
                     Refresh();

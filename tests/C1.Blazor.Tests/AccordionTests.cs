@@ -92,19 +92,13 @@ public class AccordionTests : C1TestContext
     }
 
     [Fact]
-    public void Accordion_ItemsSourceGivesHeaders_ChildContentWins_IconStyleApplies()
+    public void Accordion_ExpandIconStyleAppliesToTheItems()
     {
-        var fromSource = Render<C1Accordion>(p => p
-            .Add(a => a.ItemsSource, new[] { "One", "Two" })
-            .Add(a => a.ExpandIconStyle, new C1Style { Width = 20.0, Height = 20.0 }));
-        Assert.Equal(new[] { "One", "Two" }, fromSource.FindAll(".c1-toggle-button").Select(b => b.TextContent.Trim()));
-        Assert.Contains("width:20px", fromSource.Find(".c1-toggle-button svg").GetAttribute("style"));
-
-        var withChildren = RenderAccordion(ExpandMode.Any, new[] { "ignored" });
-        Assert.Equal(new[] { "A", "B", "C" }, withChildren.FindAll(".c1-toggle-button").Select(b => b.TextContent.Trim()));
+        var cut = RenderAccordion(ExpandMode.Any, new C1Style { Width = 20.0, Height = 20.0 });
+        Assert.Contains("width:20px", cut.Find(".c1-toggle-button svg").GetAttribute("style"));
     }
 
-    private IRenderedComponent<C1Accordion> RenderAccordion(ExpandMode mode, string[] itemsSource = null)
+    private IRenderedComponent<C1Accordion> RenderAccordion(ExpandMode mode, C1Style expandIconStyle = null)
     {
         RenderFragment items = builder =>
         {
@@ -118,7 +112,7 @@ public class AccordionTests : C1TestContext
         };
         return Render<C1Accordion>(p => p
             .Add(a => a.ExpandMode, mode)
-            .Add(a => a.ItemsSource, itemsSource)
+            .Add(a => a.ExpandIconStyle, expandIconStyle)
             .Add(a => a.ChildContent, items));
     }
 

@@ -44,7 +44,7 @@ public class CalendarTests : C1TestContext
     public void ClickingADay_SelectsAndHighlightsIt_AndRaisesSelectedDateChanged()
     {
         DateTime? changed = null;
-        var cut = RenderCalendar(p => p.Add(c => c.SelectedDateChanged, (DateTime? d) => changed = d));
+        var cut = RenderCalendar(p => p.Add(c => c.SelectedDateChanged, (DateTime d) => changed = d));
 
         Day(cut, 15).Click();
 
@@ -60,7 +60,7 @@ public class CalendarTests : C1TestContext
     public void NavigationArrows_StepMonthByMonth()
     {
         DateTime displayed = default;
-        var cut = RenderCalendar(p => p.Add(c => c.DisplayDateChanged, (DateTime d) => displayed = d));
+        var cut = RenderCalendar(p => p.Add(c => c.DisplayDateChanged, (s, e) => displayed = e.NewValue));
         Assert.Equal(MonthTitle(May2024), Header(cut));
 
         cut.FindAll(".c1-calendar-header-right .c1-calendar-header-panel-navigation")[2].Click();

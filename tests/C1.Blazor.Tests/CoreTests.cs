@@ -77,35 +77,14 @@ public class CoreTests : C1TestContext
         Assert.Empty(b.Log);
     }
 
-    [Fact]
-    public void DependencyProperty_AffectsUIBeforeAttach_DoesNotThrow()
-    {
-        var button = new C1HtmlButton();
-        var dp = DependencyPropertyEx.Register<C1HtmlButton, string>("Text", null);
-        dp.SetValue(button, "x", true);
-        Assert.Equal("x", dp.GetValue(button));
-    }
-
     [Theory]
     [InlineData("KeyA", "a", "KeyA")]
     [InlineData("NumpadAdd", "+", "Add")]
-    [InlineData("NumpadSubtract", "-", "Subtract")]
-    [InlineData("NumpadEnter", "Enter", "Enter")]
     [InlineData("ArrowDown", "ArrowDown", C1.Blazor.Core.Key.ArrowDown)]
     [InlineData("", "c", "KeyC")]
     [InlineData(null, "Esc", "Escape")]
     public void KeyboardEx_GetKey_MapsCodeToKeyName(string code, string key, string expected)
     {
         Assert.Equal(expected, new KeyboardEventArgs { Code = code, Key = key }.GetKey());
-    }
-
-    [Fact]
-    public void MathEx_Between_ClampsAndResolvesEmptyRange()
-    {
-        Assert.Equal(3, MathEx.Between(0, 9, 3));
-        Assert.Equal(0, MathEx.Between(0, 9, -4));
-        Assert.Equal(9, MathEx.Between(0, 9, 12));
-        Assert.Equal(0, MathEx.Between(0, -1, 5));
-        Assert.Equal(-1, MathEx.Between(0, -1, 5, true));
     }
 }

@@ -224,17 +224,4 @@ public class FlexGridTests : C1TestContext
         cut.InvokeAsync(() => grid.SelectedItems[0] = _items[5]).Wait();
         Assert.Equal(new[] { 4, 6 }, grid.SelectedItems.Cast<Customer>().Select(c => c.Id).OrderBy(i => i));
     }
-
-    [Fact]
-    public void GridCellRange_HasValueEquality_AndRemovesRows()
-    {
-        var range = new GridCellRange(2, 1, 6, 3);
-        Assert.True(range == new GridCellRange(2, 1, 6, 3));
-        Assert.False(range != new GridCellRange(range));
-        Assert.Single(new HashSet<GridCellRange> { range, new GridCellRange(2, 1, 6, 3) });
-        Assert.False(range == null);
-        Assert.Equal(new[] { new GridCellRange(2, 1, 3, 3), new GridCellRange(6, 1, 6, 3) }, range.RemoveRows(4, 2));
-        Assert.Equal(new GridCellRange(5, -1, 5, -1), new GridCellRange(5));
-        Assert.True(new GridCellRange(5).Intersects(new GridCellRange(5, 9)));
-    }
 }

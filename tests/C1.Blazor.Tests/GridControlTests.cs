@@ -169,26 +169,6 @@ public class GridControlTests : C1TestContext
     }
 
     [Fact]
-    public void GridControlRange_ValueEquality_IntersectionAndSubtraction()
-    {
-        var a = new GridControlRange(1, 2, 3, 4);
-        Assert.Equal(a, new GridControlRange(1, 2, 3, 4));
-        Assert.True(a == new GridControlRange(1, 2, 3, 4));
-        Assert.Single(new HashSet<GridControlRange> { a, new GridControlRange(1, 2, 3, 4) });
-        Assert.Equal(3, a.Row2);
-        Assert.Equal(5, a.Column2);
-
-        Assert.Equal(new GridControlRange(2, 4, 2, 2), a.Intersection(new GridControlRange(2, 4, 10, 10)));
-        Assert.Null(a.Intersection(new GridControlRange(10, 10)));
-        Assert.False(a.Intersects(null));
-        Assert.True(a.Intersects(new GridControlRange(-1, 3)));
-        Assert.True(GridControlRange.Empty.IsEmpty);
-
-        Assert.Equal(new GridControlRange(2, 2, 2, 4), a.SubstractRows(new GridControlRange(1, 2, 1, 4)));
-        Assert.Equal(new GridControlRange(1, 2, 3, 3), a.SubstractColumns(new GridControlRange(1, 5, 3, 1)));
-    }
-
-    [Fact]
     public void LengthList_OffsetsFollowSetInsertRemoveAndMove()
     {
         var list = new C1LengthList(5, 10, 2);

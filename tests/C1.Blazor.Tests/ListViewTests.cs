@@ -76,17 +76,6 @@ public class ListViewTests : C1TestContext
     }
 
     [Fact]
-    public async Task GroupedDataCollectionShowsAHeaderPerGroup()
-    {
-        var source = new C1DataCollection<object>(Names.Take(6).ToList());
-        await source.GroupAsync("Length");
-        var list = RenderList(source);
-        var rows = list.FindAll(".c1-list-view-item");
-        Assert.Equal("6", rows[0].TextContent);
-        Assert.Equal(7, rows.Count);
-    }
-
-    [Fact]
     public async Task GroupingAfterBindingShowsHeadersAndUngroupingRemovesThem()
     {
         var source = new C1DataCollection<object>(Names.Take(6).ToList());

@@ -176,7 +176,7 @@ public class C1DatePicker : C1DateTimeBase<DateTime?>
         return builder =>
         {
             builder.OpenComponent<C1Calendar>(1);
-            builder.AddAttribute(2, nameof(C1Calendar.SelectedDateChanged), EventCallback.Factory.Create<DateTime?>(this, value =>
+            builder.AddAttribute(2, nameof(C1Calendar.SelectedDateChanged), EventCallback.Factory.Create<DateTime>(this, value =>
             {
                 if (C1Calendar != null)
                 {

@@ -224,7 +224,7 @@ namespace C1.Blazor.DateTimeEditors
 				if (IsDropDownOpen)
 				{
 					builder.OpenComponent<C1Calendar>(1);
-					builder.AddAttribute(2, nameof(C1Calendar.SelectedDateChanged), EventCallback.Factory.Create<DateTime?>(this, value =>
+					builder.AddAttribute(2, nameof(C1Calendar.SelectedDateChanged), EventCallback.Factory.Create<DateTime>(this, value =>
 					{
 						if (C1Calendar != null)
 						{

@@ -352,7 +352,7 @@ namespace C1.Blazor.DateTimeEditors
         private void RenderCalendarFragment(RenderTreeBuilder treeBuilder)
         {
             treeBuilder.OpenComponent<C1Calendar>(1);
-            treeBuilder.AddAttribute(2, "SelectedDateChanged", EventCallback.Factory.Create<DateTime?>(this, (DateTime? date) => HandlePartialValue(date.Value)));
+            treeBuilder.AddAttribute(2, "SelectedDateChanged", EventCallback.Factory.Create<DateTime>(this, HandlePartialValue));
             treeBuilder.AddAttribute(4, nameof(C1Calendar.SelectedDate), Value);
             treeBuilder.AddAttribute(5, nameof(C1Calendar.NextIconTemplate), NextIconTemplate);
             treeBuilder.AddAttribute(6, nameof(C1Calendar.PrevIconTemplate), PrevIconTemplate);
