@@ -70,7 +70,7 @@ namespace C1.Blazor.Calendar
                 return;
             }
             var date = Step(start.Value, step);
-            while (date.HasValue && PureCalendar.IsDisabled(date))
+            while (date.HasValue && (PureCalendar.IsDisabled(date) || calendar.ItemValidator?.Invoke(date.Value) == false))
             {
                 date = Step(date.Value, step);
             }
@@ -114,7 +114,7 @@ namespace C1.Blazor.Calendar
             DateTime? current = date;
             while (current.HasValue && current.Value <= calendar.ActualMaxDate)
             {
-                if (current.Value >= calendar.ActualMinDate)
+                if (current.Value >= calendar.ActualMinDate && calendar.ItemValidator?.Invoke(current.Value) != false)
                 {
                     return current;
                 }

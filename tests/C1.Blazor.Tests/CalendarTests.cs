@@ -190,6 +190,20 @@ public class CalendarTests : C1TestContext
     }
 
     [Fact]
+    public void ArrowKeys_StepOverTheDaysItemValidatorRefuses()
+    {
+        var cut = RenderCalendar(p => p
+            .Add(c => c.SelectedDate, new DateTime(2024, 5, 15))
+            .Add(c => c.ItemValidator, d => d.Day != 16));
+        var init = JSInterop.Invocations["C1.C1Calendar.initC1Calendar"].Single();
+        var reference = ((DotNetObjectReference<C1CalendarReference>)init.Arguments[1]).Value;
+
+        cut.InvokeAsync(() => reference.OnKeyDown("ArrowRight", "ArrowRight", false, false, false, false));
+        cut.InvokeAsync(() => reference.OnKeyUp("ArrowRight", "ArrowRight", false, false, false, false));
+        cut.WaitForAssertion(() => Assert.Equal(new DateTime(2024, 5, 17), cut.Instance.SelectedDate));
+    }
+
+    [Fact]
     public void ChangingParametersAfterTheFirstRender_RepaintsTheDays()
     {
         var cut = RenderCalendar();
