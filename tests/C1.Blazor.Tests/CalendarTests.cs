@@ -44,7 +44,7 @@ public class CalendarTests : C1TestContext
     public void ClickingADay_SelectsAndHighlightsIt_AndRaisesSelectedDateChanged()
     {
         DateTime? changed = null;
-        var cut = RenderCalendar(p => p.Add(c => c.SelectedDateChanged, (DateTime? d) => changed = d));
+        var cut = RenderCalendar(p => p.Add(c => c.SelectedDateChanged, (DateTime d) => changed = d));
 
         Day(cut, 15).Click();
 
@@ -60,7 +60,7 @@ public class CalendarTests : C1TestContext
     public void NavigationArrows_StepMonthByMonth()
     {
         DateTime displayed = default;
-        var cut = RenderCalendar(p => p.Add(c => c.DisplayDateChanged, (DateTime d) => displayed = d));
+        var cut = RenderCalendar(p => p.Add(c => c.DisplayDateChanged, (s, e) => displayed = e.NewValue));
         Assert.Equal(MonthTitle(May2024), Header(cut));
 
         cut.FindAll(".c1-calendar-header-right .c1-calendar-header-panel-navigation")[2].Click();
@@ -187,6 +187,20 @@ public class CalendarTests : C1TestContext
         cut.InvokeAsync(() => reference.OnKeyUp("ArrowDown", "ArrowDown", false, false, false, false));
         cut.WaitForAssertion(() => Assert.Equal(new[] { "22" }, Selected(cut)));
         Assert.Equal(new DateTime(2024, 5, 22), cut.Instance.SelectedDate);
+    }
+
+    [Fact]
+    public void ArrowKeys_StepOverTheDaysItemValidatorRefuses()
+    {
+        var cut = RenderCalendar(p => p
+            .Add(c => c.SelectedDate, new DateTime(2024, 5, 15))
+            .Add(c => c.ItemValidator, d => d.Day != 16));
+        var init = JSInterop.Invocations["C1.C1Calendar.initC1Calendar"].Single();
+        var reference = ((DotNetObjectReference<C1CalendarReference>)init.Arguments[1]).Value;
+
+        cut.InvokeAsync(() => reference.OnKeyDown("ArrowRight", "ArrowRight", false, false, false, false));
+        cut.InvokeAsync(() => reference.OnKeyUp("ArrowRight", "ArrowRight", false, false, false, false));
+        cut.WaitForAssertion(() => Assert.Equal(new DateTime(2024, 5, 17), cut.Instance.SelectedDate));
     }
 
     [Fact]
