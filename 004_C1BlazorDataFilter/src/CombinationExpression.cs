@@ -54,16 +54,13 @@ namespace C1.Blazor.DataFilter
         public ObservableCollection<Expression> Expressions { get; } = new ObservableCollection<Expression>();
 
         /// <summary>
-        /// Removes the conditions of this expression; a nested combination (the link to the next row) stays.
+        /// Clears the values of the conditions of this expression; their operations and a nested combination (the link to the next row) stay.
         /// </summary>
         public void ClearExpressions()
         {
-            for (int i = Expressions.Count - 1; i >= 0; i--)
+            foreach (var operation in Expressions.OfType<OperationExpression>())
             {
-                if (!(Expressions[i] is CombinationExpression))
-                {
-                    Expressions.RemoveAt(i);
-                }
+                operation.Value = null;
             }
         }
 

@@ -129,7 +129,7 @@ namespace C1.Blazor.DataFilter
             object value;
             if (typeof(T) == typeof(DateTime))
             {
-                value = new DateTime((long)d);
+                value = new DateTime((long)d).Date; // the day the label shows
             }
             else if (typeof(T) == typeof(DateTimeOffset))
             {

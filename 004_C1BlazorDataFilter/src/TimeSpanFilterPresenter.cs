@@ -1,4 +1,5 @@
 using C1.Blazor.Core;
+using C1.Blazor.DateTimeEditors.Views;
 using C1.Blazor.Input;
 using C1.CodeGeneration;
 using Microsoft.AspNetCore.Components;
@@ -80,8 +81,8 @@ namespace C1.Blazor.DataFilter
         {
             return builder =>
             {
-                builder.OpenComponent<C1TextBox>(0);
-                    builder.AddAttribute(1, "TextChanged", EventCallback.Factory.Create<string>(this, async text =>
+                builder.OpenComponent<DateTimeTextBox>(0);
+                    builder.AddAttribute(1, "FinishedTextChange", EventCallback.Factory.Create<string>(this, async text =>
                     {
                         if (string.IsNullOrWhiteSpace(text))
                         {

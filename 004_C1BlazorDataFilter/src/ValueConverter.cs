@@ -95,9 +95,9 @@ namespace C1.Blazor.DataFilter
 
 		internal static double ToDouble(object o)
 		{
-			if (o is double dt)
+			if (o is double or float or decimal or long or ulong or int or uint or short or ushort or byte or sbyte)
 			{
-				return dt;
+				return Convert.ToDouble(o);
 			}
 
 			if (o is string s &&

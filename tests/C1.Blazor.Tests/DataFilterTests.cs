@@ -264,9 +264,54 @@ public class DataFilterTests : C1TestContext
         };
         var cut = RenderFilter(tracks, dataFilters: declared);
 
-        cut.Find(".c1-conditional-filter-presenter input").Input("00:04:00");
+        cut.Find(".c1-conditional-filter-presenter input").Input("0");
+        cut.Find(".c1-conditional-filter-presenter input").Input("00:04");
+        Assert.Equal("00:04", cut.Find(".c1-conditional-filter-presenter input").GetAttribute("value"));
+        Assert.Equal(2, cut.Instance.DataCollection.Count);
+        cut.Find(".c1-conditional-filter-presenter input").KeyDown("Enter");
 
         cut.WaitForAssertion(() => Assert.Equal("B", Assert.Single(cut.Instance.DataCollection.Cast<Track>()).Title));
         Assert.Contains("Greater than", cut.Find(".c1-conditional-filter-presenter").TextContent);
+    }
+
+    public class Stock
+    {
+        public int Qty { get; set; }
+    }
+
+    [Fact]
+    public void NumericFilter_ShowsAnIntCondition_AndEmptyingKeepsTheOperation()
+    {
+        var source = new C1DataCollection<object>(Enumerable.Range(10, 20).Select(i => new Stock { Qty = i }).ToList());
+        source.FilterAsync(new FilterOperationExpression("Qty", FilterOperation.GreaterThan, 20)).Wait();
+        RenderFragment declared = b =>
+        {
+            b.OpenComponent<NumericFilter>(0);
+            b.AddAttribute(1, nameof(NumericFilter.PropertyName), "Qty");
+            b.CloseComponent();
+        };
+        var cut = RenderFilter(source, dataFilters: declared);
+        Assert.Equal("20", cut.Find(".c1-conditional-filter-presenter input").GetAttribute("value"));
+
+        cut.Find(".c1-conditional-filter-presenter input").Input("");
+        cut.Find(".c1-conditional-filter-presenter input").KeyDown("Enter");
+        cut.WaitForAssertion(() => Assert.Equal(20, cut.Instance.DataCollection.Count));
+        cut.Find(".c1-conditional-filter-presenter input").Input("25");
+        cut.Find(".c1-conditional-filter-presenter input").KeyDown("Enter");
+
+        cut.WaitForAssertion(() => Assert.Equal(new[] { 26, 27, 28, 29 }, cut.Instance.DataCollection.Cast<Stock>().Select(s => s.Qty)));
+        Assert.Contains("Greater than", cut.Find(".c1-conditional-filter-presenter").TextContent);
+    }
+
+    [Fact]
+    public void DraggingTheReleasedRange_BoundsAtTheShownDay()
+    {
+        var cut = RenderFilter(MakeProducts());
+        var released = (DateTimeRangeFilter)cut.Instance.Filters[4];
+
+        cut.FindAll(".c1-range-filter-presenter")[1].QuerySelector("input.c1-range-lower").Change(new DateTime(2024, 1, 15, 12, 0, 0).Ticks.ToString());
+
+        Assert.Equal(new DateTime(2024, 1, 15), released.LowerValue);
+        Assert.Equal(new DateTime(2024, 1, 15), Shown(cut)[0].Released);
     }
 }

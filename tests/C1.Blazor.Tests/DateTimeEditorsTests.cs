@@ -83,6 +83,25 @@ public class DateTimeEditorsTests : C1TestContext
     }
 
     [Fact]
+    public void DateRangePicker_ClosingWithARangeOnlyStarted_KeepsTheBoundRange()
+    {
+        var ranges = new List<DateRange>();
+        var bound = new DateRange { Start = new DateTime(2025, 3, 8), End = new DateTime(2025, 3, 17) };
+        var cut = Render<C1DateRangePicker>(p => p
+            .Add(d => d.Value, bound)
+            .Add(d => d.ValueChanged, (DateRange r) => ranges.Add(r)));
+        cut.Find("button.c1-dropdown-button").Click();
+
+        ClickDay(cut, 22);
+        Assert.Equal((new DateTime(2025, 3, 8), new DateTime(2025, 3, 17)), (bound.Start, bound.End));
+        cut.Find("button.c1-dropdown-button").Click();
+
+        Assert.False(cut.Instance.IsDropDownOpen);
+        Assert.Empty(ranges);
+        Assert.Equal("03/08/2025 - 03/17/2025", cut.Find("input").GetAttribute("value"));
+    }
+
+    [Fact]
     public void DateTimePicker_TypedDateAndTimeSetValue_OutOfRangeRollsBack()
     {
         var values = new List<DateTime?>();

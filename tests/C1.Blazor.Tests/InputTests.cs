@@ -39,7 +39,7 @@ public class InputTests : C1TestContext
     }
 
     [Fact]
-    public void NumericBox_CommitsOnFinishKeyOnly_ClampsAndSteps()
+    public void NumericBox_CommitsOnFinishKeyOrLeaving_ClampsAndSteps()
     {
         var values = new List<double?>();
         var cut = Render<C1NumericBox<double?>>(p => p
@@ -54,7 +54,7 @@ public class InputTests : C1TestContext
         Assert.Equal("5.0", input.GetAttribute("value"));
 
         cut.Find("input").Input("42");
-        cut.Find("input").Blur();
+        cut.Find("input").KeyDown("Tab");
         Assert.Empty(values);
 
         cut.Find("input").KeyDown("Enter");
@@ -72,6 +72,9 @@ public class InputTests : C1TestContext
         cut.Find("input").Input("");
         cut.Find("input").KeyDown("Enter");
         Assert.Null(values.Last());
+        cut.Find("input").Input("7");
+        cut.Find("input").Blur();
+        Assert.Equal(7d, values.Last());
     }
 
     [Fact]

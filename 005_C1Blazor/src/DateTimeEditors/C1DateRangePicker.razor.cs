@@ -17,6 +17,7 @@ namespace C1.Blazor.DateTimeEditors
 		private string _typingValue = "";
 		private bool _isTyping = false;
 		private DateRange? _typingInitialDateRangeValue = null;
+		private DateRange? _pickingInitialDateRangeValue = null;
 
 		/// <summary>
 		/// Gets or sets the <see cref="DateRange"/> value, containing a selection of <see cref="DateTime"/> values.
@@ -315,7 +316,30 @@ namespace C1.Blazor.DateTimeEditors
 		/// </summary>
 		protected void SubmitChange(DateTime? dateValue)
 		{
+			// the days are picked on a copy: the bound range changes only when a completed range is reported
+			_pickingInitialDateRangeValue ??= Value;
+			SetValueSilently((DateRange)Value.Clone());
 			Value.SetSequence(dateValue);
+			if (Value.HasValue)
+			{
+				_pickingInitialDateRangeValue = null;
+			}
+		}
+
+		/// <summary>
+		/// Puts back the range there was when the drop-down closes with a new range only started.
+		/// </summary>
+		protected override std.Threading.Tasks.Task OnIsDropDownOpenChanged()
+		{
+			if (!IsDropDownOpen && _pickingInitialDateRangeValue != null)
+			{
+				if (!Value.HasValue)
+				{
+					SetValueSilently(_pickingInitialDateRangeValue);
+				}
+				_pickingInitialDateRangeValue = null;
+			}
+			return base.OnIsDropDownOpenChanged();
 		}
 
 		private void TriggerChangeEvents()

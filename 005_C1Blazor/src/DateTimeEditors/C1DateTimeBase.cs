@@ -290,6 +290,16 @@ namespace C1.Blazor.DateTimeEditors
         /// </summary>
         internal abstract void NotifyChange();
 
+        /// <summary>
+        /// Sets <see cref="Value"/> without reporting it as the user's change.
+        /// </summary>
+        private protected void SetValueSilently(T value)
+        {
+            _settingParameters = true;
+            Value = value;
+            _settingParameters = false;
+        }
+
         #endregion
     }
 }

@@ -10,7 +10,7 @@ namespace C1.Blazor.Input
 {
     /// <summary>
     /// A numeric input: shows <see cref="Value"/> with <see cref="Format"/>, parses what the user types when one of the
-    /// <see cref="FinishEditingKeys"/> commits it, keeps it within <see cref="Min"/> and <see cref="Max"/>, and steps it by
+    /// <see cref="FinishEditingKeys"/> or leaving the box commits it, keeps it within <see cref="Min"/> and <see cref="Max"/>, and steps it by
     /// <see cref="Step"/> with the up and down arrow keys.
     /// </summary>
     /// <typeparam name="T">The numeric type of the value, nullable or not (for example <c>double?</c>).</typeparam>
@@ -81,7 +81,7 @@ namespace C1.Blazor.Input
         }
 
         /// <summary>
-        /// Gets or sets the user actions that commit the typed text (all of them when null).
+        /// Gets or sets the keys that commit the typed text (all of them when null); leaving the box always commits it.
         /// </summary>
         [Parameter]
         public NumericBoxFinishEditingKey[] FinishEditingKeys { get; set; }
@@ -211,11 +211,11 @@ namespace C1.Blazor.Input
         }
 
         /// <summary>
-        /// Commits when losing the focus is a finish key.
+        /// Commits the typed text when the box loses the focus.
         /// </summary>
         protected override async Task OnLostFocusAsync(FocusEventArgs e)
         {
-            if (!IsReadOnly && IsFinishKey(NumericBoxFinishEditingKey.LostFocus))
+            if (!IsReadOnly)
             {
                 await CommitAsync();
             }

@@ -1,7 +1,7 @@
 namespace C1.Blazor.Input
 {
     /// <summary>
-    /// Specifies the user actions that commit the value typed in a <see cref="C1NumericBox{T}"/>.
+    /// Specifies the keys that commit the value typed in a <see cref="C1NumericBox{T}"/>.
     /// </summary>
     public enum NumericBoxFinishEditingKey
     {
@@ -13,11 +13,6 @@ namespace C1.Blazor.Input
         /// <summary>
         /// The Tab key commits the value.
         /// </summary>
-        Tab,
-
-        /// <summary>
-        /// Leaving the box (losing the focus) commits the value.
-        /// </summary>
-        LostFocus
+        Tab
     }
 }
