@@ -266,7 +266,7 @@ public class DataFilterTests : C1TestContext
 
         cut.Find(".c1-conditional-filter-presenter input").Input("0");
         cut.Find(".c1-conditional-filter-presenter input").Input("00:04");
-        Assert.Equal("00:04", cut.Find(".c1-conditional-filter-presenter input").GetAttribute("value"));
+        cut.WaitForAssertion(() => Assert.Equal("00:04", cut.FindComponent<C1.Blazor.DateTimeEditors.Views.DateTimeTextBox>().Instance.Text));
         Assert.Equal(2, cut.Instance.DataCollection.Count);
         cut.Find(".c1-conditional-filter-presenter input").KeyDown("Enter");
 
