@@ -786,8 +786,9 @@
             });
         });
     };
-    // FlexGrid: drags the right border of a column header to resize the column, or the header itself to move the column.
-    // Calls dotNetRef.ResizeColumn(row, column, width) and DropColumn(row, from, to) (global indexes) when the drag ends.
+    // FlexGrid: drags the right border of a column header (the bottom border of a row header) to resize the column (row),
+    // or the header itself to move the column (row). Calls dotNetRef.ResizeColumn(row, column, width), DropColumn(row, from, to),
+    // ResizeRow(row, column, height) and DropRow(column, from, to) (global indexes) when the drag ends.
     C1.Grid.initGridManipulation = function (marker, gridId, dotNetRef) {
         var root = document.querySelector('.' + gridId);
         if (!root) {
@@ -797,7 +798,7 @@
 
         function headerOf(el) {
             for (; el && el !== root; el = el.parentElement) {
-                if (el.classList && el.classList.contains('flexgrid-column-header') && el.hasAttribute('col-index')) {
+                if (el.classList && (el.classList.contains('flexgrid-column-header') || el.classList.contains('flexgrid-row-header')) && el.hasAttribute('col-index')) {
                     return root.contains(el) ? el : null;
                 }
             }
@@ -808,9 +809,18 @@
             return parseInt(cell.getAttribute(name), 10);
         }
 
-        function nearRightEdge(cell, x) {
+        function isRowHeader(cell) {
+            return cell.classList.contains('flexgrid-row-header');
+        }
+
+        // near the right border of a column header, or the bottom border of a row header whose row can be resized
+        function nearEdge(cell, e) {
+            if (isRowHeader(cell)) {
+                var bottom = cell.getBoundingClientRect().bottom;
+                return cell.classList.contains('row-resizable') && e.clientY <= bottom + 1 && bottom - e.clientY <= EDGE && !/span\s+[2-9]/.test(cell.style.gridRow || '');
+            }
             var right = cell.getBoundingClientRect().right;
-            return x <= right + 1 && right - x <= EDGE && !/span\s+[2-9]/.test(cell.style.gridColumn || '');
+            return e.clientX <= right + 1 && right - e.clientX <= EDGE && !/span\s+[2-9]/.test(cell.style.gridColumn || '');
         }
 
         function overlay(rect, css) {
@@ -827,16 +837,17 @@
 
         function onPointerDown(e) {
             var cell = e.button === 0 ? headerOf(e.target) : null;
-            if (!cell || (!nearRightEdge(cell, e.clientX) && e.target.closest && e.target.closest('.column-header-options-container'))) {
+            if (!cell || (!nearEdge(cell, e) && e.target.closest && e.target.closest('.column-header-options-container'))) {
                 return;
             }
-            var rect = cell.getBoundingClientRect(), rootRect = root.getBoundingClientRect();
-            state = { cell: cell, rect: rect, x: e.clientX, y: e.clientY, row: index(cell, 'row-index'), col: index(cell, 'col-index') };
-            if (nearRightEdge(cell, e.clientX)) {
+            var rect = cell.getBoundingClientRect(), rootRect = root.getBoundingClientRect(), rows = isRowHeader(cell);
+            state = { cell: cell, rect: rect, x: e.clientX, y: e.clientY, row: index(cell, 'row-index'), col: index(cell, 'col-index'), rows: rows };
+            if (nearEdge(cell, e)) {
                 state.kind = 'resize';
-                state.line = overlay({ left: rect.right - 1, top: rect.top, width: 2, height: rootRect.bottom - rect.top }, 'flexgrid-resize-line');
+                state.line = overlay(rows ? { left: rect.left, top: rect.bottom - 1, width: rootRect.right - rect.left, height: 2 }
+                    : { left: rect.right - 1, top: rect.top, width: 2, height: rootRect.bottom - rect.top }, 'flexgrid-resize-line');
                 e.preventDefault();
-            } else if (cell.classList.contains('column-draggable')) {
+            } else if (cell.classList.contains(rows ? 'row-draggable' : 'column-draggable')) {
                 state.kind = 'pending';
             } else {
                 state = null;
@@ -848,27 +859,31 @@
 
         function dropTarget(e) {
             var target = headerOf(document.elementFromPoint(e.clientX, e.clientY));
-            return target && index(target, 'row-index') === state.row ? target : null;
+            return target && isRowHeader(target) === state.rows && (state.rows ? index(target, 'col-index') === state.col : index(target, 'row-index') === state.row) ? target : null;
         }
 
         function onDocumentMove(e) {
-            var dx = e.clientX - state.x;
-            if (state.kind === 'resize') {
+            var dx = e.clientX - state.x, dy = e.clientY - state.y;
+            if (state.kind === 'resize' && state.rows) {
+                state.line.style.top = (state.rect.top + Math.max(10, state.rect.height + dy) - 1) + 'px';
+            } else if (state.kind === 'resize') {
                 state.line.style.left = (state.rect.left + Math.max(10, state.rect.width + dx) - 1) + 'px';
-            } else if (state.kind === 'pending' && (Math.abs(dx) > 5 || Math.abs(e.clientY - state.y) > 5)) {
+            } else if (state.kind === 'pending' && (Math.abs(dx) > 5 || Math.abs(dy) > 5)) {
                 state.kind = 'drag';
                 state.ghost = overlay(state.rect, 'flexgrid-drag-ghost');
                 state.ghost.textContent = state.cell.textContent;
-                state.marker = overlay({ left: 0, top: state.rect.top, width: 2, height: state.rect.height }, 'flexgrid-drop-marker');
+                state.marker = overlay(state.rows ? { left: state.rect.left, top: 0, width: state.rect.width, height: 2 }
+                    : { left: 0, top: state.rect.top, width: 2, height: state.rect.height }, 'flexgrid-drop-marker');
             }
             if (state.kind === 'drag') {
-                state.ghost.style.left = (state.rect.left + dx) + 'px';
+                var from = state.rows ? state.row : state.col;
+                state.ghost.style[state.rows ? 'top' : 'left'] = (state.rows ? state.rect.top + dy : state.rect.left + dx) + 'px';
                 var target = dropTarget(e);
-                state.target = target ? index(target, 'col-index') : null;
+                state.target = target ? index(target, state.rows ? 'row-index' : 'col-index') : null;
                 if (target) {
                     var r = target.getBoundingClientRect();
                     state.marker.style.display = '';
-                    state.marker.style.left = ((state.target > state.col ? r.right : r.left) - 1) + 'px';
+                    state.marker.style[state.rows ? 'top' : 'left'] = ((state.rows ? (state.target > from ? r.bottom : r.top) : (state.target > from ? r.right : r.left)) - 1) + 'px';
                 } else {
                     state.marker.style.display = 'none';
                 }
@@ -885,8 +900,12 @@
                     el.remove();
                 }
             });
-            if (s.kind === 'resize') {
+            if (s.kind === 'resize' && s.rows) {
+                dotNetRef.invokeMethodAsync('ResizeRow', s.row, s.col, Math.max(10, s.rect.height + e.clientY - s.y)).catch(function () { });
+            } else if (s.kind === 'resize') {
                 dotNetRef.invokeMethodAsync('ResizeColumn', s.row, s.col, Math.max(10, s.rect.width + e.clientX - s.x)).catch(function () { });
+            } else if (s.kind === 'drag' && s.rows && s.target !== null && s.target !== undefined && s.target !== s.row) {
+                dotNetRef.invokeMethodAsync('DropRow', s.col, s.row, s.target).catch(function () { });
             } else if (s.kind === 'drag' && s.target !== null && s.target !== undefined && s.target !== s.col) {
                 dotNetRef.invokeMethodAsync('DropColumn', s.row, s.col, s.target).catch(function () { });
             }
@@ -900,7 +919,7 @@
         function onPointerMove(e) {
             if (!state) {
                 var cell = headerOf(e.target);
-                root.style.cursor = cell && nearRightEdge(cell, e.clientX) ? 'col-resize' : '';
+                root.style.cursor = cell && nearEdge(cell, e) ? (isRowHeader(cell) ? 'row-resize' : 'col-resize') : '';
                 if (cell) {
                     // the header's own cursor (pointer, c1.css) hides the root's
                     cell.style.cursor = root.style.cursor;

@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using C1.DataCollection;
 
 namespace C1.Blazor.Grid
@@ -42,6 +44,11 @@ namespace C1.Blazor.Grid
                 return row;
             }
         }
+
+        // a row moves with its item in the data collection
+        public override bool CanMove(int fromIndex, int toIndex) => _source.CanMove(fromIndex, toIndex);
+
+        public override Task MoveAsync(int fromIndex, int toIndex, CancellationToken cancellationToken = default) => _source.MoveAsync(fromIndex, toIndex, cancellationToken);
 
         public override IEnumerable<ILoadedItem<GridRow>> GetLoadedItems(int? fromIndex = null, int? toIndex = null)
         {

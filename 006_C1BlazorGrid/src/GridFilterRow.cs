@@ -190,7 +190,7 @@ namespace C1.Blazor.Grid
                 builder.AddAttribute(15, nameof(GridFilterCell.UseAutoComplete), AutoComplete);
                 builder.AddAttribute(16, nameof(GridFilterCell.AutoComplete), new EventHandler<TextBoxAutoCompleteEventArgs>(OnAutoComplete));
                 builder.AddAttribute(17, nameof(GridFilterCell.Foreground), ActualRowHeaderForeground);
-                builder.AddAttribute(18, nameof(GridFilterCell.OptionsIconTemplate), column.FilterDataCollection.GetFilterExpression() != null ? Grid.FilterIconTemplate : Grid.ColumnOptionsIconTemplate);
+                builder.AddAttribute(18, nameof(GridFilterCell.OptionsIconTemplate), IsFiltered(column.Binding, column.FilterDataCollection.GetFilterExpression()) ? Grid.FilterIconTemplate : Grid.ColumnOptionsIconTemplate);
                 builder.AddAttribute(19, nameof(GridFilterCell.Padding), Grid.CellPadding);
                 builder.CloseComponent();
             };
@@ -199,6 +199,14 @@ namespace C1.Blazor.Grid
         internal override bool IsDataRow()
         {
             return false;
+        }
+
+        // whether the filter holds an expression in the scope of the column (at the top level or in the top-level And list)
+        private static bool IsFiltered(string filterPath, FilterExpression expression)
+        {
+            return expression is FilterNaryExpression naryExpression && naryExpression.FilterCombination == FilterCombination.And
+                ? naryExpression.Expressions.Any(exp => IsFiltered(filterPath, exp))
+                : expression.RemoveExpressionInScope(filterPath) != expression;
         }
 
         private bool AllowFilteringColumn(GridColumn col)

@@ -238,6 +238,8 @@ namespace C1.Blazor.Grid
                 if (column.Index == Grid.ActualTreeColumnIndex)
                 {
                     style.JustifyContent = null;
+                    // the cell's own padding (6px), which the tree indent adds to
+                    style.Padding ??= new C1Thickness(6, 0, 6, 0);
                 }
             }
         }

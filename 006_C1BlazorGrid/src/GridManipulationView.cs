@@ -7,9 +7,10 @@ using Microsoft.JSInterop;
 namespace C1.Blazor.Grid
 {
     /// <summary>
-    /// Lets the user resize columns by dragging the right border of their headers (<see cref="FlexGrid.AllowResizing"/>)
-    /// and move columns by dragging their headers (<see cref="FlexGrid.AllowDragging"/>). The pointer is tracked by the
-    /// grid's script (<c>C1.Grid.initGridManipulation</c>), which calls back when a drag ends.
+    /// Lets the user resize columns and rows by dragging the right border of their column headers or the bottom border of
+    /// their row headers (<see cref="FlexGrid.AllowResizing"/>), and move them by dragging these headers
+    /// (<see cref="FlexGrid.AllowDragging"/>). The pointer is tracked by the grid's script (<c>C1.Grid.initGridManipulation</c>),
+    /// which calls back when a drag ends.
     /// </summary>
     internal class GridManipulationView : ComponentBase, IDisposable
     {
@@ -98,6 +99,59 @@ namespace C1.Blazor.Grid
                 if (from != to && adapter.CanDragColumn(row, from) && adapter.CanDropColumn(from, to))
                 {
                     await adapter.DropColumnAsync(from, to);
+                    dropped = true;
+                }
+            });
+            return dropped;
+        }
+
+        /// <summary>
+        /// Called by the script when the bottom border of a row header was dragged: sets the height of the row.
+        /// </summary>
+        /// <param name="row">The global index of the row.</param>
+        /// <param name="column">The global index of the header column.</param>
+        /// <param name="height">The new height in pixels.</param>
+        [JSInvokable]
+        public async Task<bool> ResizeRow(int row, int column, double height)
+        {
+            bool resized = false;
+            await InvokeAsync(() =>
+            {
+                var adapter = Grid.CellFactory;
+                if (!adapter.CanSetRowHeight(row, column))
+                {
+                    return;
+                }
+                var range = new GridControlRange(row, column, 1, 1);
+                var resizing = new GridControlRangeEventArgs(true, range);
+                adapter.OnResizingRow(resizing);
+                if (resizing.Cancel)
+                {
+                    return;
+                }
+                adapter.SetRowHeight(row, Math.Max(height, 0));
+                adapter.OnResizedRow(new GridControlRangeEventArgs(false, range));
+                resized = true;
+            });
+            return resized;
+        }
+
+        /// <summary>
+        /// Called by the script when a row header was dropped over another row: moves the row there.
+        /// </summary>
+        /// <param name="column">The global index of the header column.</param>
+        /// <param name="from">The global index of the dragged row.</param>
+        /// <param name="to">The global index of the row where it was dropped.</param>
+        [JSInvokable]
+        public async Task<bool> DropRow(int column, int from, int to)
+        {
+            bool dropped = false;
+            await InvokeAsync(async () =>
+            {
+                var adapter = Grid.CellFactory;
+                if (from != to && adapter.CanDragRow(from, column) && adapter.CanDropRow(from, to))
+                {
+                    await adapter.DropRowAsync(from, to);
                     dropped = true;
                 }
             });

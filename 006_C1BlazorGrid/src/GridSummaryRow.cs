@@ -69,6 +69,9 @@ namespace C1.Blazor.Grid
 
         private readonly Dictionary<GridColumn, GridAggregate> _aggregates = new Dictionary<GridColumn, GridAggregate>();
 
+        // the footer summary cells, whose options menus close once an aggregate is picked
+        private readonly Dictionary<GridColumn, GridSummaryCell> _cells = new Dictionary<GridColumn, GridSummaryCell>();
+
         internal override bool IsDataRow()
         {
             return false;
@@ -113,7 +116,6 @@ namespace C1.Blazor.Grid
         private RenderFragment GetSummaryCellFragment(GridColumn column)
         {
             var text = GetCellText(GridCellType.ColumnFooter, column);
-            GridSummaryCell cell = null;
             RenderFragment menu = builder =>
             {
                 builder.OpenElement(0, "div");
@@ -129,7 +131,7 @@ namespace C1.Blazor.Grid
                     builder.AddAttribute(4, "onclick", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(Grid, () =>
                     {
                         _aggregates[column] = aggregate;
-                        if (cell != null)
+                        if (_cells.TryGetValue(column, out var cell))
                         {
                             cell.IsOptionsDropDownOpen = false;
                         }
@@ -148,7 +150,7 @@ namespace C1.Blazor.Grid
                 builder.AddAttribute(3, nameof(GridSummaryCell.OptionsMenuVisibility), Grid.ColumnOptionsMenuVisibility);
                 builder.AddAttribute(4, nameof(GridSummaryCell.OptionsIconTemplate), Grid.ColumnOptionsIconTemplate);
                 builder.AddAttribute(5, nameof(GridSummaryCell.OptionsDropDownContent), menu);
-                builder.AddComponentReferenceCapture(6, c => cell = (GridSummaryCell)c);
+                builder.AddComponentReferenceCapture(6, c => _cells[column] = (GridSummaryCell)c);
                 builder.CloseComponent();
             };
         }

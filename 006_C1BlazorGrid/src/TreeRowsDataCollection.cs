@@ -140,8 +140,8 @@ namespace C1.Blazor.Grid
                 base.PrepareCellStyle(cellType, column, style, internalBorders);
                 if (cellType == GridCellType.Cell && column.Index == Grid.ActualTreeColumnIndex)
                 {
-                    // as for the expandable rows: the cell's own padding (6px) while the tree indent adds none
-                    var padding = style.Padding ?? new C1Thickness(Level == 0 ? 6 : 0, 0, 6, 0);
+                    // as for the expandable rows: the cell's own padding (6px), which the tree indent adds to
+                    var padding = style.Padding ?? new C1Thickness(6, 0, 6, 0);
                     style.Padding = new C1Thickness(padding.Left + EXPAND_BUTTON_WIDTH, padding.Top, padding.Right, padding.Bottom);
                 }
             }

@@ -348,6 +348,8 @@ namespace C1.Blazor.Grid
                             cellClass.Append(" column-draggable");
                         if (dragRow)
                             cellClass.Append(" row-draggable");
+                        if (Adapter.CanSetRowHeight(rowTuple.Item1, colTuple.Item1))
+                            cellClass.Append(" row-resizable");
                         if (extendedRange.ColumnsCount > 1 || extendedRange.RowsCount > 1)
                             cellClass.Append(" merged-cell");
 

@@ -62,7 +62,7 @@ namespace C1.DataCollection
             if (matchWholeWord && text.Length > 0 && (operation == FilterOperation.Contains || operation == FilterOperation.StartsWith || operation == FilterOperation.EndsWith))
             {
                 var word = Regex.Escape(text);
-                var pattern = operation == FilterOperation.StartsWith ? "^{word}\b" : operation == FilterOperation.EndsWith ? "\b{word}$" : "\b{word}\b";
+                var pattern = operation == FilterOperation.StartsWith ? $@"^{word}\b" : operation == FilterOperation.EndsWith ? $@"\b{word}$" : $@"\b{word}\b";
                 return Regex.IsMatch(value, pattern, matchCase ? RegexOptions.CultureInvariant : RegexOptions.CultureInvariant | RegexOptions.IgnoreCase);
             }
             switch (operation)

@@ -72,7 +72,7 @@ public class FlexGridMoreTests : C1TestContext
     }
 
     [Fact]
-    public void FilterRow_FiltersByContains_AndHonoursMatchCase()
+    public void FilterRow_FiltersByContains_AndHonoursMatchCaseAndWholeWord()
     {
         var cut = RenderGrid(Customers(), p => p.Add(g => g.FlexGridRows, Row<GridFilterRow>(b => b.AddAttribute(1, "Delay", TimeSpan.Zero))));
         cut.Find("[row-index='1'][col-index='0'] input").Input("AN");
@@ -85,6 +85,16 @@ public class FlexGridMoreTests : C1TestContext
         })));
         strict.Find("[row-index='1'][col-index='0'] input").Input("B");
         strict.WaitForAssertion(() => Assert.Empty(Names(strict.Instance)));
+
+        var whole = RenderGrid(Customers(), p => p.Add(g => g.FlexGridRows, Row<GridFilterRow>(b =>
+        {
+            b.AddAttribute(1, "Delay", TimeSpan.Zero);
+            b.AddAttribute(2, nameof(GridFilterRow.MatchWholeWord), true);
+        })));
+        whole.Find("[row-index='1'][col-index='0'] input").Input("dan");
+        whole.WaitForAssertion(() => Assert.Equal(new[] { "Dan" }, Names(whole.Instance)));
+        whole.Find("[row-index='1'][col-index='0'] input").Input("an");
+        whole.WaitForAssertion(() => Assert.Empty(Names(whole.Instance)));
     }
 
     [Theory]
@@ -150,15 +160,19 @@ public class FlexGridMoreTests : C1TestContext
     public void ColumnFilter_CombinesWithTheFilterRow_AndClearsOnlyItsColumn()
     {
         var cut = RenderGrid(Customers(), p => p.Add(g => g.ColumnOptionsMenuVisibility, GridColumnOptionsMenuVisibility.Visible)
+            .Add(g => g.FilterIconTemplate, style => b => b.AddMarkupContent(0, "<i class='funnel'></i>"))
             .Add(g => g.FlexGridRows, Row<GridFilterRow>(b => b.AddAttribute(1, "Delay", TimeSpan.Zero))));
+        string[] Funnels() => cut.FindAll("[row-index='1']").Where(c => c.QuerySelector(".funnel") != null).Select(c => c.GetAttribute("col-index")).ToArray();
         cut.Find("[row-index='1'][col-index='0'] input").Input("a");
         cut.WaitForAssertion(() => Assert.Equal(new[] { "Ana", "Carla", "Dan" }, Names(cut.Instance)));
+        cut.WaitForAssertion(() => Assert.Equal(new[] { "0" }, Funnels()));
 
         cut.Find("[row-index='0'][col-index='1'] .c1-dropdown-button").Click();
         var country = (C1.Blazor.DataFilter.ChecklistFilter)cut.WaitForComponent<C1.Blazor.DataFilter.C1DataFilter>().Instance.Filters.Single();
         cut.InvokeAsync(() => country.SetItemChecked(country.Items.First(i => (string)i.Value == "Spain"), false)).Wait();
         cut.FindAll(".grid-column-options-buttons button")[0].Click();
         cut.WaitForAssertion(() => Assert.Equal(new[] { "Ana", "Dan" }, Names(cut.Instance)));
+        cut.WaitForAssertion(() => Assert.Equal(new[] { "0", "1" }, Funnels()));
 
         cut.Find("[row-index='0'][col-index='1'] .c1-dropdown-button").Click();
         cut.WaitForState(() => cut.FindAll(".grid-column-options-buttons button").Count == 2);
@@ -209,10 +223,13 @@ public class FlexGridMoreTests : C1TestContext
             .Add(g => g.ColumnOptionsMenuVisibility, GridColumnOptionsMenuVisibility.Visible), Columns(GridAggregate.Sum));
         const string footer = ".flexgrid-column-footer[col-index='2']";
         cut.WaitForAssertion(() => Assert.StartsWith("100", cut.Find(footer).TextContent.Trim()));
+        // the grid renders its cells again (as it does in a browser) before the menu opens
+        cut.InvokeAsync(() => cut.Instance.Refresh()).Wait();
         cut.Find(footer + " .c1-dropdown-button").Click();
         cut.WaitForState(() => cut.FindAll(footer + " .grid-column-options-item").Count > 0);
         cut.FindAll(footer + " .grid-column-options-item").Single(e => e.TextContent == "Maximum").Click();
         cut.WaitForAssertion(() => Assert.Equal("40", cut.Find(footer + " span").TextContent.Trim()));
+        cut.WaitForAssertion(() => Assert.Empty(cut.FindAll(footer + " .grid-column-options-item")));
     }
 
     [Fact]
@@ -279,6 +296,9 @@ public class FlexGridMoreTests : C1TestContext
         Assert.IsAssignableFrom<GridBoundRow>(a1);
         Assert.Equal(1, a1.Level);
         Assert.IsType<GridGroupRow>(grid.Rows[0]);
+        // each level indents by the same step, for nodes (A, A2) and leaves (B, A1); cells without their own padding have 6px
+        double Padding(string name) => new C1Style(cut.FindAll("[col-index='0']").Single(c => c.TextContent.Trim() == name).GetAttribute("style")).Padding?.Left ?? 6;
+        Assert.Equal(new[] { 14d, 14d }, new[] { Padding("A2") - Padding("A"), Padding("A1") - Padding("B") });
     }
 
     [Fact]
@@ -317,6 +337,25 @@ public class FlexGridMoreTests : C1TestContext
         cut.Render(p => p.Add(g => g.AllowResizing, GridAllowResizing.None).Add(g => g.AllowDragging, GridAllowDragging.None));
         Assert.False(Call(view, "ResizeColumn", 0, 1, 90d));
         Assert.False(Call(view, "DropColumn", 0, 0, 2));
+    }
+
+    [Fact]
+    public void RowResizingAndDragging_ChangeHeightAndOrder_WhenAllowed()
+    {
+        var cut = RenderGrid(Customers(), p => p.Add(g => g.HeadersVisibility, GridHeadersVisibility.All)
+            .Add(g => g.AllowResizing, GridAllowResizing.Both).Add(g => g.AllowDragging, GridAllowDragging.Both));
+        Assert.Contains("row-resizable", cut.Find(".flexgrid-row-header[row-index='1']").ClassName);
+        var reference = JSInterop.Invocations["C1.Grid.initGridManipulation"].Single().Arguments[2];
+        var view = reference.GetType().GetProperty("Value").GetValue(reference);
+        Assert.True(Call(view, "ResizeRow", 1, 0, 60d));
+        Assert.Equal(60, cut.Instance.Rows[0].Height.Value);
+        Assert.True(Call(view, "DropRow", 0, 1, 3));
+        Assert.Equal(new[] { "ben", "Carla", "Ana", "Dan" }, Names(cut.Instance));
+
+        cut.Render(p => p.Add(g => g.AllowResizing, GridAllowResizing.Columns).Add(g => g.AllowDragging, GridAllowDragging.Columns));
+        Assert.DoesNotContain("row-resizable", cut.Find(".flexgrid-row-header[row-index='1']").ClassName);
+        Assert.False(Call(view, "ResizeRow", 1, 0, 90d));
+        Assert.False(Call(view, "DropRow", 0, 1, 3));
     }
 
     private static bool Call(object view, string method, params object[] args)
