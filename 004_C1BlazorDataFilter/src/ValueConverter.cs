@@ -95,7 +95,7 @@ namespace C1.Blazor.DataFilter
 
 		internal static double ToDouble(object o)
 		{
-			if (o is double or float or decimal or long or ulong or int or uint or short or ushort or byte or sbyte)
+			if (o != null && o.GetType().IsNumericType())
 			{
 				return Convert.ToDouble(o);
 			}
