@@ -81,6 +81,10 @@ namespace C1.Blazor.Menu
                 try
                 {
                     _complementId = await Js.InvokeAsync<string>("C1.Menu.initContextMenu", _popupRef, PlacementTargetQuery, _componentRef);
+                    if (!_isOpen || IsDisposed)
+                    {
+                        ReleaseJs();
+                    }
                 }
                 catch (JSException)
                 {

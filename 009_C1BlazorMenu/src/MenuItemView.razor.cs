@@ -368,7 +368,7 @@ namespace C1.Blazor.Menu
                             b.AddAttribute(6, "Orientation", separator.Orientation);
                             b.AddAttribute(7, "Data", menuItem);
                             b.AddComponentReferenceCapture(8, o => ((MenuSeparatorView)o).MenuList = MenuList);
-                            b.CloseElement();
+                            b.CloseComponent();
                         }
                         else
                         {

@@ -44,7 +44,7 @@ namespace C1.Blazor.Menu
                         builder.AddAttribute(8, "Orientation", separator.Orientation);
                         builder.AddAttribute(9, "Data", item);
                         builder.AddComponentReferenceCapture(10, o => ((MenuSeparatorView)o).MenuList = MenuList);
-                        builder.CloseElement();
+                        builder.CloseComponent();
                     }
                     else
                     {
