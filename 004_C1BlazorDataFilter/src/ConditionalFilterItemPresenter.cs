@@ -215,7 +215,7 @@ namespace C1.Blazor.DataFilter
 
                         if (mi.IsMaster)
                         {
-                            menubuilder.AddMarkupContent(sequence: 30, markupContent: $"<span>{description.Title}<span>");
+                            menubuilder.AddMarkupContent(sequence: 30, markupContent: $"<span>{description.Title}</span>");
                         }
                         else
                         {
@@ -224,7 +224,7 @@ namespace C1.Blazor.DataFilter
                             menubuilder.AddAttribute(sequence: 33, name: "Style", value: (C1Style)"height: 18px; width: 18px; vertical-align: middle;");
                             menubuilder.AddAttribute(sequence: 34, name: "Data", value: description.PathIcon);
                             menubuilder.CloseComponent();
-                            menubuilder.AddMarkupContent(sequence: 36, markupContent: $"<span style='margin-left: 12px; vertical-align: middle;'>{description.Title}<span>");
+                            menubuilder.AddMarkupContent(sequence: 36, markupContent: $"<span style='margin-left: 12px; vertical-align: middle;'>{description.Title}</span>");
                             menubuilder.CloseElement();
                         }
                     }
@@ -237,12 +237,13 @@ namespace C1.Blazor.DataFilter
                 "OnItemSelected",
                 EventCallback.Factory.Create(
                     this,
-                    new Action<C1MenuItem>(mi =>
+                    new Func<C1MenuItem, Task>(async mi =>
                     {
                         if (mi.IsMaster) return;
                         var operation = ((HierarchicalConditionMenuOption)mi.DataItem).Operation;
-                        ApplyFilterOperation(operation);
+                        var applying = ApplyFilterOperation(operation);
                         _menuOperations[0].Operation = operation;
+                        await applying;
                     })));
             builder.CloseComponent();
 
@@ -360,7 +361,7 @@ namespace C1.Blazor.DataFilter
                 Filter.AddCombinationExpression();
             }
             else
-                ApplyFilterWithDelay();
+                await ApplyFilterWithDelay();
         }
 
         private bool CanAdd() => Filter.CombinationExpressions.Count - 1 == Filter.CombinationExpressions.IndexOf(Expression);

@@ -146,6 +146,11 @@ namespace C1.Blazor.DataFilter
 		/// </summary>
 		public static readonly DependencyProperty FilterProperty = DependencyPropertyEx.Register<ConditionalFilterPresenter, ConditionalFilter>(nameof(Filter), null, null, (c, o, n) =>
 		{
+			if (c.IsUIInitialized)
+			{
+				o.CombinationExpressions.CollectionChanged -= c.CombinationExpressionsOnCollectionChanged;
+				n.CombinationExpressions.CollectionChanged += c.CombinationExpressionsOnCollectionChanged;
+			}
 		}, null, false);
 
 		#endregion //Dependency Properties

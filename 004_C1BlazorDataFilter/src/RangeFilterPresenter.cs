@@ -40,6 +40,11 @@ namespace C1.Blazor.DataFilter
         /// </summary>
         public static readonly DependencyProperty FilterProperty = DependencyPropertyEx.Register<RangeFilterPresenter<T>, RangeFilterBase<T>>(nameof(Filter), null, null, delegate (RangeFilterPresenter<T> c, RangeFilterBase<T> o, RangeFilterBase<T> n)
         {
+            if (c.IsUIInitialized)
+            {
+                o.PropertyChanged -= c.FilterOnPropertyChanged;
+                n.PropertyChanged += c.FilterOnPropertyChanged;
+            }
         }, null, false);
 
         /// <inheritdoc />

@@ -304,6 +304,20 @@ public class DataFilterTests : C1TestContext
     }
 
     [Fact]
+    public void RangePresenter_FollowsAFilterGivenAfterTheFirstRender()
+    {
+        var first = new RangeFilter { Minimum = 0, Maximum = 100, LowerValue = 0, UpperValue = 100 };
+        var second = new RangeFilter { Minimum = 0, Maximum = 100, LowerValue = 10, UpperValue = 100 };
+        var cut = Render<RangeFilterPresenter<double>>(p => p.Add(r => r.Filter, first));
+        cut.Render(p => p.Add(r => r.Filter, second));
+        Assert.Equal("10", cut.Find(".c1-range-lower-text").TextContent);
+
+        second.LowerValue = 40;
+
+        cut.WaitForAssertion(() => Assert.Equal("40", cut.Find(".c1-range-lower-text").TextContent));
+    }
+
+    [Fact]
     public void DraggingTheReleasedRange_BoundsAtTheShownDay()
     {
         var cut = RenderFilter(MakeProducts());
