@@ -849,17 +849,21 @@ namespace C1.Blazor.Grid
             _rows.PropertyChanged -= OnRowsPropertyChanged;
             _columnHeaderRows.CollectionChanging -= OnRowsChanging;
             _columnHeaderRows.CollectionChanged -= OnRowsChanged;
+            _columnFooterRows.CollectionChanging -= OnRowsChanging;
+            _columnFooterRows.CollectionChanged -= OnRowsChanged;
             _rowHeaderColumns.CollectionChanging -= OnColumnsChanging;
             _rowHeaderColumns.CollectionChanged -= OnColumnsChanged;
 
             _columns.Dispose();
             _rows.Dispose();
             _columnHeaderRows.Dispose();
+            _columnFooterRows.Dispose();
             _rowHeaderColumns.Dispose();
 
             _columns = null;
             _rows = null;
             _columnHeaderRows = null;
+            _columnFooterRows = null;
             _rowHeaderColumns = null;
             _mergeManager = null;
 
@@ -869,11 +873,17 @@ namespace C1.Blazor.Grid
             ColumnHeaders.Dispose();
             ColumnHeaders = null;
 
+            ColumnFooters.Dispose();
+            ColumnFooters = null;
+
             RowHeaders.Dispose();
             RowHeaders = null;
 
             TopLeftCells.Dispose();
             TopLeftCells = null;
+
+            BottomLeftCells.Dispose();
+            BottomLeftCells = null;
 
             _actualRowStyle.Dispose();
             _actualAlternatingRowStyle.Dispose();
@@ -887,7 +897,9 @@ namespace C1.Blazor.Grid
             _actualColumnHeaderSelectedStyle.Dispose();
             _actualColumnFooterSelectedStyle.Dispose();
             _actualRowHeaderSelectedStyle.Dispose();
-
+            _actualErrorStyle.Dispose();
+            _actualRowErrorStyle.Dispose();
+            _actualRowHeaderErrorStyle.Dispose();
 
             _removingRows.Clear();
             _removingRows = null;

@@ -444,7 +444,7 @@ namespace C1.Blazor.Grid
             {
                 result.SetBackground(CursorBackground);
             }
-            else
+            else if (CursorStyle?.GetBackground() == null)
             {
                 var bg = ActualSelectionStyle.GetBackground();
                 if (bg != null)
@@ -457,7 +457,7 @@ namespace C1.Blazor.Grid
             {
                 result.SetForeground(CursorForeground);
             }
-            else if (SelectionForeground != null)
+            else if (SelectionForeground != null && CursorStyle?.GetForeground() == null)
             {
                 result.SetForeground(SelectionForeground);
             }

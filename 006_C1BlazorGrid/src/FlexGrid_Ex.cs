@@ -109,7 +109,8 @@ namespace C1.Blazor.Grid
         }
         public static bool MergeColumnFooters(this GridAllowMerging allowMerging)
         {
-            return allowMerging == GridAllowMerging.ColumnFooters;
+            return allowMerging == GridAllowMerging.ColumnFooters ||
+                   allowMerging == GridAllowMerging.All;
         }
         public static bool CanMergeCellType(this GridAllowMerging allowMerging, GridCellType cellType)
         {
@@ -213,7 +214,7 @@ namespace C1.Blazor.Grid
             if (parameter is GridGroupRow gr)
             {
                 if (!regex.IsMatch(Grid.GroupHeaderFormat))
-                    return "";
+                    return Grid.GroupHeaderFormat;
                 return string.Format(
                     regex.Replace(Grid.GroupHeaderFormat, m =>
                     {

@@ -197,6 +197,10 @@ namespace C1.Blazor.Grid
                     UpdateGroupRowPosition();
                     UpdateGroupRowVisibility();
                     UpdateOrder();
+                    if (_dataRows is IGroupsProviderCollection igpc)
+                    {
+                        igpc.GroupRowPosition = value;
+                    }
                 }
             }
         }

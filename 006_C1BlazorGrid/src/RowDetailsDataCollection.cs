@@ -51,6 +51,7 @@ namespace C1.Blazor.Grid
         void IDetailsProviderCollection.SetCreateDetails(System.Func<GridRow, GridRow> createDetails)
         {
             _createDetails = createDetails;
+            _detailRows = new C1DynamicList<GridRow>(Source.Count, 1000);
             OnCollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
         }
 
@@ -58,7 +59,8 @@ namespace C1.Blazor.Grid
         {
             if (InternalList is IIndexOfItem iow)
             {
-                return iow.GetIndexOfItem(dataItem) * (_createDetails == null ? 1 : 2);
+                var index = iow.GetIndexOfItem(dataItem);
+                return index < 0 ? -1 : index * (_createDetails == null ? 1 : 2);
             }
             return -1;
         }
@@ -148,11 +150,12 @@ namespace C1.Blazor.Grid
                 case NotifyCollectionChangedAction.Remove:
                     using (e.GetDeferral())
                     {
+                        var removed = _detailRows.GetItems(false, e.OldStartingIndex, e.OldStartingIndex + e.OldItems.Count - 1).Select(item => item.Item2 ?? new GridRow()).ToList();
                         _detailRows.RemoveRange(e.OldStartingIndex, e.OldItems.Count);
 
                         var details = new C1DelegateList<GridRow>(
                             () => e.OldItems.Count * 2,
-                            index => this[e.OldStartingIndex * 2 + index]);
+                            index => index % 2 == 0 ? (GridRow)e.OldItems[index / 2] : removed[index / 2]);
                         var newArgs = new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, details, e.OldStartingIndex * 2);
                         OnCollectionChanged(sender, newArgs);
                     }
@@ -160,6 +163,7 @@ namespace C1.Blazor.Grid
                 case NotifyCollectionChangedAction.Replace:
                     using (e.GetDeferral())
                     {
+                        var replaced = _detailRows.GetItems(false, e.OldStartingIndex, e.OldStartingIndex + e.OldItems.Count - 1).Select(item => item.Item2 ?? new GridRow()).ToList();
                         if (e.OldItems.Count == e.NewItems.Count)
                         {
                             _detailRows.ClearRange(e.OldStartingIndex, e.OldItems.Count);
@@ -174,7 +178,7 @@ namespace C1.Blazor.Grid
                             index => this[e.NewStartingIndex * 2 + index]);
                         var oldDetails = new C1DelegateList<GridRow>(
                             () => e.OldItems.Count * 2,
-                            index => this[e.OldStartingIndex * 2 + index]);
+                            index => index % 2 == 0 ? (GridRow)e.OldItems[index / 2] : replaced[index / 2]);
                         var newArgs = new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, details, oldDetails, e.NewStartingIndex * 2);
                         OnCollectionChanged(sender, newArgs);
                     }

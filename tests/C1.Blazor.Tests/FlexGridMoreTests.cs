@@ -97,6 +97,29 @@ public class FlexGridMoreTests : C1TestContext
         whole.WaitForAssertion(() => Assert.Empty(Names(whole.Instance)));
     }
 
+    [Fact]
+    public void CursorCell_UsesTheCursorStyleColors_OverTheSelectionOnes()
+    {
+        var cut = RenderGrid(Customers(), p => p.Add(g => g.CursorStyle, "background-color:#ff0000;color:#00ff00")
+            .Add(g => g.SelectionForeground, C1Color.Parse("#0000ff")));
+        Tap("tap", 2, 1);
+        cut.WaitForAssertion(() => Assert.Contains("background-color:#ff0000", cut.Find("[row-index='2'][col-index='1']").GetAttribute("style").Replace(" ", "")));
+        Assert.Contains(";color:#00ff00", cut.Find("[row-index='2'][col-index='1']").GetAttribute("style").Replace(" ", ""));
+    }
+
+    [Fact]
+    public async Task GroupRowPosition_MovesTheGroupRowsOfEveryLevel()
+    {
+        var data = new C1DataCollection<object>(Customers());
+        await data.GroupAsync("Country", "Name");
+        var cut = RenderGrid(data);
+        Assert.IsType<GridGroupRow>(cut.Instance.Rows[1]);
+
+        cut.Render(p => p.Add(g => g.GroupRowPosition, GridGroupRowPosition.BelowData));
+        Assert.IsType<GridBoundRow>(cut.Instance.Rows[0]);
+        Assert.IsType<GridGroupRow>(cut.Instance.Rows[1]);
+    }
+
     [Theory]
     [InlineData(false, "ital", 3)]
     [InlineData(true, "ital", 0)]
