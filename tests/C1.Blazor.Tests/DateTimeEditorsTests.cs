@@ -43,6 +43,19 @@ public class DateTimeEditorsTests : C1TestContext
     }
 
     [Fact]
+    public void DatePicker_NonsenseAfterTheParentClearedTheValue_StaysEmpty()
+    {
+        var cut = Render<C1DatePicker>(p => p.Add(d => d.Value, new DateTime(2025, 1, 15)));
+        cut.Render(p => p.Add(d => d.Value, (DateTime?)null));
+        Assert.Equal("", cut.Find("input").GetAttribute("value"));
+
+        cut.Find("input").Input("nonsense");
+        cut.Find("input").KeyDown("Enter");
+        Assert.Null(cut.Instance.Value);
+        Assert.Equal("", cut.Find("input").GetAttribute("value"));
+    }
+
+    [Fact]
     public void DatePicker_ClickingADaySetsValueAndClosesDropDown()
     {
         DateTime? value = null;

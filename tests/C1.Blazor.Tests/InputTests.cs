@@ -78,6 +78,22 @@ public class InputTests : C1TestContext
     }
 
     [Fact]
+    public void NumericBox_NumberBeyondTheTypeRestoresTheValue()
+    {
+        var values = new List<int>();
+        var cut = Render<C1NumericBox<int>>(p => p
+            .Add(n => n.Value, int.MaxValue)
+            .Add(n => n.ValueChanged, (int v) => values.Add(v)));
+
+        cut.Find("input").KeyDown("ArrowUp");
+        Assert.Equal("2147483647", cut.Find("input").GetAttribute("value"));
+        cut.Find("input").Input("1e12");
+        cut.Find("input").KeyDown("Enter");
+        Assert.Equal("2147483647", cut.Find("input").GetAttribute("value"));
+        Assert.Empty(values);
+    }
+
+    [Fact]
     public void DropDown_ButtonOutsideClickAndEscapeChangeIsDropDownOpenTwoWay()
     {
         var changes = new List<bool>();

@@ -89,10 +89,7 @@ public class C1DatePicker : C1DateTimeBase<DateTime?>
     {
         base.OnParametersSet();
 
-        if (Value.HasValue)
-        {
-            _rollBackValue = Value.Value;
-        }
+        _rollBackValue = ClampDateValue(Value);
     }
 
     private string GetDisplayValue()

@@ -78,8 +78,7 @@ namespace C1.Blazor.DateTimeEditors
         protected override void OnParametersSet()
         {
             base.OnParametersSet();
-            if (Value.HasValue)
-                _rollBackValue = Value.Value;
+            _rollBackValue = ClampDateValue(Value);
         }
 
         /// <inheritdoc/>
@@ -403,7 +402,7 @@ namespace C1.Blazor.DateTimeEditors
         {
             if (min != null)
                 if (value.Date == min.Value.Date)
-                    return value.Date + (value.TimeOfDay < min.Value.TimeOfDay ? min.Value.TimeOfDay : value.TimeOfDay);
+                    value = value.Date + (value.TimeOfDay < min.Value.TimeOfDay ? min.Value.TimeOfDay : value.TimeOfDay);
             if (max != null)
                 if (value.Date == max.Value.Date)
                     return value.Date + (value.TimeOfDay > max.Value.TimeOfDay ? max.Value.TimeOfDay : value.TimeOfDay);

@@ -264,13 +264,20 @@ namespace C1.Blazor.Input
             return number;
         }
 
-        private static T FromDouble(double number)
+        private T FromDouble(double number)
         {
             if (NumericType != typeof(double) && NumericType != typeof(float) && NumericType != typeof(decimal))
             {
                 number = Math.Round(number);
             }
-            return (T)Convert.ChangeType(number, NumericType, CultureInfo.InvariantCulture);
+            try
+            {
+                return (T)Convert.ChangeType(number, NumericType, CultureInfo.InvariantCulture);
+            }
+            catch (OverflowException)
+            {
+                return Value;
+            }
         }
 
         #endregion

@@ -333,10 +333,12 @@ namespace C1.Blazor.DateTimeEditors.Views
                 }
                 else if (key == "ArrowLeft")
                 {
+                    Select();
                     TimeListMediator?.MoveLeft();
                 }
                 else if (key == "ArrowRight")
                 {
+                    Select();
                     TimeListMediator?.MoveRight();
                 }
             }
