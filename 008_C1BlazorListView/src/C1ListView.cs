@@ -475,8 +475,10 @@ namespace C1.Blazor.ListView
 
         private void OnSelectionChanged()
         {
+            foreach (var index in _selectionManager.SelectedItems.Where(i => !Selection.Contains(i)).ToList())
+                _selectionManager.HandleSelectionChange(index, false, true, false);
             foreach (var index in Selection)
-                _selectionManager.HandleSelectionChange(index, !IsItemSelected(index), false, false);
+                _selectionManager.HandleSelectionChange(index, true, true, false);
         }
 
         private void UpdatePanelViewport()

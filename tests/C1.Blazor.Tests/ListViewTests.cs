@@ -59,6 +59,21 @@ public class ListViewTests : C1TestContext
     }
 
     [Fact]
+    public async Task AssignedSelectionReplacesTheViewsSelection()
+    {
+        List<int> selection = null;
+        var list = RenderList(Names, p => p
+            .Add(l => l.SelectionMode, C1SelectionMode.MultiRange)
+            .Add(l => l.SelectionChanged, s => selection = s.ToList()));
+
+        await Click(list, 3);
+        list.Render(p => p.Add(l => l.Selection, new C1OrderedSet(2, 4)));
+        Assert.Equal(new[] { 2, 3, 4 }, selection);
+        list.Render(p => p.Add(l => l.Selection, new C1OrderedSet(6, 6)));
+        Assert.Equal(new[] { 6 }, selection);
+    }
+
+    [Fact]
     public async Task ArrowHomeAndEndKeysMoveTheSelection()
     {
         List<int> selection = null;
