@@ -380,7 +380,7 @@ namespace C1.Blazor.Grid
                 {
                     value = DataMap.GetValue(text) ?? value;
                 }
-                else if (type != typeof(string) && string.IsNullOrWhiteSpace(text))
+                if (value is string && type != typeof(string) && string.IsNullOrWhiteSpace(text))
                 {
                     value = null;
                 }

@@ -73,7 +73,7 @@ namespace C1.Blazor.Grid
         internal GridLength ActualDefaultSize
             => (DefaultSize == null)
                 ? (this.Grid == null || this != this.Grid.Columns
-                        ? this.Grid!.ActualDefaultRowHeaderColumnWidth
+                        ? this.Grid?.ActualDefaultRowHeaderColumnWidth ?? new GridLength(GridColumn.DEFAULT_COLUMN_WIDTH)
                         : this.Grid.ActualDefaultColumnWidth)
                 : DefaultSize.GetValueOrDefault();
 

@@ -330,7 +330,8 @@ namespace C1.Blazor.Grid
                         TextAlign = C1StyleTextAlign.Center,
                         BackgroundColor = C1Color.Transparent,
                         Color = OutlineColor ?? Style.Color,
-                        BorderWidth = 0
+                        BorderWidth = OutlineBorderWidth,
+                        BorderColor = OutlineBorderColor
                     }
                     );
                     builder.AddAttribute(4, "TabIndex", -1);
@@ -347,7 +348,7 @@ namespace C1.Blazor.Grid
             builder.OpenElement(10, "span");
             var titleStyle = new C1Style() { Color = Style.Color };
             titleStyle.Margin = GetTitlePadding(SortState is not null || (ShowSort && SortIndeterminateIconTemplate is not null));
-            if (SortState is null && SortIndeterminateIconTemplate is null && TitleAlignment != HorizontalAlignmentEx.Left)
+            if (SortState is null && (!ShowSort || SortIndeterminateIconTemplate is null) && TitleAlignment != HorizontalAlignmentEx.Left)
             {
                 titleStyle["margin-left"] = "auto";
             }
@@ -355,7 +356,7 @@ namespace C1.Blazor.Grid
             {
                 titleStyle["margin-left"] = "auto";
             }
-            if (SortState is null && SortIndeterminateIconTemplate is null && TitleAlignment != HorizontalAlignmentEx.Right)
+            if (SortState is null && (!ShowSort || SortIndeterminateIconTemplate is null) && TitleAlignment != HorizontalAlignmentEx.Right)
             {
                 titleStyle["margin-right"] = "auto";
             }

@@ -126,6 +126,10 @@ namespace C1.Blazor.Grid
                 {
                     return opExp.Value?.ToString();
                 }
+                if (opExp.FilterOperation == FilterOperation.EqualToAny && opExp.FilterPath == filterPath && Grid.Columns[filterPath]?.DataMap != null)
+                {
+                    return Filters[filterPath];
+                }
             }
             return null;
         }
@@ -315,7 +319,7 @@ namespace C1.Blazor.Grid
                             {
                                 var objs = column.DataMap.DataCollection.Where(item =>
                                 {
-                                    return Match(pair.Value, MatchCase, MatchWholeWord, item.GetPropertyValue<string>(column.DataMap.DisplayMemberPath));
+                                    return Match(pair.Value, MatchCase, MatchWholeWord, item.GetPropertyValue<string>(column.DataMap.DisplayMemberPath) ?? string.Empty);
                                 }).Select(item => item.GetPropertyValue<object>(column.DataMap.SelectedValuePath)).ToArray();
                                 filter = filter.ReplaceExpressionInScope(pair.Key, new FilterOperationExpression(pair.Key, FilterOperation.EqualToAny, objs));
                             }

@@ -98,9 +98,6 @@ namespace C1.Blazor.Grid
                     IsLoading = true;
                     await Grid.DataCollection.LoadMoreItemsAsync();
                 }
-                catch
-                {
-                }
                 finally
                 {
                     IsLoading = false;

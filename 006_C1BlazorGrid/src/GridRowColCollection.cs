@@ -164,8 +164,10 @@ namespace C1.Blazor.Grid
         /// </summary>
         public void Insert(int index, T item)
         {
-            RaiseChanging(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, item, GetInsertIndex(index, item)));
-            InsertItem(index, item);
+            using (RaiseChanging(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, item, GetInsertIndex(index, item))))
+            {
+                InsertItem(index, item);
+            }
         }
 
         /// <summary>
@@ -188,8 +190,10 @@ namespace C1.Blazor.Grid
         /// </summary>
         public void RemoveAt(int index)
         {
-            RaiseChanging(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, Items[index], index));
-            RemoveItem(index);
+            using (RaiseChanging(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, Items[index], index)))
+            {
+                RemoveItem(index);
+            }
         }
 
         /// <summary>
@@ -197,8 +201,10 @@ namespace C1.Blazor.Grid
         /// </summary>
         public void Move(int fromIndex, int toIndex)
         {
-            RaiseChanging(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Move, Items[fromIndex], toIndex, fromIndex));
-            MoveItem(fromIndex, toIndex);
+            using (RaiseChanging(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Move, Items[fromIndex], toIndex, fromIndex)))
+            {
+                MoveItem(fromIndex, toIndex);
+            }
         }
 
         /// <summary>
@@ -210,8 +216,10 @@ namespace C1.Blazor.Grid
             {
                 return;
             }
-            RaiseChanging(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
-            ClearItems();
+            using (RaiseChanging(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset)))
+            {
+                ClearItems();
+            }
         }
 
         /// <summary>
@@ -285,10 +293,12 @@ namespace C1.Blazor.Grid
             }
         }
 
-        private void RaiseChanging(NotifyCollectionChangedEventArgs e)
+        // the flag ends with the change, also when the data collection raises none
+        private IDisposable RaiseChanging(NotifyCollectionChangedEventArgs e)
         {
             _changingRaised = true;
             CollectionChanging?.Invoke(this, e);
+            return new Releaser(() => _changingRaised = false);
         }
 
         private void OnItemsCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)

@@ -157,12 +157,12 @@ namespace C1.Blazor.Grid
 
         private static object Aggregate(GridAggregate aggregate, IEnumerable<object> values)
         {
-            var list = values.Where(v => v != null).ToList();
+            var list = values.Where(v => v != null && !(v is DBNull)).ToList();
             if (aggregate == GridAggregate.Count)
             {
                 return list.Count;
             }
-            var numbers = list.Where(v => v is IConvertible && !(v is string) && !(v is bool) && !(v is DateTime))
+            var numbers = list.Where(v => v is IConvertible && !(v is string) && !(v is bool) && !(v is DateTime) && !(v is char))
                 .Select(v => Convert.ToDouble(v, CultureInfo.InvariantCulture)).ToList();
             if (numbers.Count == 0)
             {

@@ -378,4 +378,28 @@ public class FlexGridMoreTests : C1TestContext
         }));
         Assert.Same(cut.Instance, Attached.Grid);
     }
+
+    public class Reading
+    {
+        public object Value { get; set; }
+        public char Grade { get; set; }
+    }
+
+    [Theory]
+    [InlineData("Value", GridAggregate.Sum, "30")]
+    [InlineData("Value", GridAggregate.Count, "2")]
+    [InlineData("Grade", GridAggregate.Sum, "")]
+    public void SummaryRow_SkipsDatabaseNullsAndCharacters(string binding, GridAggregate aggregate, string expected)
+    {
+        var readings = new[] { new Reading { Value = 10, Grade = 'A' }, new Reading { Value = DBNull.Value, Grade = 'B' }, new Reading { Value = 20, Grade = 'C' } };
+        RenderFragment columns = b =>
+        {
+            b.OpenComponent<GridColumn>(0);
+            b.AddAttribute(1, nameof(GridColumn.Binding), binding);
+            b.AddAttribute(2, nameof(GridColumn.Aggregate), aggregate);
+            b.CloseComponent();
+        };
+        var cut = RenderGrid(readings, p => p.Add(g => g.FlexGridColumnFooterRows, Row<GridSummaryRow>()), columns);
+        cut.WaitForAssertion(() => Assert.Equal(expected, cut.Find(".flexgrid-column-footer[col-index='0']").TextContent.Trim()));
+    }
 }

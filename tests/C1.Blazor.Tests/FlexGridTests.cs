@@ -230,4 +230,22 @@ public class FlexGridTests : C1TestContext
         cut.InvokeAsync(() => grid.SelectedItems[0] = _items[5]).Wait();
         Assert.Equal(new[] { 4, 6 }, grid.SelectedItems.Cast<Customer>().Select(c => c.Id).OrderBy(i => i));
     }
+
+    [Fact]
+    public void ClearingAMappedNumberCell_StoresTheEmptyValue()
+    {
+        var map = new GridDataMap { ItemsSource = new[] { new { Value = 1.5, Label = "low" } }, DisplayMemberPath = "Label", SelectedValuePath = "Value" };
+        var (cut, interop) = RenderGrid(p => p.Add(g => g.AutoGenerateColumns, false).Add(g => g.FlexGridColumns, (RenderFragment)(b =>
+        {
+            b.OpenComponent<GridColumn>(0);
+            b.AddAttribute(1, nameof(GridColumn.Binding), "Amount");
+            b.AddAttribute(2, nameof(GridColumn.DataMap), map);
+            b.CloseComponent();
+        })));
+
+        Tap(interop, "doubletap", 1, 0);
+        cut.WaitForAssertion(() => cut.Find("[edit] input").Input(""));
+        interop.OnKeyDown("Enter", "Enter", false, false, false, false, false, 3).Wait();
+        cut.WaitForAssertion(() => Assert.Equal(0d, _items[0].Amount));
+    }
 }
