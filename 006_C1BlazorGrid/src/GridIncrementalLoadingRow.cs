@@ -98,6 +98,9 @@ namespace C1.Blazor.Grid
                     IsLoading = true;
                     await Grid.DataCollection.LoadMoreItemsAsync();
                 }
+                catch
+                {
+                }
                 finally
                 {
                     IsLoading = false;
