@@ -1013,7 +1013,7 @@ namespace C1.Blazor.Grid
                     }
                     else
                     {
-                        InvalidateColumns(change.NewStartingIndex, 1);
+                        InvalidateColumns(change.NewStartingIndex, change.NewItemsCount);
                     }
                     break;
             }

@@ -250,15 +250,18 @@ namespace C1.Blazor.Grid
 
         private const int MAX_HTML_ROWS_AND_COL = 1000;
 
+        // without virtualization every row and column is rendered, so the grid template must hold them all
+        private int MaxHtmlRowsAndColumns => Grid.IsVirtualizationEnabled ? MAX_HTML_ROWS_AND_COL : int.MaxValue;
+
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
             if (!Grid.IsInitialized)
                 return;
             var extraRenderCount = 500;
-            int before = Math.Max(0, Adapter.GetRowAtPosition(DisplayRange, Viewport.Top, true) - DisplayRange.Row - extraRenderCount),
-                after = Math.Max(0, DisplayRange.RowsCount - (before + MAX_HTML_ROWS_AND_COL)),
-                left = Math.Max(0, Adapter.GetColumnAtPosition(DisplayRange, Viewport.Left, true) - DisplayRange.Column - extraRenderCount),
-                ecolumn = Math.Max(0, DisplayRange.ColumnsCount - (left + MAX_HTML_ROWS_AND_COL));
+            int before = Grid.IsVirtualizationEnabled ? Math.Max(0, Adapter.GetRowAtPosition(DisplayRange, Viewport.Top, true) - DisplayRange.Row - extraRenderCount) : 0,
+                after = Math.Max(0, DisplayRange.RowsCount - (before + MaxHtmlRowsAndColumns)),
+                left = Grid.IsVirtualizationEnabled ? Math.Max(0, Adapter.GetColumnAtPosition(DisplayRange, Viewport.Left, true) - DisplayRange.Column - extraRenderCount) : 0,
+                ecolumn = Math.Max(0, DisplayRange.ColumnsCount - (left + MaxHtmlRowsAndColumns));
             Style.Display = C1StyleDisplay.Grid;
             Style.GridTemplateColumns = GetTemplateColumns(left);
             Style.GridTemplateRows = GetTemplateRows(before);
@@ -396,7 +399,7 @@ namespace C1.Blazor.Grid
             var res = new List<string>();
             int cnt = 0;
             string last = null;
-            for (int vi = Math.Min(DisplayRange.ColumnsCount, offset + MAX_HTML_ROWS_AND_COL), i = offset; i < vi; i++)
+            for (int vi = Math.Min(DisplayRange.ColumnsCount, offset + MaxHtmlRowsAndColumns), i = offset; i < vi; i++)
             {
                 var ci = DisplayRange.Column + i;
                 var cell = Adapter.GetActualColumnInfo(ci);
@@ -426,7 +429,7 @@ namespace C1.Blazor.Grid
             var res = new List<string>();
             int cnt = 0;
             string last = null;
-            for (int vi = Math.Min(DisplayRange.RowsCount, offset + MAX_HTML_ROWS_AND_COL), i = offset; i < vi; i++)
+            for (int vi = Math.Min(DisplayRange.RowsCount, offset + MaxHtmlRowsAndColumns), i = offset; i < vi; i++)
             {
                 var ri = DisplayRange.Row + i;
                 var cell = Adapter.GetActualRowInfo(ri);

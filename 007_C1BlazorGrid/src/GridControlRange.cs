@@ -138,6 +138,7 @@ namespace C1.Blazor.Grid
 
         /// <summary>
         /// Gets the cells shared by this range and another one.
+        /// A row or column of -1 in one range takes the rows or columns of the other.
         /// </summary>
         /// <param name="other">The other range.</param>
         /// <returns>The overlap, or null when the ranges do not intersect.</returns>
@@ -147,10 +148,10 @@ namespace C1.Blazor.Grid
             {
                 return null;
             }
-            int row = Math.Max(Row, other.Row);
-            int column = Math.Max(Column, other.Column);
-            int row2 = Math.Min(Row2, other.Row2);
-            int column2 = Math.Min(Column2, other.Column2);
+            int row = Row < 0 ? other.Row : other.Row < 0 ? Row : Math.Max(Row, other.Row);
+            int column = Column < 0 ? other.Column : other.Column < 0 ? Column : Math.Max(Column, other.Column);
+            int row2 = Row < 0 ? other.Row2 : other.Row < 0 ? Row2 : Math.Min(Row2, other.Row2);
+            int column2 = Column < 0 ? other.Column2 : other.Column < 0 ? Column2 : Math.Min(Column2, other.Column2);
             if (row2 < row || column2 < column)
             {
                 return null;

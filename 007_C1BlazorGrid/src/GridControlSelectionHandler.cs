@@ -55,7 +55,7 @@ namespace C1.Blazor.Grid
                         if (r.Row < 0)
                             res = new GridControlRange(0, r.Column, Adapter.RowsCount, r.ColumnsCount);
                         if (r.Column < 0)
-                            res = new GridControlRange(r.Row, 0, r.RowsCount, Adapter.ColumnsCount);
+                            res = new GridControlRange(res.Row, 0, res.RowsCount, Adapter.ColumnsCount);
                         res = res.Intersection(NavigableRange);
                         if (res != null)
                             l.Add(res);

@@ -65,7 +65,10 @@ namespace C1.Blazor.Grid
                 double val = 1;
                 if (lengthString.EndsWith("*"))
                 {
-                    double.TryParse(lengthString.Substring(0, lengthString.Length - 1), out val);
+                    if (!double.TryParse(lengthString.Substring(0, lengthString.Length - 1), out val))
+                    {
+                        val = 1;
+                    }
                     return new GridLength(val, GridUnitType.Star);
                 }
                 else

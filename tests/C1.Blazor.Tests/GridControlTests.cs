@@ -13,8 +13,10 @@ public class GridControlTests : C1TestContext
     private class TestAdapter : GridControlAdapter
     {
         public readonly Dictionary<(int, int), string> Values = new();
+        public readonly Dictionary<int, GridLength> Widths = new();
+        public int Rows = 6;
 
-        public override int RowsCount => 6;
+        public override int RowsCount => Rows;
         public override int ColumnsCount => 4;
         public override int GetFrozenRows() => 1;
         public override bool IsTopFreezingSeparatorVisible() => true;
@@ -22,6 +24,10 @@ public class GridControlTests : C1TestContext
         public override bool IsSelectionEnabled => true;
         public override bool IsMultipleSelection => true;
         public override bool AllowEditing(GridControlRange range) => range.Row > 0;
+
+        protected override ColumnInfo GetColumnInfo(int column) => Widths.TryGetValue(column, out var w) ? new ColumnInfo(w, 0, double.PositiveInfinity, true) : base.GetColumnInfo(column);
+
+        public void ColumnsResized(int column, int count) => OnColumnsChanged(GridControlAdapterNotifyChange.CreateDimensionChange(column, count));
 
         public string Text(GridControlRange r) => Values.TryGetValue((r.Row, r.Column), out var v) ? v : $"r{r.Row}c{r.Column}";
 
@@ -188,5 +194,41 @@ public class GridControlTests : C1TestContext
         Assert.Equal(40, list.GetOffset(4));
         list.ClearRange(0, 5);
         Assert.Equal(50, list.GetOffset(100));
+    }
+
+    [Fact]
+    public void ColumnWidths_FollowADimensionChangeOfSeveralColumns_AndABareStarIsOneStar()
+    {
+        var (cut, _) = RenderGrid();
+        var adapter = (TestAdapter)cut.Instance.Adapter;
+        adapter.Widths[1] = 60;
+        adapter.Widths[2] = 70;
+        adapter.Widths[3] = "*";
+        cut.InvokeAsync(() => adapter.ColumnsResized(1, 3)).Wait();
+
+        cut.WaitForAssertion(() => Assert.Contains("grid-template-columns:150px60px70px1fr", cut.Find("[row-index='2'][col-index='1']").ParentElement.GetAttribute("style").Replace(" ", "")));
+    }
+
+    [Fact]
+    public void SelectingMinusOneRowAndColumn_SelectsEveryCell()
+    {
+        var (cut, _) = RenderGrid();
+
+        cut.InvokeAsync(() => cut.Instance.Select(new GridControlRange(-1, -1), false)).Wait();
+        Assert.Equal(new GridControlRange(0, 0, 6, 4), cut.Instance.Selection);
+    }
+
+    [Fact]
+    public void WithoutVirtualization_ScrolledFarDown_EveryRowKeepsItsGridLine()
+    {
+        JSInterop.Setup<double[]>("C1.Core.scrollViewerChangeView", _ => true).SetResult(new double[] { 0, 41 * 700, 600, 400 });
+        var (cut, _) = RenderGrid();
+        cut.InvokeAsync(() => cut.Instance.Adapter = new TestAdapter { Rows = 1100 }).Wait();
+        cut.InvokeAsync(() => cut.Instance.ChangeView(null, 41 * 700)).Wait();
+
+        cut.WaitForAssertion(() => Assert.Equal(41 * 700, cut.Instance.ScrollPosition.Y));
+        cut.WaitForAssertion(() => Assert.Contains("grid-template-rows:repeat(1099,41px)", cut.Find("[row-index='2'][col-index='1']").ParentElement.GetAttribute("style").Replace(" ", "")));
+        Assert.Contains("grid-row:2/span1", cut.Find("[row-index='2'][col-index='1']").GetAttribute("style").Replace(" ", ""));
+        Assert.Contains("grid-row:1000/span1", cut.Find("[row-index='1000'][col-index='1']").GetAttribute("style").Replace(" ", ""));
     }
 }
