@@ -1798,6 +1798,11 @@ namespace C1.Blazor.Calendar
                     _elementDaysOfWeekPanel = null;
                     _elementYearsPanel = null;
 
+                    if (BoldedDates is INotifyCollectionChanged notifyCollectionChanged)
+                    {
+                        notifyCollectionChanged.CollectionChanged -= OnBoldedDatesCollectionChanged;
+                    }
+
                     if (_getThemeFunc != null && _getThemeFunc.IsValueCreated)
                     {
                         _getThemeFunc.Value.Dispose();

@@ -62,10 +62,18 @@ namespace C1.Blazor.Calendar
                     }
                     else if (key == Key.ArrowLeft)
                     {
+                        if (date.GetFirstDayOfMonth() <= Calendar.ActualMinDate.GetFirstDayOfMonth())
+                        {
+                            break;
+                        }
                         date = date.AddMonths(-1);
                     }
                     else if (key == Key.ArrowRight)
                     {
+                        if (date.GetFirstDayOfMonth() >= Calendar.ActualMaxDate.GetFirstDayOfMonth())
+                        {
+                            break;
+                        }
                         date = date.AddMonths(1);
                     }
                     else

@@ -202,6 +202,7 @@ namespace C1.Blazor.Calendar
 				var slotInfo = Slots.First(s => s.Date == slotDate);
 				var (slotStyle, className) = SlotStyle(slotInfo);
 				var slotRendering = _slotRenderMap[slotDate];
+				slotRendering.Class = className;
 				slotRendering.Style = slotStyle;
 				slotRendering.Invalidate();
 			}

@@ -232,12 +232,12 @@ namespace C1.Blazor.Calendar
                 }
                 else
                 {
-                    if (Calendar.Style?.BorderRightWidth != null)
+                    if (Calendar.Style?.BorderTopWidth != null)
                     {
                         borderAdjustment +=1;
                     }
 
-                    if (Calendar?.Style?.BorderLeftWidth != null)
+                    if (Calendar?.Style?.BorderBottomWidth != null)
                     {
                         borderAdjustment += 1;
                     }
