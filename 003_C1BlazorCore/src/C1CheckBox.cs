@@ -67,6 +67,7 @@ namespace C1.Blazor.Core
         /// <summary>
         /// Gets or sets an object the owner of the check box keeps with it.
         /// </summary>
+        [Parameter]
         public object Tag { get; set; }
 
         /// <inheritdoc />

@@ -251,7 +251,7 @@ namespace C1.Blazor.Core
 
         public double? StrokeWidth
         {
-            get => GetAttributeValue("stroke-width", s => double.Parse(s, CultureInfo.InvariantCulture));
+            get => GetAttributeValue("stroke-width", s => double.Parse(s.EndsWith("px", StringComparison.OrdinalIgnoreCase) ? s.Substring(0, s.Length - 2) : s, CultureInfo.InvariantCulture));
             set => SetAttributeValue("stroke-width", value, o => !o.HasValue ? null : o.Value.ToString(CultureInfo.InvariantCulture));
         }
 
@@ -293,7 +293,7 @@ namespace C1.Blazor.Core
 
         public int? ZIndex
         {
-            get => GetAttributeValue<int?>("z-index", s => int.Parse(s));
+            get => GetAttributeValue<int?>("z-index", s => int.TryParse(s, out var zIndex) ? zIndex : null);
             set => SetAttributeValue("z-index", value);
         }
 
@@ -470,7 +470,12 @@ namespace C1.Blazor.Core
 
         public override int GetHashCode()
         {
-            return _attributes.GetHashCode();
+            var hash = _attributes.Count;
+            foreach (var key in _attributes.Keys)
+            {
+                hash ^= key.GetHashCode();
+            }
+            return hash;
         }
 
         public override string ToString()
@@ -495,7 +500,7 @@ namespace C1.Blazor.Core
             var res = new C1Style();
             foreach (var attKey in style.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
             {
-                var parts = attKey.Split(':');
+                var parts = attKey.Split(new[] { ':' }, 2);
                 if (parts.Length == 2)
                 {
                     res[parts[0].Trim().ToLower()] = parts[1].Trim();

@@ -22,8 +22,10 @@ namespace C1.Blazor.Core
 
         public static void AddCheckedListener(this C1CheckBox checkBox, EventHandler handler)
         {
-            checkBox.IsCheckedChanged = EventCallback.Factory.Create<bool?>(checkBox, () =>
+            var previous = checkBox.IsCheckedChanged;
+            checkBox.IsCheckedChanged = EventCallback.Factory.Create<bool?>(checkBox, async (bool? isChecked) =>
             {
+                await previous.InvokeAsync(isChecked);
                 handler(checkBox, new EventArgs());
             });
         }

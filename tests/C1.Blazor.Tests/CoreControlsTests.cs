@@ -69,6 +69,13 @@ public class CoreControlsTests : C1TestContext
     }
 
     [Fact]
+    public void CheckBox_TakesATagInMarkup_AsTheButtonDoes()
+    {
+        var cut = Render<C1CheckBox>(p => p.Add(c => c.Tag, "row-3"));
+        Assert.Equal("row-3", cut.Instance.Tag);
+    }
+
+    [Fact]
     public void Button_ClickRaisesClick_DisabledRendersDisabled()
     {
         int clicks = 0;

@@ -24,6 +24,13 @@ public class CoreValuesTests : C1TestContext
     }
 
     [Fact]
+    public void Style_ValueWithAColon_IsKept()
+    {
+        var cut = Render<C1CheckBox>(p => p.Add(c => c.Style, (C1Style)"background-image:url(https://example.com/tick.png)"));
+        Assert.Contains("background-image:url(https://example.com/tick.png);", cut.Find("[role=checkbox]").GetAttribute("style"));
+    }
+
+    [Fact]
     public void StyleLength_TryParse_AcceptsBareZeroAndRejectsWords()
     {
         Assert.True(C1StyleLength.TryParse("0", out var zero));
