@@ -150,12 +150,9 @@ namespace C1.Blazor.Grid
                 case NotifyCollectionChangedAction.Remove:
                     using (e.GetDeferral())
                     {
-                        var removed = _detailRows.GetItems(false, e.OldStartingIndex, e.OldStartingIndex + e.OldItems.Count - 1).Select(item => item.Item2 ?? new GridRow()).ToList();
+                        var details = GetOldRows(e);
                         _detailRows.RemoveRange(e.OldStartingIndex, e.OldItems.Count);
 
-                        var details = new C1DelegateList<GridRow>(
-                            () => e.OldItems.Count * 2,
-                            index => index % 2 == 0 ? (GridRow)e.OldItems[index / 2] : removed[index / 2]);
                         var newArgs = new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, details, e.OldStartingIndex * 2);
                         OnCollectionChanged(sender, newArgs);
                     }
@@ -163,7 +160,7 @@ namespace C1.Blazor.Grid
                 case NotifyCollectionChangedAction.Replace:
                     using (e.GetDeferral())
                     {
-                        var replaced = _detailRows.GetItems(false, e.OldStartingIndex, e.OldStartingIndex + e.OldItems.Count - 1).Select(item => item.Item2 ?? new GridRow()).ToList();
+                        var oldDetails = GetOldRows(e);
                         if (e.OldItems.Count == e.NewItems.Count)
                         {
                             _detailRows.ClearRange(e.OldStartingIndex, e.OldItems.Count);
@@ -176,9 +173,6 @@ namespace C1.Blazor.Grid
                         var details = new C1DelegateList<GridRow>(
                             () => e.NewItems.Count * 2,
                             index => this[e.NewStartingIndex * 2 + index]);
-                        var oldDetails = new C1DelegateList<GridRow>(
-                            () => e.OldItems.Count * 2,
-                            index => index % 2 == 0 ? (GridRow)e.OldItems[index / 2] : replaced[index / 2]);
                         var newArgs = new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, details, oldDetails, e.NewStartingIndex * 2);
                         OnCollectionChanged(sender, newArgs);
                     }
@@ -204,6 +198,15 @@ namespace C1.Blazor.Grid
                     }
                     break;
             }
+        }
+
+        // the data rows that leave with their detail rows, taken before the change clears the details
+        private C1DelegateList<GridRow> GetOldRows(NotifyCollectionChangedEventArgs e)
+        {
+            var detailRows = _detailRows.GetItems(false, e.OldStartingIndex, e.OldStartingIndex + e.OldItems.Count - 1).Select(item => item.Item2 ?? new GridRow()).ToList();
+            return new C1DelegateList<GridRow>(
+                () => e.OldItems.Count * 2,
+                index => index % 2 == 0 ? (GridRow)e.OldItems[index / 2] : detailRows[index / 2]);
         }
 
         protected override void Dispose(bool disposing)
