@@ -117,7 +117,7 @@ namespace C1.Blazor.Accordion
         [Parameter]
         public object Header
         {
-            get { return (object)GetValue(HeaderProperty); }
+            get { return GetValue(HeaderProperty); }
             set { SetValue(HeaderProperty, value); }
         }
 
@@ -344,7 +344,7 @@ namespace C1.Blazor.Accordion
             builder.AddAttribute(18, "TabIndex", 0);
             builder.AddAttribute(19, "IsFocusable", true);
             builder.AddAttribute(20, "IsChecked", IsExpanded);
-            builder.AddAttribute(21, "IsCheckedChanged", EventCallback.Factory.Create<bool?>(this, (bool? __value) => { IsExpanded = (bool)(__value ?? default(bool)); } ));
+            builder.AddAttribute(21, "IsCheckedChanged", EventCallback.Factory.Create<bool?>(this, (bool? __value) => { IsExpanded = __value ?? default(bool); } ));
             builder.AddComponentReferenceCapture(22, ComponentReferenceCaptureAction);
             builder.CloseComponent();
 
@@ -363,9 +363,9 @@ namespace C1.Blazor.Accordion
 
         private void ComponentReferenceCaptureAction(object obj)
         {
-            if (obj is C1ToggleButton obj1)
+            if (obj is C1ToggleButton button)
             {
-                toggleButton = obj1;
+                toggleButton = button;
             }
         }
 
@@ -429,7 +429,7 @@ namespace C1.Blazor.Accordion
             builder.AddAttribute(18, "TabIndex", 0);
             builder.AddAttribute(19, "IsFocusable", true);
             builder.AddAttribute(20, "IsChecked", IsExpanded);
-            builder.AddAttribute(21, "IsCheckedChanged", EventCallback.Factory.Create<bool?>(this, (bool? __value) => { IsExpanded = (bool)(__value ?? default(bool)); }));
+            builder.AddAttribute(21, "IsCheckedChanged", EventCallback.Factory.Create<bool?>(this, (bool? __value) => { IsExpanded = __value ?? default(bool); }));
             builder.AddComponentReferenceCapture(22, ComponentReferenceCaptureAction);
             builder.CloseComponent();
 
