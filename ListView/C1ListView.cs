@@ -427,13 +427,13 @@ namespace C1.Blazor.ListView
         private void OnGroupChanged(object sender, EventArgs e)
         {
             if (Items != null)
-                (Items as INotifyCollectionChanged).CollectionChanged -= OnCollectionChanged;
+                Items.CollectionChanged -= OnCollectionChanged;
 
             if (DataCollection.GetGroupDescriptions().Count <= 0)
                 Items = DataCollection;
             else
             {
-                Items = new C1SelectManyDataCollection<object, object>((IEnumerable)DataCollection,
+                Items = new C1SelectManyDataCollection<object, object>(DataCollection,
                     (source, index) =>
                     {
                         IDataCollectionGroup<object, object> item = source[index] as IDataCollectionGroup<object, object>;
@@ -443,7 +443,7 @@ namespace C1.Blazor.ListView
                         return result;
                     });
             }
-            (Items as INotifyCollectionChanged).CollectionChanged += OnCollectionChanged;
+            Items.CollectionChanged += OnCollectionChanged;
             Refresh();
         }
 
@@ -606,8 +606,8 @@ namespace C1.Blazor.ListView
 
         protected virtual async void OnKeyDown(KeyboardEventArgs e)
         {
-            var e2 = e as KeyboardEventArgsEx;
-            if (e2 != null && !e2.IsTargetPhase)
+            var argsEx = e as KeyboardEventArgsEx;
+            if (argsEx != null && !argsEx.IsTargetPhase)
                 return;
 
             var key = KeyboardEx.GetKey(e);
