@@ -279,7 +279,7 @@ namespace C1.Blazor.Menu
 		DependencyPropertyEx.Register<C1MenuList, RenderFragment<C1Style>>(nameof(OpenIconTemplate), null, null,
 			(c, o, n) =>
 			{
-				((C1MenuList)c).OnOpenIconTemplatePropertyChanged(o, n);
+				c.OnOpenIconTemplatePropertyChanged(o, n);
 			});
 		[Parameter]
 		public RenderFragment<C1Style> OpenIconTemplate
@@ -591,13 +591,13 @@ namespace C1.Blazor.Menu
 
         #region check groups
 
-        private Dictionary<string, List<C1MenuItem>> _checkGRoups = new Dictionary<string, List<C1MenuItem>>();
+        private Dictionary<string, List<C1MenuItem>> _checkGroups = new Dictionary<string, List<C1MenuItem>>();
 
         internal void UpdateGroupChecks(C1MenuItem checkedItem)
         {
             if (!string.IsNullOrEmpty(checkedItem.GroupName) && checkedItem.IsChecked == true)
             {
-                if (_checkGRoups.TryGetValue(checkedItem.GroupName, out List<C1MenuItem> group))
+                if (_checkGroups.TryGetValue(checkedItem.GroupName, out List<C1MenuItem> group))
                 {
                     foreach (var item in group)
                     {
@@ -610,21 +610,21 @@ namespace C1.Blazor.Menu
 
         internal void MoveToGroupName(string oldGroup, string newGroup, C1MenuItem item)
         {
-            if (!string.IsNullOrEmpty(oldGroup) && _checkGRoups.TryGetValue(oldGroup, out List<C1MenuItem> group))
+            if (!string.IsNullOrEmpty(oldGroup) && _checkGroups.TryGetValue(oldGroup, out List<C1MenuItem> group))
             {
                 group.Remove(item);
                 if (group.Count == 0)
                 {
-                    _checkGRoups.Remove(oldGroup);
+                    _checkGroups.Remove(oldGroup);
                 }
             }
             if (!string.IsNullOrEmpty(newGroup))
             {
-                if (!_checkGRoups.ContainsKey(newGroup))
+                if (!_checkGroups.ContainsKey(newGroup))
                 {
-                    _checkGRoups.Add(newGroup, new List<C1MenuItem>());
+                    _checkGroups.Add(newGroup, new List<C1MenuItem>());
                 }
-                _checkGRoups[newGroup].Add(item);
+                _checkGroups[newGroup].Add(item);
             }
         }
 

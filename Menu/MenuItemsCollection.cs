@@ -26,7 +26,7 @@ namespace C1.Blazor.Menu
         public C1MenuItem Parent { get; internal set; }
 
         /// <inheritdoc/>
-        protected override IDataCollection<C1MenuItem> DataCollection => (new ObservableCollection<C1MenuItem>() as IEnumerable<C1MenuItem>).ToDataCollection();
+        protected override IDataCollection<C1MenuItem> DataCollection => new ObservableCollection<C1MenuItem>().ToDataCollection();
 
         internal void CreateMenu(IEnumerable itemsSource, IEnumerable<string> childItemsPaths, IEnumerable<string> displayMemberPaths, IValueConverter converter)
         {

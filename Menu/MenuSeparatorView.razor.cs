@@ -17,8 +17,8 @@ namespace C1.Blazor.Menu
                 : new C1Style { Width = "100%", Height = "1px" };
             newStyle.BackgroundColor = "#d5d5d5";
             style.Merge(newStyle);
-            var juststyle = Data.SeparatorStyle ?? MenuList.SeparatorStyle;
-            style.Merge(juststyle);
+            var separatorStyle = Data.SeparatorStyle ?? MenuList.SeparatorStyle;
+            style.Merge(separatorStyle);
 
             builder.OpenElement(5, "div");
             builder.AddAttribute(6, "class", $"menu-separator {Data.Class}");
