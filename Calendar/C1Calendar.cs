@@ -431,9 +431,9 @@ namespace C1.Blazor.Calendar
                     treeBuilder.OpenComponent<CalendarYearsPanel>(1);
                     treeBuilder.AddComponentReferenceCapture(3, (obj) =>
                     {
-                        if (obj is CalendarYearsPanel dp)
+                        if (obj is CalendarYearsPanel panel)
                         {
-                            _elementYearsPanel = dp;
+                            _elementYearsPanel = panel;
                             _elementYearsPanel.Calendar = this;
                         }
                     });
@@ -2486,10 +2486,10 @@ namespace C1.Blazor.Calendar
                 {
                     for (var j = -4; j < 8; j++)
                     {
-                        var jj = (j + 4) % 4;
-                        var current = i * 4 + jj + 1;
+                        var column = (j + 4) % 4;
+                        var month = i * 4 + column + 1;
                         var year = ActualDisplayDate.Year + (j < 0 ? -1 : j >= 4 ? 1 : 0);
-                        var customDate = GetValidDateInMonthIfPossible(year, current);
+                        var customDate = GetValidDateInMonthIfPossible(year, month);
                         if (IsValidDate(customDate))
                         {
                             var isEnabled = (DateTime)customDate >= ActualMinDate.GetFirstDayOfMonth() && (DateTime)customDate <= ActualMaxDate.GetFirstDayOfMonth();
