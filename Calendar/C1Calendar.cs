@@ -342,7 +342,7 @@ namespace C1.Blazor.Calendar
             {
                 var style = new C1Style
                 {
-                    Display = (C1StyleDisplay.Grid),
+                    Display = C1StyleDisplay.Grid,
                     ["grid-template-rows"] = CreateCalendarLayout(),
                     MinWidth = PanelMinWidth,
                     MinHeight = PanelMinHeight,
@@ -458,8 +458,7 @@ namespace C1.Blazor.Calendar
         protected override async Task InitializeAsync()
         {
             _componentRef = DotNetObjectReference.Create(new C1CalendarReference(this));
-            var jsComplementId = await Js.InvokeAsync<string>("C1.C1Calendar.initC1Calendar", CalendarElementReference, _componentRef);
-            _jsComplementId = jsComplementId;
+            _jsComplementId = await Js.InvokeAsync<string>("C1.C1Calendar.initC1Calendar", CalendarElementReference, _componentRef);
         }
 
         /// <inheritdoc/>
@@ -2094,7 +2093,7 @@ namespace C1.Blazor.Calendar
         {
             var result = new C1Style(typeof(C1View));
             result.Merge(BoldDayStyle);
-            result.FontWeight = (C1StyleFontWeight.Bold);
+            result.FontWeight = C1StyleFontWeight.Bold;
             return result;
         }
 

@@ -23,7 +23,7 @@ namespace C1.Blazor.Calendar
             builder.OpenElement(1, "div");
             builder.AddAttribute(2, "style", CreateBoundStyle());
             builder.AddAttribute(3, "class", "c1-calendar-year-panel");
-            builder.AddContent(5, (RenderFragment)CreateYearsSelectionFragment);
+            builder.AddContent(5, CreateYearsSelectionFragment);
             builder.CloseElement();
         }
 

@@ -199,7 +199,7 @@ namespace C1.Blazor.Calendar
         private double CalculateWrapperWidth()
         {
             double calendarWidth = (Calendar?.Style?.Width?.Value / Calendar?.ActualMonthCount) ?? 0;
-            double calendarMinWidth = 280;
+            double calendarMinWidth = C1Calendar.PanelMinWidth;
 
             double singleCalendarMinWidth = Math.Max(calendarWidth, calendarMinWidth);
             double wrapperMinWidth = singleCalendarMinWidth * (Calendar?.ActualMonthCount ?? 0);
@@ -210,7 +210,7 @@ namespace C1.Blazor.Calendar
         private double CalculateWrapperHeight()
         {
             double calendarHeight = (Calendar?.Style?.Height?.Value / Calendar?.ActualMonthCount) ?? 0;
-            double calendarMinHeight = 275;
+            double calendarMinHeight = C1Calendar.PanelMinHeight;
 
             double singleCalendarMinHeight = Math.Max(calendarHeight, calendarMinHeight);
             double headerHeight = Calendar?.ActualHeaderStyle?.Height?.Value ?? 35;
