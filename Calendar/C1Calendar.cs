@@ -342,7 +342,7 @@ namespace C1.Blazor.Calendar
             {
                 var style = new C1Style
                 {
-                    Display = (C1StyleDisplay.Grid),
+                    Display = C1StyleDisplay.Grid,
                     ["grid-template-rows"] = CreateCalendarLayout(),
                     MinWidth = PanelMinWidth,
                     MinHeight = PanelMinHeight,
@@ -431,9 +431,9 @@ namespace C1.Blazor.Calendar
                     treeBuilder.OpenComponent<CalendarYearsPanel>(1);
                     treeBuilder.AddComponentReferenceCapture(3, (obj) =>
                     {
-                        if (obj is CalendarYearsPanel dp)
+                        if (obj is CalendarYearsPanel panel)
                         {
-                            _elementYearsPanel = dp;
+                            _elementYearsPanel = panel;
                             _elementYearsPanel.Calendar = this;
                         }
                     });
@@ -458,8 +458,7 @@ namespace C1.Blazor.Calendar
         protected override async Task InitializeAsync()
         {
             _componentRef = DotNetObjectReference.Create(new C1CalendarReference(this));
-            var jsComplementId = await Js.InvokeAsync<string>("C1.C1Calendar.initC1Calendar", CalendarElementReference, _componentRef);
-            _jsComplementId = jsComplementId;
+            _jsComplementId = await Js.InvokeAsync<string>("C1.C1Calendar.initC1Calendar", CalendarElementReference, _componentRef);
         }
 
         /// <inheritdoc/>
@@ -2094,7 +2093,7 @@ namespace C1.Blazor.Calendar
         {
             var result = new C1Style(typeof(C1View));
             result.Merge(BoldDayStyle);
-            result.FontWeight = (C1StyleFontWeight.Bold);
+            result.FontWeight = C1StyleFontWeight.Bold;
             return result;
         }
 
@@ -2486,10 +2485,10 @@ namespace C1.Blazor.Calendar
                 {
                     for (var j = -4; j < 8; j++)
                     {
-                        var jj = (j + 4) % 4;
-                        var current = i * 4 + jj + 1;
+                        var column = (j + 4) % 4;
+                        var month = i * 4 + column + 1;
                         var year = ActualDisplayDate.Year + (j < 0 ? -1 : j >= 4 ? 1 : 0);
-                        var customDate = GetValidDateInMonthIfPossible(year, current);
+                        var customDate = GetValidDateInMonthIfPossible(year, month);
                         if (IsValidDate(customDate))
                         {
                             var isEnabled = (DateTime)customDate >= ActualMinDate.GetFirstDayOfMonth() && (DateTime)customDate <= ActualMaxDate.GetFirstDayOfMonth();
