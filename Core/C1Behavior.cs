@@ -18,12 +18,12 @@ namespace C1.Blazor.Core
             OnAttachedTo(view);
         }
         /// <summary>
-        /// Detaches the specified o.
+        /// Detaches the specified view.
         /// </summary>
-        /// <param name="o">The o.</param>
-        public void Detach(T o)
+        /// <param name="view">The view.</param>
+        public void Detach(T view)
         {
-            OnDetachingFrom(o);
+            OnDetachingFrom(view);
         }
 
         /// <summary>

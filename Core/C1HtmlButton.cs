@@ -190,9 +190,9 @@ namespace C1.Blazor.Core
             private C1HtmlButton Button;
 
             [System.Diagnostics.CodeAnalysis.DynamicDependency(nameof(OnButtonClickAsync))]
-            internal C1HtmlButtonReference(C1HtmlButton textBox)
+            internal C1HtmlButtonReference(C1HtmlButton button)
             {
-                Button = textBox;
+                Button = button;
             }
 
             [JSInvokable]

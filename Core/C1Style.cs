@@ -416,12 +416,12 @@ namespace C1.Blazor.Core
                 foreach (var av in style._attributes)
                 {
                     var values = new List<AttributeValue>();
-                    foreach (var attributeValye in av.Value)
+                    foreach (var attributeValue in av.Value)
                     {
-                        object newObjValue = (attributeValye.ObjValue as ICloneable)?.Clone();
+                        object newObjValue = (attributeValue.ObjValue as ICloneable)?.Clone();
                         values.Add(new AttributeValue()
                         {
-                            StringValue = attributeValye.StringValue,
+                            StringValue = attributeValue.StringValue,
                             ObjValue = newObjValue
                         });
                     }
