@@ -338,8 +338,7 @@ namespace C1.Blazor.Core
                     var value = values[i];
                     if (value.ObjValue == null)
                     {
-                        var parsedValue = parser(value.StringValue);
-                        value.ObjValue = parsedValue;
+                        value.ObjValue = parser(value.StringValue);
                     }
 
                     if (value.ObjValue != null)
