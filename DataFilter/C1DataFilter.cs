@@ -96,14 +96,14 @@ namespace C1.Blazor.DataFilter
 				builder.CloseComponent();
 			}
 
-			ChildContent = builder1 =>
+			ChildContent = itemsBuilder =>
 			{
 				foreach (var filter in Filters)
 				{
-					builder1.OpenComponent<AccordionItem>(sequence: 20);
-					builder1.AddAttribute(sequence: 21, name: nameof(ChildContent), value: _filterPresenterFactory.CreateFilterPresenter(filter));
-					builder1.AddAttribute(sequence: 22, name: nameof(AccordionItem.Header), value: filter.ActualHeaderText);
-					builder1.CloseComponent();
+					itemsBuilder.OpenComponent<AccordionItem>(sequence: 20);
+					itemsBuilder.AddAttribute(sequence: 21, name: nameof(ChildContent), value: _filterPresenterFactory.CreateFilterPresenter(filter));
+					itemsBuilder.AddAttribute(sequence: 22, name: nameof(AccordionItem.Header), value: filter.ActualHeaderText);
+					itemsBuilder.CloseComponent();
 				}
 			};
 

@@ -28,18 +28,18 @@ namespace C1.Blazor.DataFilter
 		protected override void BuildRenderTree(RenderTreeBuilder builder)
 		{
 			builder.OpenComponent<C1ScrollViewer>(sequence: 0);
-			builder.AddAttribute(sequence: 3, name: "ChildContent", value: (RenderFragment)(builder1 =>
+			builder.AddAttribute(sequence: 3, name: "ChildContent", value: (RenderFragment)(contentBuilder =>
 			{
 				//Start of no-template content
-				builder1.OpenElement(sequence: 10, elementName: "div");
-				builder1.AddAttribute(sequence: 11, name: "class", value: Class);
+				contentBuilder.OpenElement(sequence: 10, elementName: "div");
+				contentBuilder.AddAttribute(sequence: 11, name: "class", value: Class);
 				if (!Style.IsEmpty)
-					builder1.AddAttribute(sequence: 12, name: "style", value: Style.ToString());
+					contentBuilder.AddAttribute(sequence: 12, name: "style", value: Style.ToString());
 				foreach (var expression in Filter.CombinationExpressions)
 				{
-					builder1.AddContent(sequence: 13, FilterPresenterFactory.CreateConditionalFilterItemPresenter(Filter, expression));
+					contentBuilder.AddContent(sequence: 13, FilterPresenterFactory.CreateConditionalFilterItemPresenter(Filter, expression));
 				}
-				builder1.CloseElement();
+				contentBuilder.CloseElement();
 				//End of no-template content
 			}));
 			builder.AddComponentReferenceCapture(sequence: 20, (r) =>

@@ -84,13 +84,13 @@ namespace C1.Blazor.DataFilter
                 {
                     if (att is RangeAttribute ra)
                     {
-                        if (DateOnly.TryParse((string)ra.Maximum, out DateOnly maxdodr))
+                        if (DateOnly.TryParse((string)ra.Maximum, out DateOnly maxDateOnly))
                         {
-                            f.Maximum = maxdodr;
+                            f.Maximum = maxDateOnly;
                         }
-                        if (DateOnly.TryParse((string)ra.Minimum, out DateOnly mindodr))
+                        if (DateOnly.TryParse((string)ra.Minimum, out DateOnly minDateOnly))
                         {
-                            f.Minimum = mindodr;
+                            f.Minimum = minDateOnly;
                         }
                         break;
                     }

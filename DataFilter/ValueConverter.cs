@@ -54,9 +54,9 @@ namespace C1.Blazor.DataFilter
 			}
 
 			if (o is string s &&
-				DateTime.TryParse(s, out var temp))
+				DateTime.TryParse(s, out var parsed))
 			{
-				return temp;
+				return parsed;
 			}
 
 			return null;
@@ -64,15 +64,15 @@ namespace C1.Blazor.DataFilter
 
 		internal static DateTimeOffset? ToDateTimeOffset(object o)
 		{
-			if (o is DateTimeOffset dt)
+			if (o is DateTimeOffset dto)
 			{
-				return dt;
+				return dto;
 			}
 
 			if (o is string s &&
-				DateTimeOffset.TryParse(s, out var temp))
+				DateTimeOffset.TryParse(s, out var parsed))
 			{
-				return temp;
+				return parsed;
 			}
 
 			return null;
@@ -80,15 +80,15 @@ namespace C1.Blazor.DataFilter
 
 		internal static DateOnly? ToDateOnly(object o)
 		{
-			if (o is DateOnly dt)
+			if (o is DateOnly date)
 			{
-				return dt;
+				return date;
 			}
 
 			if (o is string s &&
-				DateOnly.TryParse(s, out var temp))
+				DateOnly.TryParse(s, out var parsed))
 			{
-				return temp;
+				return parsed;
 			}
 			return null;
 		}
@@ -101,39 +101,39 @@ namespace C1.Blazor.DataFilter
 			}
 
 			if (o is string s &&
-				double.TryParse(s, out var temp))
+				double.TryParse(s, out var parsed))
 			{
-				return temp;
+				return parsed;
 			}
 			return double.NaN;
 		}
 
 		internal static TimeOnly? ToTimeOnly(object o)
 		{
-			if (o is TimeOnly dt)
+			if (o is TimeOnly time)
 			{
-				return dt;
+				return time;
 			}
 
 			if (o is string s &&
-				TimeOnly.TryParse(s, out var temp))
+				TimeOnly.TryParse(s, out var parsed))
 			{
-				return temp;
+				return parsed;
 			}
 			return null;
 		}
 
 		internal static TimeSpan? ToTimeSpan(object o)
 		{
-			if (o is TimeSpan dt)
+			if (o is TimeSpan span)
 			{
-				return dt;
+				return span;
 			}
 
 			if (o is string s &&
-				TimeSpan.TryParse(s, out var temp))
+				TimeSpan.TryParse(s, out var parsed))
 			{
-				return temp;
+				return parsed;
 			}
 			return null;
 		}
