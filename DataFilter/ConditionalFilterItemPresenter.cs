@@ -253,7 +253,7 @@ namespace C1.Blazor.DataFilter
             builder.CloseElement();
             builder.OpenComponent<C1Button>(sequence: 60);
             builder.AddAttribute(sequence: 61, name: "Style", value: (C1Style)"justify-self: end; margin-left: 16px; padding:0; height: 32px;");
-            builder.AddAttribute(sequence: 62, name: "ChildContent", value: (RenderFragment)C1IconTemplate.Close.Invoke((C1Style)"height:24px; width: 24px; vertical-align: middle;"));
+            builder.AddAttribute(sequence: 62, name: "ChildContent", value: C1IconTemplate.Close.Invoke((C1Style)"height:24px; width: 24px; vertical-align: middle;"));
             builder.AddAttribute(sequence: 63, name: "Click", value: EventCallback.Factory.Create<MouseEventArgs>(
                 this,
                 new Action(

@@ -105,7 +105,7 @@ namespace C1.Blazor.DataFilter
         private protected DateTime? ConvertToPickerValue(DateTimeOffset? value)
         {
             if (value == null) return null;
-            DateTimeOffset dateTimeOffset = ((DateTimeOffset)value);
+            DateTimeOffset dateTimeOffset = (DateTimeOffset)value;
             dateTimeOffset = dateTimeOffset.ToOffset(Filter.ActualOffset);
             return dateTimeOffset.DateTime;
         }

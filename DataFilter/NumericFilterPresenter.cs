@@ -76,7 +76,6 @@ namespace C1.Blazor.DataFilter
         /// <inheritdoc />
         protected override RenderFragment? GetValueFragment()
         {
-            NumericFilter f = Filter;
             return builder =>
             {
                 builder.OpenComponent<C1.Blazor.Input.C1NumericBox<double?>>(0);
@@ -85,10 +84,10 @@ namespace C1.Blazor.DataFilter
                     {
                         builder.AddAttribute(11, "Value", initialValue);
                     }
-                    builder.AddAttribute(12, "Format", f.Format);
-                    builder.AddAttribute(13, "Step", f.Increment);
-                    builder.AddAttribute(14, "Max", f.Maximum);
-                    builder.AddAttribute(15, "Min", f.Minimum);
+                    builder.AddAttribute(12, "Format", Filter.Format);
+                    builder.AddAttribute(13, "Step", Filter.Increment);
+                    builder.AddAttribute(14, "Max", Filter.Maximum);
+                    builder.AddAttribute(15, "Min", Filter.Minimum);
                     builder.AddAttribute(16, "ValueChanged", EventCallback.Factory.Create<double?>(this, async value => await SetValue(value)));
                     builder.AddAttribute(17, "FinishEditingKeys", new NumericBoxFinishEditingKey[1]);
                     builder.AddAttribute(18, "TabIndex", 0);

@@ -9,8 +9,7 @@ namespace C1.Blazor.DataFilter
 	{
         public static bool IsNumericType(this Type type)
 		{
-			var t = Type.GetTypeCode(type);
-			switch (t)
+			switch (Type.GetTypeCode(type))
 			{
 				case TypeCode.Byte:
 				case TypeCode.Decimal:
