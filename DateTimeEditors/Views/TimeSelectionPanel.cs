@@ -818,11 +818,11 @@ namespace C1.Blazor.DateTimeEditors.Views
             {
                 if(value.Hour >= 12)
                 {
-                    GetCells().FirstOrDefault(i => i.Value == 2)?.Select();
+                    GetCells().FirstOrDefault(i => i.Value == DesignatorCell.PMDesignatorValue)?.Select();
                     return;
                 }
 
-                GetCells().FirstOrDefault(i => i.Value == 1)?.Select();
+                GetCells().FirstOrDefault(i => i.Value == DesignatorCell.AMDesignatorValue)?.Select();
             }
 
             public override IList<TimeCell> InitCells()
