@@ -179,8 +179,8 @@ namespace C1.Blazor.DateTimeEditors.Views
                     builder.CloseElement();
                 }));
 
-            var value = cellMediator.GetSelectedCell();
-            builder.AddAttribute(7, "Selection", value == null? new C1OrderedSet (-1, -1) : new C1OrderedSet(value.Index, value.Index));
+            var selectedCell = cellMediator.GetSelectedCell();
+            builder.AddAttribute(7, "Selection", selectedCell == null? new C1OrderedSet (-1, -1) : new C1OrderedSet(selectedCell.Index, selectedCell.Index));
             builder.AddAttribute(8, "ItemTapped", (EventHandler<ListViewInputEventArgs>)((object sender, ListViewInputEventArgs e) =>
             {
                 cellMediator.ListView.Select();
@@ -673,10 +673,10 @@ namespace C1.Blazor.DateTimeEditors.Views
                 }
                 else
                 {
-                    int rec = _selectedTimeCell.Index - 1;
-                    if (rec < min)
-                        rec = max;
-                    return rec;
+                    int index = _selectedTimeCell.Index - 1;
+                    if (index < min)
+                        index = max;
+                    return index;
                 }
             }
 
@@ -692,10 +692,10 @@ namespace C1.Blazor.DateTimeEditors.Views
                 }
                 else
                 {
-                    int rec = _selectedTimeCell.Index + 1;
-                    if (rec > max)
-                        rec = min;
-                    return rec;
+                    int index = _selectedTimeCell.Index + 1;
+                    if (index > max)
+                        index = min;
+                    return index;
                 }
             }
         }
