@@ -431,7 +431,7 @@ namespace C1.Blazor.DateTimeEditors
                     new C1Style { MaxHeight = 270 });
             }
 
-            builder.AddAttribute(39, nameof(C1.Blazor.DateTimeEditors.Views.TimeSelectionPanel.ValueChanged),
+            builder.AddAttribute(39, nameof(TimeSelectionPanel.ValueChanged),
                 EventCallback.Factory.Create<DateTime>(this, SelectTime));
             builder.AddComponentReferenceCapture(40, (obj) => { if (obj is TimeSelectionPanel selectionPanel) _timeSelectionPanel = selectionPanel; });
             builder.CloseComponent();
