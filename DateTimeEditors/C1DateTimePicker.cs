@@ -173,8 +173,8 @@ namespace C1.Blazor.DateTimeEditors
         {
             if (IsDropDownOpen && !IsFullScreen && C1Calendar != null)
             {
-                var HorizontalMargins = (C1Calendar?.Style?.Margin?.Left ?? 0) + (C1Calendar?.Style?.Margin?.Right ?? 0);
-                var calendarWidth = (C1Calendar?.Style?.Width?.Value ?? 280) + HorizontalMargins;
+                var horizontalMargins = (C1Calendar?.Style?.Margin?.Left ?? 0) + (C1Calendar?.Style?.Margin?.Right ?? 0);
+                var calendarWidth = (C1Calendar?.Style?.Width?.Value ?? 280) + horizontalMargins;
                 if (ViewMode == DateTimePickerViewMode.Switchable)
                 {
                     if (SelectionMode == SelectionMode.Date)
@@ -431,7 +431,7 @@ namespace C1.Blazor.DateTimeEditors
                     new C1Style { MaxHeight = 270 });
             }
 
-            builder.AddAttribute(39, nameof(C1.Blazor.DateTimeEditors.Views.TimeSelectionPanel.ValueChanged),
+            builder.AddAttribute(39, nameof(TimeSelectionPanel.ValueChanged),
                 EventCallback.Factory.Create<DateTime>(this, SelectTime));
             builder.AddComponentReferenceCapture(40, (obj) => { if (obj is TimeSelectionPanel selectionPanel) _timeSelectionPanel = selectionPanel; });
             builder.CloseComponent();
