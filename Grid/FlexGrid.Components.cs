@@ -24,10 +24,10 @@ namespace C1.Blazor.Grid
         internal GridLength ActualDefaultColumnWidth { get; private set; } = new GridLength(GridColumn.DEFAULT_COLUMN_WIDTH);
 
         // Gets the default height of the rows in this grid.
-        internal GridLength ActualDefaultRowHeight { get; private set; } = new GridLength(41d);
+        internal GridLength ActualDefaultRowHeight { get; private set; } = new GridLength(GridControlAdapter.DEFAULT_ROW_HEIGHT);
 
         // Gets the default height of the header rows in this grid.
-        internal GridLength ActualDefaultColumnHeaderRowHeight { get; private set; } = new GridLength(41d);
+        internal GridLength ActualDefaultColumnHeaderRowHeight { get; private set; } = new GridLength(GridControlAdapter.DEFAULT_ROW_HEIGHT);
 
         // Gets the default width of the header columns in this grid.
         internal GridLength ActualDefaultRowHeaderColumnWidth { get; private set; } = new GridLength(41d);
@@ -43,7 +43,7 @@ namespace C1.Blazor.Grid
 
         // Gets the height of the group rows.
         internal GridLength ActualDefaultGroupRowHeight { get; private set; } =
-            new GridLength(41d);
+            new GridLength(GridControlAdapter.DEFAULT_ROW_HEIGHT);
 
         #region Properties
 
@@ -290,7 +290,7 @@ namespace C1.Blazor.Grid
             }
         }
         [C1DependencyProperty]
-        private GridLength _defaultRowHeight = new GridLength(41d);
+        private GridLength _defaultRowHeight = new GridLength(GridControlAdapter.DEFAULT_ROW_HEIGHT);
 
         private void OnDefaultRowHeightChanged()
         {
@@ -315,7 +315,7 @@ namespace C1.Blazor.Grid
             }
         }
         [C1DependencyProperty]
-        private GridLength _defaultColumnHeaderRowHeight = new GridLength(41d);
+        private GridLength _defaultColumnHeaderRowHeight = new GridLength(GridControlAdapter.DEFAULT_ROW_HEIGHT);
 
         private void OnDefaultColumnHeaderRowHeightChanged()
         {
@@ -585,7 +585,7 @@ namespace C1.Blazor.Grid
         private RenderFragment<C1Style> _errorIconTemplate = C1IconTemplate.AlertCircle;
 
         [C1DependencyProperty]
-        private GridLength _defaultGroupRowHeight = new GridLength(41d);
+        private GridLength _defaultGroupRowHeight = new GridLength(GridControlAdapter.DEFAULT_ROW_HEIGHT);
 
         [C1DependencyProperty(OnChangedCallback = nameof(Refresh))]
         private GridSortIconPosition _sortIconPosition = GridSortIconPosition.Inline;
@@ -821,7 +821,7 @@ namespace C1.Blazor.Grid
             _rowHeaderColumns.CollectionChanged += OnColumnsChanged;
             _rows.PropertyChanged += OnRowsPropertyChanged;
 
-            ActualTreeIndent = 14d;
+            ActualTreeIndent = DefaultTreeIndent;
 
             _actualRowStyle = new CachedValue<C1Style>(GetRowStyle);
             _actualAlternatingRowStyle = new CachedValue<C1Style>(GetAlternatingRowStyle);

@@ -124,7 +124,7 @@ namespace C1.Blazor.Grid
         /// Identifies the <see cref="DefaultRowHeight"/> dependency property.
         /// </summary>
         /// <returns></returns>
-        public static readonly DependencyProperty DefaultRowHeightProperty = DependencyPropertyEx.Register<FlexGrid, GridLength>(nameof(DefaultRowHeight), new GridLength(41.0), null, (s, o, n) =>
+        public static readonly DependencyProperty DefaultRowHeightProperty = DependencyPropertyEx.Register<FlexGrid, GridLength>(nameof(DefaultRowHeight), new GridLength(GridControlAdapter.DEFAULT_ROW_HEIGHT), null, (s, o, n) =>
         {
             s.OnDefaultRowHeightChanged();
         });
@@ -133,7 +133,7 @@ namespace C1.Blazor.Grid
         /// Identifies the <see cref="DefaultColumnHeaderRowHeight"/> dependency property.
         /// </summary>
         /// <returns></returns>
-        public static readonly DependencyProperty DefaultColumnHeaderRowHeightProperty = DependencyPropertyEx.Register<FlexGrid, GridLength>(nameof(DefaultColumnHeaderRowHeight), new GridLength(41.0), null, (s, o, n) =>
+        public static readonly DependencyProperty DefaultColumnHeaderRowHeightProperty = DependencyPropertyEx.Register<FlexGrid, GridLength>(nameof(DefaultColumnHeaderRowHeight), new GridLength(GridControlAdapter.DEFAULT_ROW_HEIGHT), null, (s, o, n) =>
         {
             s.OnDefaultColumnHeaderRowHeightChanged();
         });
@@ -1074,7 +1074,7 @@ namespace C1.Blazor.Grid
         /// Identifies the <see cref="DefaultGroupRowHeight"/> dependency property.
         /// </summary>
         /// <returns></returns>
-        public static readonly DependencyProperty DefaultGroupRowHeightProperty = DependencyPropertyEx.Register<FlexGrid, GridLength>(nameof(DefaultGroupRowHeight), new GridLength(41.0), null, (s, o, n) =>
+        public static readonly DependencyProperty DefaultGroupRowHeightProperty = DependencyPropertyEx.Register<FlexGrid, GridLength>(nameof(DefaultGroupRowHeight), new GridLength(GridControlAdapter.DEFAULT_ROW_HEIGHT), null, (s, o, n) =>
         {
             s.OnDefaultGroupRowHeightChanged();
         });
