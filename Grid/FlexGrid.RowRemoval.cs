@@ -36,8 +36,7 @@ namespace C1.Blazor.Grid
                 {
                     if (dc.CanRemoveRange(start, range.Count))
                     {
-                        IReadOnlyList <GridRow> rowsCollection = range;
-                        List<int> deletedRowCache = rowsCollection.Select(r => r.Index).ToList();
+                        List<int> deletedRowCache = range.Select(r => r.Index).ToList();
                         _removingRows.AddRange(deletedRowCache);
                         foreach (int row in _removingRows)
                             Refresh(GridCellType.RowHeader, new(row));

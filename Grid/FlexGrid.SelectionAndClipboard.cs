@@ -494,8 +494,8 @@ namespace C1.Blazor.Grid
                         SortDirection? newSortDir =
                             colSorting != null ? 
                                 (colSorting.Direction == SortDirection.Ascending ? 
-                                ((SortDirection?)SortDirection.Descending) : null) : 
-                            ((SortDirection?)SortDirection.Ascending);
+                                SortDirection.Descending : null) : 
+                            SortDirection.Ascending;
 
                         // single column sorting without ctrl/shift/cmd
                         if (!(args.Event.PointerDeviceType != C1PointerDeviceType.Mouse ||
@@ -565,8 +565,7 @@ namespace C1.Blazor.Grid
                         Select(newSelection, false);
                         if (e.Event.IsRightTapped)
                         {
-                            GridControlRange anchorCell = e.CellRange;
-                            ShowGridSelectionMenu(true, anchorCell);
+                            ShowGridSelectionMenu(true, e.CellRange);
                         }
                     }
                 }
@@ -826,10 +825,8 @@ namespace C1.Blazor.Grid
 
         private void CutGridContent(GridCellRange rng)
         {
-            int rCount = 0;
             foreach (int r in Enumerable.Range(rng.Row, rng.Row2 - rng.Row + 1))
             {
-                int cCount = 0;
                 foreach (int cIndex in Enumerable.Range(rng.Column, rng.Column2 - rng.Column + 1))
                 {
                     GridCellRange currRng = new GridCellRange(r, cIndex);
@@ -844,9 +841,7 @@ namespace C1.Blazor.Grid
                         {
                         }
                     }
-                    cCount++;
                 }
-                rCount++;
             }
         }
         #endregion Cut/Copy/Paste

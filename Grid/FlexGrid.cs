@@ -763,18 +763,17 @@ namespace C1.Blazor.Grid
         public async Task<bool> StartEditingAsync(GridRow row, GridColumn col, bool fullEdit = true, bool focus = true, bool disableAnimation = false)
         {
             bool wasRowEditing = _editingRow >= 0;
-            var (started, col2) = await StartRowEditing(row, col);
+            var (started, columnIndex) = await StartRowEditing(row, col);
             if (!started)
             {
                 return false;
             }
-            var col2Index = col2;
             if (row.Index < 0)
             {
                 return false;
             }
 
-            bool isCellEditing = base.StartEditing(CellFactory.ConvertToGlobalRange(GridCellType.Cell, new GridCellRange(row.Index, col2Index)), fullEdit, focus, disableAnimation);
+            bool isCellEditing = base.StartEditing(CellFactory.ConvertToGlobalRange(GridCellType.Cell, new GridCellRange(row.Index, columnIndex)), fullEdit, focus, disableAnimation);
             if (!wasRowEditing && !isCellEditing)
             {
                 // exit one row editing
