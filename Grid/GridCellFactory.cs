@@ -770,7 +770,7 @@ namespace C1.Blazor.Grid
         /// <returns></returns>
         public override RowInfo GetDefaultRow()
         {
-            var height = 41.0;
+            var height = DEFAULT_ROW_HEIGHT;
             if(Grid!.ActualDefaultRowHeight.IsAbsolute)
                 height = Grid!.ActualDefaultRowHeight.Value;
 

@@ -21,10 +21,10 @@ namespace C1.Blazor.Grid
         internal GridLength ActualDefaultSize
             => DefaultSize ?? (Grid != null && this == Grid.ColumnHeaderRows
                                   ? Grid.ActualDefaultColumnHeaderRowHeight
-                                  : Grid?.ActualDefaultRowHeight ?? new GridLength(41d));
+                                  : Grid?.ActualDefaultRowHeight ?? new GridLength(GridControlAdapter.DEFAULT_ROW_HEIGHT));
 
         internal GridLength ActualDefaultGroupSize
-            => DefaultSize ?? Grid?.ActualDefaultGroupRowHeight ?? new GridLength(41d);
+            => DefaultSize ?? Grid?.ActualDefaultGroupRowHeight ?? new GridLength(GridControlAdapter.DEFAULT_ROW_HEIGHT);
 
         internal double ActualMinSize => MinSize >= 0 ? MinSize : Grid?.ActualMinRowHeight ?? 0;
 
