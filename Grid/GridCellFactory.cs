@@ -514,7 +514,7 @@ namespace C1.Blazor.Grid
                 case GridControlAdapterNotifyChangeAction.Reset:
                     OnColumnsChanging(GridControlAdapterNotifyChange.CreateResetChange());
                     break;
-                case GridControlAdapterNotifyChangeAction.Visible:
+                case GridControlAdapterNotifyChangeAction.Visibility:
                     OnColumnsChanging(GridControlAdapterNotifyChange.CreateVisibilityChange(
                         ConvertToGlobalColumn(change.Type, change.NewStartingIndex), 
                         change.NewItemsCount, 
@@ -568,7 +568,7 @@ namespace C1.Blazor.Grid
                 case GridControlAdapterNotifyChangeAction.Reset:
                     OnColumnsChanged(GridControlAdapterNotifyChange.CreateResetChange());
                     break;
-                case GridControlAdapterNotifyChangeAction.Visible:
+                case GridControlAdapterNotifyChangeAction.Visibility:
                     OnColumnsChanged(GridControlAdapterNotifyChange.CreateVisibilityChange(
                         ConvertToGlobalColumn(change.Type, change.NewStartingIndex), 
                         change.NewItemsCount, 
@@ -622,7 +622,7 @@ namespace C1.Blazor.Grid
                 case GridControlAdapterNotifyChangeAction.Reset:
                     OnRowsChanging(GridControlAdapterNotifyChange.CreateResetChange());
                     break;
-                case GridControlAdapterNotifyChangeAction.Visible:
+                case GridControlAdapterNotifyChangeAction.Visibility:
                     OnRowsChanging(GridControlAdapterNotifyChange.CreateVisibilityChange(
                         ConvertToGlobalRow(change.Type, change.NewStartingIndex), 
                         change.NewItemsCount,
@@ -677,7 +677,7 @@ namespace C1.Blazor.Grid
                 case GridControlAdapterNotifyChangeAction.Reset:
                     OnRowsChanged(GridControlAdapterNotifyChange.CreateResetChange());
                     break;
-                case GridControlAdapterNotifyChangeAction.Visible:
+                case GridControlAdapterNotifyChangeAction.Visibility:
                     OnRowsChanged(GridControlAdapterNotifyChange.CreateVisibilityChange(
                         ConvertToGlobalRow(change.Type, change.NewStartingIndex), 
                         change.NewItemsCount, 
