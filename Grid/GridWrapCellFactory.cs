@@ -32,7 +32,7 @@ namespace C1.Blazor.Grid
         /// </summary>
         protected internal override bool Contains(GridControlAdapter cellFactory)
         {
-            if ((object)this != cellFactory)
+            if (this != cellFactory)
                 return InnerFactory?.Contains(cellFactory) ?? false;
             return true;
         }
