@@ -407,7 +407,7 @@ namespace C1.Blazor.Grid
             builder.AddAttribute(21, "class", "column-header-options-container");
             if (OptionsMenuVisibility != GridColumnOptionsMenuVisibility.Collapsed)
             {
-                RenderFragment<C1Style> iconTempalte = v => b =>
+                RenderFragment<C1Style> iconTemplate = v => b =>
                 {
                     b.AddContent(0, OptionsIconTemplate(new C1Style()
                     {
@@ -426,8 +426,8 @@ namespace C1.Blazor.Grid
                 });
                 builder.AddAttribute(32, "DropDownBehavior", DropDownBehavior.DropDownButton);
                 builder.AddAttribute(34, "ShowButton", true);
-                builder.AddAttribute(35, "ExpandedButtonIcon", iconTempalte);
-                builder.AddAttribute(36, "CollapsedButtonIcon", iconTempalte);
+                builder.AddAttribute(35, "ExpandedButtonIcon", iconTemplate);
+                builder.AddAttribute(36, "CollapsedButtonIcon", iconTemplate);
                 builder.AddAttribute(37, "ButtonStyle", new C1Style("min-height: 24px; min-width: 24px; justify-content: center; cursor: pointer;")
                 );
                 builder.AddAttribute(38, "IsDropDownOpen", IsOptionsDropDownOpen);

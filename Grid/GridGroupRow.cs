@@ -261,7 +261,7 @@ namespace C1.Blazor.Grid
                             builder.AddAttribute(4, nameof(GridGroupRowCell.GroupExpandedIconTemplate), Grid.GroupExpandedIconTemplate);
                             builder.AddAttribute(5, nameof(GridGroupRowCell.GroupCollapsedIconTemplate), Grid.GroupCollapsedIconTemplate);
                             builder.AddAttribute(6, nameof(GridGroupRowCell.IsCollapsed), IsCollapsed);
-                            builder.AddAttribute<bool>(7, nameof(GridGroupRowCell.IsCollapsedChanged), EventCallback.Factory.CreateInferred(Grid, __value => IsCollapsed = __value, IsCollapsed));
+                            builder.AddAttribute<bool>(7, nameof(GridGroupRowCell.IsCollapsedChanged), EventCallback.Factory.CreateInferred(Grid, value => IsCollapsed = value, IsCollapsed));
                             builder.CloseComponent();
                         };
                     }
@@ -388,8 +388,8 @@ namespace C1.Blazor.Grid
             Grid.ShowGridSelectionMenu(false);
             Grid.CellFactory.OnRowsChanged(args);
             OnPropertyChanged(nameof(IsCollapsed));
-            var args2 = new GridCellRangeEventArgs(false, GridCellType.Cell, new GridCellRange(Index, -1));
-            Grid.OnGroupCollapsedChanged(args2);
+            var changedArgs = new GridCellRangeEventArgs(false, GridCellType.Cell, new GridCellRange(Index, -1));
+            Grid.OnGroupCollapsedChanged(changedArgs);
         }
 
         internal void GetChildrenPositions(out int count, out int startingRow)

@@ -57,9 +57,9 @@ namespace C1.Blazor.Grid
 
         int IIndexOfItem.GetIndexOfItem(object dataItem)
         {
-            if (InternalList is IIndexOfItem iow)
+            if (InternalList is IIndexOfItem indexOfItem)
             {
-                var index = iow.GetIndexOfItem(dataItem);
+                var index = indexOfItem.GetIndexOfItem(dataItem);
                 return index < 0 ? -1 : index * (_createDetails == null ? 1 : 2);
             }
             return -1;
