@@ -420,9 +420,9 @@ namespace C1.Blazor.Grid
                 bool scrolled = false;
                 if (deltaY != 0)
                 {
-                    int c = adapter.RowsCount;
+                    int rowsCount = adapter.RowsCount;
 
-                    if ((deltaY > 0 && old.Row + old.RowsCount < c) || (deltaY < 0 && (old.Row > navigableRange.Row || (old.RowsCount > 1 && old.RowsCount < c))))
+                    if ((deltaY > 0 && old.Row + old.RowsCount < rowsCount) || (deltaY < 0 && (old.Row > navigableRange.Row || (old.RowsCount > 1 && old.RowsCount < rowsCount))))
                     {
                         int y, h;
                         if (deltaY > 0)
@@ -443,9 +443,9 @@ namespace C1.Blazor.Grid
                             {
                                 y = cur.Row;
                                 h = old.RowsCount + deltaY;
-                                if (y + h > c)
+                                if (y + h > rowsCount)
                                 {
-                                    h = c - y;
+                                    h = rowsCount - y;
                                 }
                             }
                         }

@@ -261,16 +261,16 @@ namespace C1.Blazor.Grid
             int before = Grid.IsVirtualizationEnabled ? Math.Max(0, Adapter.GetRowAtPosition(DisplayRange, Viewport.Top, true) - DisplayRange.Row - extraRenderCount) : 0,
                 after = Math.Max(0, DisplayRange.RowsCount - (before + MaxHtmlRowsAndColumns)),
                 left = Grid.IsVirtualizationEnabled ? Math.Max(0, Adapter.GetColumnAtPosition(DisplayRange, Viewport.Left, true) - DisplayRange.Column - extraRenderCount) : 0,
-                ecolumn = Math.Max(0, DisplayRange.ColumnsCount - (left + MaxHtmlRowsAndColumns));
+                right = Math.Max(0, DisplayRange.ColumnsCount - (left + MaxHtmlRowsAndColumns));
             Style.Display = C1StyleDisplay.Grid;
             Style.GridTemplateColumns = GetTemplateColumns(left);
             Style.GridTemplateRows = GetTemplateRows(before);
-            if (before > 0 || after > 0 || left > 0 || ecolumn > 0)
+            if (before > 0 || after > 0 || left > 0 || right > 0)
             {
                 var oy = Adapter.GetRowOffset(DisplayRange.Row, DisplayRange.Row + before);
                 var ay = Adapter.GetRowOffset(DisplayRange.Row + DisplayRange.RowsCount - after, DisplayRange.Row + DisplayRange.RowsCount);
                 var ox = Adapter.GetColumnOffset(DisplayRange.Column, DisplayRange.Column + left);
-                var ax = Adapter.GetColumnOffset(DisplayRange.Column + DisplayRange.ColumnsCount - ecolumn, DisplayRange.Column + DisplayRange.ColumnsCount);
+                var ax = Adapter.GetColumnOffset(DisplayRange.Column + DisplayRange.ColumnsCount - right, DisplayRange.Column + DisplayRange.ColumnsCount);
                 Style.Margin = ThicknessEx.Create(ox, oy, ax, ay);
             }
             else
@@ -462,10 +462,10 @@ namespace C1.Blazor.Grid
                 return "max-content";
             if (length.IsStar)
             {
-                string f1 = $"{length.Value}fr";
+                string track = $"{length.Value}fr";
                 if (min > 0)
-                    f1 = $"minmax({new C1StyleLength(min)},{f1})";
-                return f1;
+                    track = $"minmax({new C1StyleLength(min)},{track})";
+                return track;
             }
             return new C1StyleLength(length.Value).ToString();
         }
