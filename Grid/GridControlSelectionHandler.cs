@@ -27,8 +27,7 @@ namespace C1.Blazor.Grid
 
         public void Select(IEnumerable<GridControlRange> ranges)
         { 
-            var val = GetSelectionRange(ranges);
-            MoveSelection(val, true, true);
+            MoveSelection(GetSelectionRange(ranges), true, true);
         }
 
         internal IReadOnlyList<GridControlRange> GetSelectionRange(IEnumerable<GridControlRange> ranges)

@@ -71,8 +71,7 @@ namespace C1.Blazor.Grid
 			get => _resizingColumn;
 			set
 			{
-				int? oldResizingColumn = _resizingColumn;
-				if (oldResizingColumn != value)
+				if (_resizingColumn != value)
 				{
 					_resizingColumn = value;
 				}
@@ -84,8 +83,7 @@ namespace C1.Blazor.Grid
 			get => _resizingRow;
 			set
 			{
-				int? oldResizingRow = _resizingRow;
-				if (oldResizingRow != value)
+				if (_resizingRow != value)
 				{
 					_resizingRow = value;
 				}
