@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace C1.Blazor.Grid
 {
     /// <summary>
-    /// The base class for <see cref="GridControl.SelectionChanging"/> event args.
+    /// The base class for <see cref="C1GridControl.SelectionChanging"/> event args.
     /// </summary>
     public class GridControlSelectionEventArgs : CancelEventArgs
     {
