@@ -342,11 +342,11 @@ namespace C1.Blazor.ListView
               })));
             builder.AddAttribute(6, "KeyDown", new Action<KeyboardEventArgs>(OnKeyDown));
             builder.AddAttribute(6, "KeyUp", new Action<KeyboardEventArgs>(OnKeyUp));
-            builder.AddAttribute(7, nameof(C1ScrollViewer.ChildContent), new RenderFragment(builder2 =>
+            builder.AddAttribute(7, nameof(C1ScrollViewer.ChildContent), new RenderFragment(contentBuilder =>
               {
-                  builder2.OpenComponent(8, typeof(ListViewVirtualStackPanel<T>));
-                  builder2.AddComponentReferenceCapture(9, r => UpdatePanel(r as ListViewVirtualStackPanel<T>));
-                  builder2.CloseComponent();
+                  contentBuilder.OpenComponent(8, typeof(ListViewVirtualStackPanel<T>));
+                  contentBuilder.AddComponentReferenceCapture(9, r => UpdatePanel(r as ListViewVirtualStackPanel<T>));
+                  contentBuilder.CloseComponent();
               }));
             builder.AddComponentReferenceCapture(10, r => ScrollViewer = r as C1ScrollViewer);
             builder.CloseComponent();
