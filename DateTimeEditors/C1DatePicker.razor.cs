@@ -241,7 +241,7 @@ public class C1DatePicker : C1DateTimeBase<DateTime?>
         var rightMargin = C1Calendar?.Style?.Margin?.Right ?? 0d;
         var totalMargin = leftMargin + rightMargin;
 
-        var calendarWidth = (C1Calendar?.Style?.Width?.Value ?? 280d) + totalMargin;
+        var calendarWidth = (C1Calendar?.Style?.Width?.Value ?? C1Calendar.PanelMinWidth) + totalMargin;
 
         SetPopupWidth(C1CalendarLayoutEx.DoubleValueToPixel(calendarWidth));
     }

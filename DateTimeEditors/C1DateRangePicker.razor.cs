@@ -306,7 +306,7 @@ namespace C1.Blazor.DateTimeEditors
 			var rightMargin = C1Calendar?.Style?.Margin?.Right ?? 0d;
 			var totalMargin = leftMargin + rightMargin;
 			
-			var calendarWidth = (C1Calendar?.Style?.Width?.Value ?? 280d) + totalMargin;
+			var calendarWidth = (C1Calendar?.Style?.Width?.Value ?? C1Calendar.PanelMinWidth) + totalMargin;
 
 			SetPopupWidth(C1CalendarLayoutEx.DoubleValueToPixel(calendarWidth));
 		}

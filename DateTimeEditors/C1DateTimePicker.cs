@@ -174,7 +174,7 @@ namespace C1.Blazor.DateTimeEditors
             if (IsDropDownOpen && !IsFullScreen && C1Calendar != null)
             {
                 var horizontalMargins = (C1Calendar?.Style?.Margin?.Left ?? 0) + (C1Calendar?.Style?.Margin?.Right ?? 0);
-                var calendarWidth = (C1Calendar?.Style?.Width?.Value ?? 280) + horizontalMargins;
+                var calendarWidth = (C1Calendar?.Style?.Width?.Value ?? C1Calendar.PanelMinWidth) + horizontalMargins;
                 if (ViewMode == DateTimePickerViewMode.Switchable)
                 {
                     if (SelectionMode == SelectionMode.Date)
